@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DynamicRendererBehaviour : MonoBehaviour {
+	public Collider mainCollider;
+	[HideInInspector]
+	public DynamicRenderer dynamicRenderer;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class RankSprite : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

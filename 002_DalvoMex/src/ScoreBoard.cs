@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ScoreBoard : MonoBehaviour {
+    public Text TeamAName;
+    public Text TeamBName;
+    public GameObject ScorePlayerSlot;
+    public Transform TeamAContent;
+    public Transform TeamBContent;
+
+    public void AddPlayerSlot(PlayerData pd)
+    {
+        GameObject slot = GameObject.Instantiate(ScorePlayerSlot, Vector3.zero, Quaternion.identity) as GameObject;
+        ScorePlayerSlot spS = slot.GetComponent<ScorePlayerSlot>();
+        if (pd.teamName == RoomMultiplayerMenu.instance.team_1.teamName)
+        {
+            slot.transform.SetParent(TeamAContent);
+        }else
+        {
+            slot.transform.SetParent(TeamBContent);
+        }
+
+        slot.transform.SetAsLastSibling();
+        spS.Playername.text = pd.name;
+        spS.Kills.text = pd.kills.ToString();
+        spS.Deaths.text = pd.deaths.ToString();
+        spS.Ping.text = pd.ping.ToString() + "ms";
+        spS.RankSprite.sprite = GameResources.instance.GetRankSpriteByLevel(pd.level);
+
+        pd.scorePlayerSlot = spS;
+    }
+}

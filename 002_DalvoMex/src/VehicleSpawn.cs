@@ -1,0 +1,81 @@
+using UnityEngine;
+
+public class VehicleSpawn : MonoBehaviour {
+    public GameObject VehicleToSpawn;
+
+    public float TimeToRespawnAfterDestroy = 10f;
+    float timer;
+
+    bool Destroyed;
+    int LastSavedTeam;
+
+    public void Spawn(int team)
+    {
+        LastSavedTeam = team;
+
+        GameObject _veh = PhotonNetwork.InstantiateSceneObject(VehicleToSpawn.name, transform.position, transform.rotation, 0,null);
+        VehicleBehaviour vBehaviour = _veh.GetComponent<VehicleBehaviour>();
+        HelicopterBehaviour heliBehaviour = _veh.GetComponent<HelicopterBehaviour>();
+
+        if (vBehaviour != null)
+        {
+            vBehaviour.origin = GetComponent<VehicleSpawn>();
+            if (team == 0)
+            {
+                vBehaviour.teamName = RoomMultiplayerMenu.instance.team_1.teamName;
+            }
+            else
+            {
+                vBehaviour.teamName = RoomMultiplayerMenu.instance.team_2.teamName;
+            }
+        }
+
+        if (heliBehaviour != null)
+        {
+            heliBehaviour.origin = GetComponent<VehicleSpawn>();
+            if (team == 0)
+            {
+				heliBehaviour.teamName = RoomMultiplayerMenu.instance.team_1.teamName;
+            }
+            else
+            {
+				heliBehaviour.teamName = RoomMultiplayerMenu.instance.team_2.teamName;
+            }
+        }
+    }
+
+    void Update()
+    {
+        if (!PhotonNetwork.isMasterClient)
+            return;
+
+        bool f = true;
+        for(int i=0; i<VehicleHandler.instance.Vehicles.Count; i++)
+        {
+            if(Vector3.Distance(VehicleHandler.instance.Vehicles[i].transform.position,transform.position) <= 10)
+            {
+                f = false;
+                break;
+            }
+        }
+
+        timer += Time.deltaTime;
+
+        if (timer >= TimeToRespawnAfterDestroy)
+        {
+            if (f)
+                Spawn(LastSavedTeam);
+
+            timer = 0;
+        }        
+    }
+
+    public void NotifyVehicleDestroyed()
+    {
+        if(PhotonNetwork.isMasterClient)
+        {
+            timer = 0;
+            Destroyed = true;
+        }
+    }
+}
