@@ -168,7 +168,7 @@ public class AI : MonoBehaviour {
 		}
 		
 		if(RoomMultiplayerMenu.instance){
-			if(AmmoDisplay.instance.mode == AmmoDisplayMode.Soldier){
+			if(AmmoDisplay.instance.mode == AmmoDisplayMode.Player){
 				if(Vector3.Distance(player.transform.position, transform.position) <= AggroRadius){
 					RaycastHit hit;
 					// Aggro needs line of sight, meaning the first collider on the line must be
@@ -242,7 +242,7 @@ public class AI : MonoBehaviour {
 			return;
 		}
 
-		if((AmmoDisplay.instance.mode == AmmoDisplayMode.Soldier) && objectToAttack.CompareTag("Player") == false){
+		if((AmmoDisplay.instance.mode == AmmoDisplayMode.Player) && objectToAttack.CompareTag("Player") == false){
 			objectToAttack = null;
 			state = States.Idle;
 			return;

@@ -19,7 +19,7 @@ public class CharacterSelect : MonoBehaviour
     public GameObject Lock;
 
 	// Use this for initialization
-	void Awake ()
+	public void Awake ()
     {
 	    // Seeds a default choice for each slot the current game mode uses, so the icons and spawn
 	    // logic always find a name to compare against.

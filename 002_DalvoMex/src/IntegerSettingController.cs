@@ -17,7 +17,7 @@ public class IntegerSettingController : MonoBehaviour
 
     public void Next()
     {
-        if (type == SettingType.Duration)
+        if (type == SettingType.RoundTime)
         {
             // Stepping stops at the last index, so Next on the final option does nothing.
             if (ConnectMenu.instance.roundDuration + 1 <= ConnectMenu.instance.timeOptions.Count - 1)
@@ -37,7 +37,7 @@ public class IntegerSettingController : MonoBehaviour
 
     public void Previous()
     {
-        if (type == SettingType.Duration)
+        if (type == SettingType.RoundTime)
         {
             if (ConnectMenu.instance.roundDuration - 1 >= 0)
             {
@@ -56,7 +56,7 @@ public class IntegerSettingController : MonoBehaviour
 
     public void Feed()
     {
-        if (type == SettingType.Duration)
+        if (type == SettingType.RoundTime)
         {
             text.text = ConnectMenu.instance.timeOptions[ConnectMenu.instance.roundDuration].ToString();
         }

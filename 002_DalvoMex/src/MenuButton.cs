@@ -634,7 +634,7 @@ public class MenuButton : MonoBehaviour, IPointerClickHandler
 		///Inegame
 		case ButtonAction.SwapWeaponUiButton:
 			
-			if (AmmoDisplay.instance.mode==AmmoDisplay.Mode.Infantry)
+			if (AmmoDisplay.instance.mode==AmmoDisplayMode.Player)
 			{
 				for (int j=0; j<transform.parent.childCount; j++){
 					if (transform.parent.GetChild(j).gameObject == gameObject){

@@ -12,7 +12,7 @@ public class SingleplayerPlayerSpawn : MonoBehaviour {
     private void Start()
     {
         // "SpWave" is not listed, so it never spawns a player here.
-        if (gameMode == AiSpawner.AiSpawnerStates.SpFind && ConnectMenu.instance.gameMode == "SpFind Object" ||
+        if (gameMode == AiSpawner.AiSpawnerStates.SpFindObject && ConnectMenu.instance.gameMode == "SpFind Object" ||
             gameMode == AiSpawner.AiSpawnerStates.SpKillANumberOfZombies && ConnectMenu.instance.gameMode == "SpKill a number of zombies" ||
             gameMode == AiSpawner.AiSpawnerStates.SpTime && ConnectMenu.instance.gameMode == "SpTime")
         {

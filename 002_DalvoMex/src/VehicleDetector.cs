@@ -69,7 +69,7 @@ public class VehicleDetector : MonoBehaviour {
         TimeSinceExittedVehicle += Time.deltaTime;
         TimeSinceSetVehicleRpcSent += Time.deltaTime;
 
-        if (mode==CameraMode.Normal)
+        if (mode==CameraMode.FPS)
         {
             if (wepManager != null && wepManager.SelectedWeapon != null && wepManager.SelectedWeapon.isReload)
                 return;
