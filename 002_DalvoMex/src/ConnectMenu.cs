@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 
 /// <summary>
@@ -89,6 +90,25 @@ public class ConnectMenu : MonoBehaviour
 		RebuildLoadout();
 	}
 
+	string savedLoadout;
+
+	/// <summary>
+	/// The lobby's loadout choice is kept in PlayerPrefs as WeaponSlot keeps it in a room, so it is
+	/// there again after a restart. Only in "Main": weapons bought in a match are not kept.
+	/// </summary>
+	void Update()
+	{
+		if (instance != this || !GameResources.instance || SceneManager.GetActiveScene().name != "Main")
+			return;
+		string names = string.Join(";", Loadout.ConvertAll(w => w.Name).ToArray());
+		if (names == savedLoadout)
+			return;
+		savedLoadout = names;
+		List<Weapon> weapons = GameResources.instance.GameWeapons;
+		for (int i = 0; i < weapons.Count; i++)
+			PlayerPrefs.SetInt("loadoutslot_" + i, Loadout.Contains(weapons[i]) ? i : -1);
+	}
+
 	/// <summary>
 	/// Puts back every weapon whose slot was saved as chosen; a slot saved as -1 or never saved is
 	/// left out.
@@ -112,9 +132,149 @@ public class ConnectMenu : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Creates a room from the choices made in the lobby.
+	/// Creates a room from the choices made in the lobby: name, player cap (a count in WaveZombies,
+	/// an index into maxPlayersOptions otherwise), round time, mode, map, password and version; the
+	/// first four properties are listed in the lobby.
 	/// </summary>
 	public void CreateRoom()
 	{
+		if (Loadout.Count == 0)
+		{
+			Feedback.instance.Loading.SetActive(false);
+			Feedback.ShowPopup("Select at least one weapon on your loadout before entering a match!", 6);
+			return;
+		}
+
+		string roomName = LobbyInterface.instance.MatchName.text.Trim();
+		if (roomName.Length == 0)
+			roomName = newRoomName;
+		newRoomName = roomName;
+
+		int players = gameMode == "WaveZombies" ? maxPlayers : maxPlayersOptions[Mathf.Clamp(maxPlayers, 0, maxPlayersOptions.Count - 1)];
+
+		RoomOptions options = new RoomOptions();
+		options.maxPlayers = players;
+		options.customRoomProperties = new ExitGames.Client.Photon.Hashtable() {
+			{ "GameMode", gameMode },
+			{ "MapName", allMaps[selectedMap].mapName },
+			{ "Password", LobbyInterface.instance.MatchPassword.text },
+			{ "Version", VersionChecker.instance.currentVersion },
+			{ "RoundTime", timeOptions[roundDuration] }
+		};
+		options.customRoomPropertiesForLobby = new string[] { "GameMode", "MapName", "Password", "Version" };
+
+		PhotonNetwork.CreateRoom(roomName, options, TypedLobby.Default);
+	}
+
+	/// <summary>
+	/// What a region button shows before PUN connects (ServerChose's buttons call it first).
+	/// </summary>
+	public void ConnectingTo(string region)
+	{
+		regionConnected = region;
+		Feedback.ShowPopup("Connecting to region", 1000);
+		Feedback.instance.Loading.SetActive(true);
+	}
+
+	// ---- PUN callbacks ----
+
+	void OnConnectedToMaster()
+	{
+		PhotonNetwork.JoinLobby();
+	}
+
+	void OnJoinedLobby()
+	{
+		bool wasChoosing = !chooseserve;
+		chooseserve = true;
+
+		Feedback.ClosePopup();
+		Feedback.instance.Loading.SetActive(false);
+
+		Account account = Authentication.instance.MyAccount;
+		if (!account.IsGuest && !string.IsNullOrEmpty(PlayerPrefs.GetString("CustomName")))
+			PhotonNetwork.player.name = PlayerPrefs.GetString("CustomName");
+		else if (account.IsGuest && !string.IsNullOrEmpty(PlayerPrefs.GetString("GuestName")))
+			PhotonNetwork.player.name = PlayerPrefs.GetString("GuestName");
+		else
+			PhotonNetwork.player.name = account.username.Split('@')[0];
+
+		// From LOGIN, and after a region change, the lobby scene is (re)loaded; OnLevelWasLoaded fills it.
+		string scene = SceneManager.GetActiveScene().name;
+		if (scene == "LOGIN" || (scene == "Main" && wasChoosing))
+			Application.LoadLevel("Main");
+		else if (LobbyInterface.instance)
+			FeedLobby();
+	}
+
+	void OnReceivedRoomListUpdate()
+	{
+		allRooms = PhotonNetwork.GetRoomList();
+
+		// The Find list follows, unless a password is being typed into one of its rows.
+		if (!LobbyInterface.instance || !LobbyInterface.instance.Find.activeInHierarchy)
+			return;
+		foreach (MatchSpot spot in FindObjectsOfType<MatchSpot>())
+			if (spot.PassObject.activeInHierarchy)
+				return;
+		LobbyInterface.instance.FeedMatchList();
+	}
+
+	void OnJoinedRoom()
+	{
+		Room room = PhotonNetwork.room;
+		if (room.customProperties["GameMode"] != null)
+			gameMode = (string)room.customProperties["GameMode"];
+
+		string mapName = (string)room.customProperties["MapName"];
+		map chosen = allMaps.Find(m => m.mapName == mapName);
+		PhotonNetwork.LoadLevel(chosen != null && !string.IsNullOrEmpty(chosen.sceneName) ? chosen.sceneName : mapName);
+	}
+
+	void OnPhotonCreateRoomFailed(object[] codeAndMsg)
+	{
+		Feedback.instance.Loading.SetActive(false);
+		Feedback.ShowPopup("Could not create the room: " + codeAndMsg[1], 3);
+	}
+
+	void OnPhotonJoinRoomFailed(object[] codeAndMsg)
+	{
+		Feedback.instance.Loading.SetActive(false);
+		Feedback.ShowPopup("Could not join the room: " + codeAndMsg[1], 3);
+	}
+
+	void OnFailedToConnectToPhoton(DisconnectCause cause)
+	{
+		Feedback.instance.Loading.SetActive(false);
+		Feedback.ShowPopup("Could not connect to the region: " + cause, 4);
+	}
+
+	void OnConnectionFail(DisconnectCause cause)
+	{
+		Feedback.instance.Loading.SetActive(false);
+		Feedback.ShowPopup("Connection lost: " + cause, 4);
+	}
+
+	void OnDisconnectedFromPhoton()
+	{
+		chooseserve = false;
+		if (!PhotonNetwork.connecting)
+			Feedback.instance.Loading.SetActive(false);
+	}
+
+	void OnLevelWasLoaded(int level)
+	{
+		if (instance != this)
+			return;
+		if (SceneManager.GetActiveScene().name == "Main" && LobbyInterface.instance)
+			FeedLobby();
+		if (PhotonNetwork.inRoom)
+			Feedback.instance.Loading.SetActive(false);
+	}
+
+	void FeedLobby()
+	{
+		LobbyInterface.instance.Feed();
+		LobbyInterface.instance.FeedMatchList();
 	}
 }

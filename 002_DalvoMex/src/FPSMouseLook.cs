@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Turns the view from the mouse while the cursor is locked, scaled by the Settings sensitivity:
 /// on the player's root it turns left and right (MouseX), on the camera up and down (MouseY).
+/// Where no Settings object is (single-player maps) the sensitivity the settings panels saved counts.
 /// </summary>
 public class FPSMouseLook : MonoBehaviour
 {
@@ -18,6 +19,12 @@ public class FPSMouseLook : MonoBehaviour
 	public float maximumY = 60f;
 
 	float rotationY;
+	PhotonView view;
+
+	void Awake()
+	{
+		view = GetComponentInParent<PhotonView>();
+	}
 
 	void OnEnable()
 	{
@@ -30,10 +37,12 @@ public class FPSMouseLook : MonoBehaviour
 
 	void Update()
 	{
-		if (GameResources.instance && !GameResources.instance.CursorLocked)
+		if (GameResources.instance && !GameResources.instance.CursorLocked || view && !view.isMine)
 			return;
 
-		float sensitivity = Settings.instance ? Settings.instance.Sensitivity : 3f;
+		// Settings where the scene has one, else the value both settings panels save.
+		float saved = PlayerPrefs.GetFloat("sensitivity");
+		float sensitivity = Settings.instance ? Settings.instance.Sensitivity : saved != 0 ? Mathf.Clamp(saved, 0.1f, 10) : 2.5f;
 
 		if (axes == RotationAxes.MouseX || axes == RotationAxes.MouseXAndY)
 		{

@@ -19,15 +19,17 @@ public class FPScontroller : MonoBehaviour
 	public bool Running;
 
 	CharacterController controller;
+	PhotonView view;
 
 	void Awake()
 	{
 		controller = GetComponent<CharacterController>();
+		view = GetComponent<PhotonView>();
 	}
 
 	void Update()
 	{
-		if (!controller || !controller.enabled)
+		if (!controller || !controller.enabled || view && !view.isMine)
 		{
 			Walking = false;
 			Running = false;

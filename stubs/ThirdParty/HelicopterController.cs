@@ -1,5 +1,5 @@
 // Stand-in for the store asset's helicopter controller: flies the helicopter from the keys
-// (PressedKeyCode) only on the client of its local driver, in a plain way: the engine force
+// (PressedKeyCode) only on the client of its local driver (without one it sinks to the ground), in a plain way: the engine force
 // climbs or sinks it around the hover force, forward/back and strafe keys move it, turn keys
 // yaw it. The rotors spin with the engine force. Space speeds up, Left Ctrl slows down,
 // W/S forward/back, A/D turn, the left/right arrows strafe.
@@ -61,16 +61,26 @@ public class HelicopterController : MonoBehaviour
 		return false;
 	}
 
+	/// <summary>
+	/// The client that moves it: its owner (or single player). Without a driver its engine is off
+	/// and it sinks to the ground.
+	/// </summary>
+	bool SimulatedHere()
+	{
+		return !helicopter || helicopter.singleplayer || helicopter.photonView.isMine;
+	}
+
 	void FixedUpdate()
 	{
-		if (!DrivenHere())
+		if (!SimulatedHere())
 			return;
+		bool driven = DrivenHere();
 
 		float dt = Time.fixedDeltaTime;
 
-		if (Pressed(PressedKeyCode.SpeedUpPressed))
+		if (driven && Pressed(PressedKeyCode.SpeedUpPressed))
 			EngineForce += EngineForceRate * dt;
-		if (Pressed(PressedKeyCode.SpeedDownPressed))
+		if (driven && Pressed(PressedKeyCode.SpeedDownPressed))
 			EngineForce -= EngineForceRate * dt;
 		EngineForce = Mathf.Clamp(EngineForce, 0, MaxEngineForce);
 
@@ -91,7 +101,7 @@ public class HelicopterController : MonoBehaviour
 		flatRight = flatRight.normalized;
 
 		Vector3 velocity = Vector3.up * climb;
-		if (airborne)
+		if (airborne && driven)
 		{
 			if (Pressed(PressedKeyCode.ForwardPressed))
 				velocity += flatForward * ForwardSpeed;

@@ -61,7 +61,10 @@ namespace UnityEngine.AI
 			velocity = Vector3.zero;
 			if (!hasPath || isStopped || dt <= 0) return;
 			Vector3 to = target - transform.position;
-			float step = Mathf.Min(speed * dt, to.magnitude - stoppingDistance);
+			// Full steps while outside the stopping distance (never past the target), so the agent ends
+			// a little inside it, as Unity's does.
+			if (to.magnitude <= stoppingDistance) return;
+			float step = Mathf.Min(speed * dt, to.magnitude);
 			if (step <= 1e-5f) return;
 			Vector3 dir = to.normalized;
 			velocity = dir * (step / dt);

@@ -1,13 +1,15 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using DalvoMex.Utilities.Unity.Singleton;
 
 namespace DalvoMex.Utilities.CrossplatformUnity
 {
 	/// <summary>
-	/// The grenade button of the HUD; its child Text shows the grenades left.
+	/// The grenade button of the HUD; its child Text shows the grenades left, a click (touch)
+	/// throws one.
 	/// </summary>
-	public class CrossplatformNadeButtons : Singleton<CrossplatformNadeButtons>
+	public class CrossplatformNadeButtons : Singleton<CrossplatformNadeButtons>, IPointerClickHandler
 	{
 		public Text countText;
 
@@ -15,6 +17,12 @@ namespace DalvoMex.Utilities.CrossplatformUnity
 		{
 			if (!countText)
 				countText = GetComponentInChildren<Text>();
+		}
+
+		public void OnPointerClick(PointerEventData data)
+		{
+			if (WeaponManager.i)
+				WeaponManager.i.QuickUse(1);
 		}
 	}
 }

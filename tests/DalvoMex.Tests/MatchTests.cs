@@ -1,0 +1,300 @@
+// Issue 6, the multiplayer match: teams, spawning, kills and scores, round end and win screens, in-game menus,
+// played through Play's map scene (a second Play process is the other player); then the rules they rest on.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Play;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+namespace DalvoMex.Tests
+{
+	public class MatchTests
+	{
+		const string Map = "Canyon";
+		const string Board = "IngameUI/Scores/";
+
+		// ---- helpers ----
+
+		static string Run(string command) => TestHost.Run(command);
+		static string Text(string path) => Host.Find(path).GetComponent<Text>().text;
+		static bool Active(string path) { GameObject go = Host.Find(path); return go != null && go.activeInHierarchy; }
+		static RoomMultiplayerMenu Match => RoomMultiplayerMenu.instance;
+		static Account Me => Authentication.instance.MyAccount;
+		static object Prop(string key) => PhotonNetwork.player.customProperties[key];
+
+		/// <summary>A guest in the lobby of a fresh game, the relay running.</summary>
+		static void Lobby()
+		{
+			TestHost.PhotonRelay();
+			if (PhotonNetwork.connected)
+				PhotonNetwork.Disconnect();
+			TestHost.Boot();
+			Run("click AgreeButton");
+			Run("click FirstMenu/PlayAsGuest");
+			Run("click Regions/Europe");
+			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby");
+		}
+
+		/// <summary>Creates a room of the mode on the map (round time in minutes) and waits for the map.</summary>
+		static string Enter(string mode, float minutes = 5)
+		{
+			Lobby();
+			string room = "Match" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			RoomOptions options = new RoomOptions { maxPlayers = 8 };
+			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "RoundTime", minutes } };
+			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName" };
+			PhotonNetwork.CreateRoom(room, options, TypedLobby.Default);
+			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.isActiveAndEnabled, "the map");
+			Host.Frames(0.1f);
+			return room;
+		}
+
+		static void Join(int team) => Run("click " + Board + (team == 0 ? "TeamA" : "TeamB") + "/JoinTeam");
+
+		static string Rows(string column) =>
+			string.Join(";", Host.Find(Board + column + "/Content").transform.Cast<Transform>().Select(t => t.GetComponent<ScorePlayerSlot>()).Where(s => s)
+				.Select(s => s.Playername.text + " " + s.Kills.text + "/" + s.Deaths.text));
+
+		/// <summary>Someone else in the room as this client sees him (a player of another process).</summary>
+		static PhotonPlayer Stranger(string name, string team, int kills = 0, int deaths = 0)
+		{
+			PhotonPlayer p = new PhotonPlayer(false, 90 + name.Length, name);
+			p.customProperties["TeamName"] = team;
+			p.customProperties["Kills"] = kills;
+			p.customProperties["Deaths"] = deaths;
+			p.customProperties["level"] = 1;
+			Match.SyncPlayer(p);
+			return p;
+		}
+
+		static void EndRoundNow()
+		{
+			PhotonNetwork.room.SetCustomProperties(new Hashtable { { "RoundStart", PhotonNetwork.time - 100000 } });
+			Host.Frames(0.1f);
+		}
+
+		// ---- the jobs ----
+
+		[Fact]
+		public void InGameMenusPauseSettingsCharacterChangeTeamAndDisconnect()
+		{
+			Enter("TDM");
+			Assert.True(Active(Board + "TeamA/JoinTeam"));
+			Join(0);
+			Assert.NotNull(Match.Player);
+
+			Run("key Tab");
+			Assert.True(Active("IngameUI/Scores") && Match.isPaused);
+			Run("key Tab");
+			Assert.False(Active("IngameUI/Scores") || Match.isPaused);
+
+			Run("key Escape");
+			Assert.Equal(0, IngameInterface.instance.curScreen);
+			Assert.True(Active("IngameUI/Menu/Resume") && Match.isPaused);
+			Run("click IngameUI/Menu/Settings");
+			string quality = Text("IngameUI/Settings/QualityLevel");
+			Run("click IngameUI/Settings/NextQuality");
+			Assert.NotEqual(quality, Text("IngameUI/Settings/QualityLevel"));
+			Run("click IngameUI/Settings/Back");
+			Assert.Equal(-1, IngameInterface.instance.curScreen);
+
+			Run("key Escape");
+			Run("click IngameUI/Menu/MyCharacter");
+			Assert.True(Active("IngameUI/Character/TeamA/Grid/_Soldier (1)") && !Active("IngameUI/Character/TeamB"));
+			Run("click IngameUI/Character/Resume");
+
+			Run("key Escape");
+			Run("click IngameUI/Menu/ChangeTeam");
+			Assert.Equal("Mercenary", Prop("TeamName"));
+			Assert.Null(Match.Player);
+			Assert.Equal("Mercenary: 1", Text(Board + "TeamB/Name"));
+			Join(1);
+			Assert.Equal("_BatGuys (1)(Clone)", Match.Player.name);
+
+			Run("key Escape");
+			Run("click IngameUI/Menu/Disconnect");
+			Host.Frames(1.5f);
+			TestHost.WaitUntil(() => Run("scene") == "Main" && PhotonNetwork.room == null, "the lobby again");
+		}
+
+		[Fact]
+		public void RoundTimerEndsTheRoundWithTheWinScreenCountsTheGameAndANewRoundFollows()
+		{
+			Enter("TDM", 0.05f);
+			Join(0);
+			PhotonNetwork.room.SetCustomProperties(new Hashtable { { "Team1Score", 2 } });
+			int played = Me.gamesPlayed, won = Me.gamesWon;
+			Assert.False(Match.roundEnded);
+			Assert.Matches("00:0[0-3]", Text("IngameUI/HUD/TimeAndScoresTDM/Time"));
+			TestHost.WaitUntil(() => Match.roundEnded, "the round's end");
+
+			Assert.Equal("Map " + Map + " Won!", Text("IngameUI/WinScreen/WinText"));
+			Assert.True(Active("IngameUI/WinScreen/Main/Victory") && Active("IngameUI/WinScreen/TeamB/Defeat"));
+			Assert.Equal("Kills: 0", Text("IngameUI/WinScreen/TeamA/MyKills"));
+			Assert.Equal("Total team Kills: 2", Text("IngameUI/WinScreen/TeamA/TotalKills"));
+			Assert.Equal((played + 1, won + 1), (Me.gamesPlayed, Me.gamesWon));
+			Assert.Equal(played + 1, PlayerPrefs.GetInt("OldGamesPlayed"));
+			Assert.Contains(Engine.SceneObjects, g => g.name == "SOUND_Sounds/win");
+
+			Run("key Tab");
+			Assert.True(Active("IngameUI/WinScreen/Main/Victory"));
+
+			Host.Frames(10.5f);
+			Assert.False(Match.roundEnded || Active("IngameUI/WinScreen"));
+			Assert.Equal(0, Match.team1Score);
+			Assert.True(Active(Board + "TeamA/JoinTeam"));
+			Join(0);
+			Assert.NotNull(Match.Player);
+		}
+
+		[Fact]
+		public void DeathmatchSpawnsAtOnceShowsTheLeaderAndTheFreeForAllWinScreen()
+		{
+			Enter("DM");
+			Assert.NotNull(Match.Player);
+			Assert.True(Active("IngameUI/HUD/TimeAndScoresDM"));
+			Stranger("Zed", "SWAT", kills: 3);
+			Host.Frames(0.1f);
+			Assert.Equal("Zed", Text("IngameUI/HUD/TimeAndScoresDM/BestPlayerScore"));
+			Assert.Equal("3", Text("IngameUI/HUD/TimeAndScoresDM/BestPlayerKills"));
+			Assert.Equal(2, Host.Find("IngameUI/ScoresDM/Content").transform.childCount);
+
+			EndRoundNow();
+			Assert.Equal("Player Zed won!", Text("IngameUI/WinScreen/FFA/BestPlayer"));
+			Assert.True(Active("IngameUI/WinScreen/FFA/Lose"));
+			Assert.Equal("Map " + Map + " Was Won By Zed", Text("IngameUI/WinScreen/WinText"));
+		}
+
+		[Fact]
+		public void ZombiesChooserPicksASideAndADeadHumanRisesAsAZombie()
+		{
+			Enter("Zombies");
+			Assert.True(Active("IngameUI/InitalCharacterChooserZombies/TeamHumans/JoinHumans"));
+			Run("click IngameUI/InitalCharacterChooserZombies/TeamHumans/JoinHumans");
+			Assert.Equal("Humans", Prop("TeamName"));
+			Assert.False(Active("IngameUI/InitalCharacterChooserZombies"));
+
+			PhotonPlayer bob = Stranger("Bob", "Humans");
+			Match.Player.GetComponent<PlayerDamage>().TotalDamage(1000);
+			Host.Frames(0.2f);
+			Assert.Equal("Zombies", Prop("TeamName"));
+			Host.Frames(3.5f);
+			Assert.Equal("_Zombies (1)(Clone)", Match.Player.name);
+			Assert.False(Match.roundEnded);
+
+			// The last human leaves: the round ends at once, the zombies won, with the zombie icon.
+			Match.SendMessage("OnPhotonPlayerDisconnected", bob);
+			Host.Frames(0.1f);
+			Assert.True(Match.roundEnded);
+			Assert.True(Active("IngameUI/WinScreen/TeamB/ZombieIcon") && Active("IngameUI/WinScreen/Main/Victory"));
+		}
+
+		// ---- the rules ----
+
+		[Fact]
+		public void JoiningTheBiggerTeamIsRefused()
+		{
+			Enter("TDM");
+			Stranger("Bob", "SWAT");
+			Assert.True(Match.IsDisbalanced("SWAT"));
+			Assert.False(Match.IsDisbalanced("Mercenary"));
+			Join(0);
+			Assert.Null(Match.Player);
+			Assert.Contains("join the other team", Feedback.instance.FeedbackText.text);
+			Join(1);
+			Assert.Equal("Mercenary", Prop("TeamName"));
+			Assert.Equal(15f, Match.Player.transform.position.x);
+
+			// One a side: moving over would make it two against none.
+			Assert.True(Match.IsDisbalanced("SWAT"));
+			Assert.False(Match.IsDisbalanced("Mercenary"));
+		}
+
+		[Fact]
+		public void TeamDeathmatchResultFollowsTheTeamScores()
+		{
+			Enter("TDM");
+			Join(1);
+			PhotonNetwork.room.SetCustomProperties(new Hashtable { { "Team1Score", 1 }, { "Team2Score", 1 } });
+			int played = Me.gamesPlayed;
+			EndRoundNow();
+			Assert.True(Active("IngameUI/WinScreen/Main/Draw") && Active("IngameUI/WinScreen/TeamB/MyKills"));
+			Assert.Equal(played, Me.gamesPlayed);
+			Assert.Contains(Engine.SceneObjects, g => g.name == "SOUND_Sounds/draw");
+
+			Host.Frames(10.5f);
+			Join(1);
+			PhotonNetwork.room.SetCustomProperties(new Hashtable { { "Team1Score", 3 } });
+			EndRoundNow();
+			Assert.True(Active("IngameUI/WinScreen/Main/Defeat") && Active("IngameUI/WinScreen/TeamA/Victory"));
+			Assert.Equal("Map " + Map + " Lost!", Text("IngameUI/WinScreen/WinText"));
+			Assert.Equal(played + 1, Me.gamesPlayed);
+		}
+
+		[Fact]
+		public void AKillCountsForTheKillerAndADeathForTheVictim()
+		{
+			Enter("TDM");
+			PhotonPlayer bob = Stranger("Bob", "Mercenary");
+			Join(0);
+
+			// Bob's player as this client holds it; this client's shot kills him.
+			GameObject body = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("_BatGuys (1)"), new Vector3(5, 0, 5), Quaternion.identity);
+			body.GetComponent<PhotonView>().ownerId = bob.ID;
+			Host.Frames(21f); // a first kill more than 20 s after the last one is "First Blood!"
+			int kills = Me.kills, level = Me.level;
+			Me.experience = GameResources.instance.baseExp * level - 1;
+			body.GetComponent<PlayerDamage>().TotalDamage(60, PhotonNetwork.player);
+			Assert.Equal(40, body.GetComponent<PlayerDamage>().hp);
+			body.GetComponent<PlayerDamage>().TotalDamage(60, PhotonNetwork.player);
+			body.GetComponent<PlayerDamage>().TotalDamage(60, PhotonNetwork.player);
+			Host.Frames(0.1f);
+
+			Assert.Equal(1, Prop("Kills"));
+			Assert.Equal(kills + 1, Me.kills);
+			Assert.Equal(1, Match.team1Score);
+			Assert.Equal(PhotonNetwork.player.name + " 1/0", Rows("TeamA"));
+			Assert.Equal("First Blood!", Host.Find("IngameUI/HUD/PopupInfoMessage").GetComponent<Text>().text);
+			Assert.Equal(level + 1, Me.level);
+			Assert.True(Active("IngameUI/HUD/RankUp"));
+			Assert.Equal(level + 1, Prop("level"));
+			ScorePlayerSlot mine = Match.playerData[PhotonNetwork.player.name].scorePlayerSlot;
+			Assert.NotNull(mine);
+			Assert.NotNull(mine.RankSprite);
+			Assert.NotNull(mine.RankSprite.sprite);
+			Assert.Equal("icons/" + (level + 1), mine.RankSprite.sprite.name);
+			Assert.Contains(Engine.SceneObjects, g => g.name == "SOUND_Sounds/killSpree1");
+			Assert.Contains(Engine.SceneObjects, g => g.name == "Ragdoll(Clone)");
+
+			// Our own death (from the world): the body goes and the scoreboard opens to join again.
+			Match.Player.GetComponent<PlayerDamage>().TotalDamage(1000);
+			Host.Frames(0.1f);
+			Assert.Null(Match.Player);
+			Assert.Equal(1, Prop("Deaths"));
+			Assert.DoesNotContain(Engine.SceneObjects, g => g.name == "_Soldier (1)(Clone)");
+			Assert.True(Active(Board + "TeamA/JoinTeam"));
+		}
+
+		[Fact]
+		public void ALeavingPlayerLosesHisRowAndHisTeamShrinks()
+		{
+			Enter("TDM");
+			PhotonPlayer bob = Stranger("Bob", "SWAT", 2, 1);
+			Stranger("Carl", "Mercenary");
+			Assert.Equal("Bob 2/1", Rows("TeamA"));
+			Assert.Equal("SWAT: 1", Text(Board + "TeamA/Name"));
+
+			Match.SendMessage("OnPhotonPlayerDisconnected", bob);
+			Host.Frames(0.1f);
+			Assert.Equal("", Rows("TeamA"));
+			Assert.Equal("SWAT: 0", Text(Board + "TeamA/Name"));
+			Assert.Equal(0, Match.team1Count);
+			Assert.False(Match.playerData.ContainsKey("Bob"));
+			Assert.Equal("Mercenary: 1", Text(Board + "TeamB/Name"));
+		}
+	}
+}

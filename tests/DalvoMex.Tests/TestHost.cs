@@ -1,0 +1,189 @@
+// The tests' harness: a fresh game per test (own PlayerPrefs file, fast fixed frames), Play's commands,
+// the stand-in servers as child processes on free loopback ports, and a second game process for multiplayer.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Play;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DalvoMex.Tests
+{
+	public static class TestHost
+	{
+		public static readonly string Root = FindRoot();
+		static readonly string Temp = Directory.CreateTempSubdirectory("dalvomex-tests").FullName;
+		static readonly List<Process> children = new List<Process>();
+		static string accountProxy, photonServer;
+		static StringWriter log;
+
+		static TestHost()
+		{
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { foreach (Process p in children) Kill(p); };
+		}
+
+		/// <summary>A fresh game at its first scene, with a new PlayerPrefs file (or the one named, to restart a game).</summary>
+		public static void Boot(string prefs = null)
+		{
+			Host.RealTime = false;
+			PlayerPrefs.UseFile(prefs ?? NewPrefs());
+			log = new StringWriter();
+			Console.SetOut(log);
+			Host.Boot();
+			Host.Start();
+		}
+
+		public static string NewPrefs()
+		{
+			return Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".prefs");
+		}
+
+		/// <summary>Everything the game printed since Boot (Debug.Log, stand-in lines).</summary>
+		public static string Output { get { return log.ToString(); } }
+
+		/// <summary>One command as typed; fails the test on a command error.</summary>
+		public static string Run(string command)
+		{
+			string result = Host.Run(command);
+			Assert.False(result.StartsWith("error:"), command + " → " + result);
+			Host.Settle();
+			return result;
+		}
+
+		public static string Show() { return Host.Run("show"); }
+
+		public static T Find<T>(string path) where T : Component { return Host.Find(path).GetComponent<T>(); }
+
+		/// <summary>Runs frames until the condition holds, letting real time pass for network replies.</summary>
+		public static void WaitUntil(Func<bool> condition, string what, float seconds = 15)
+		{
+			Stopwatch sw = Stopwatch.StartNew();
+			while (!condition())
+			{
+				Assert.True(sw.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what);
+				Host.Frame();
+				Thread.Sleep(2);
+			}
+		}
+
+		// ---- the stand-in servers ----
+
+		/// <summary>The web backend stand-in (once per test run); the game reaches it through http_proxy.</summary>
+		public static void AccountServer()
+		{
+			if (accountProxy == null)
+			{
+				int port = FreePort();
+				StartServer("AccountServer", port.ToString());
+				accountProxy = "http://127.0.0.1:" + port;
+				Environment.SetEnvironmentVariable("http_proxy", accountProxy);
+			}
+		}
+
+		/// <summary>The Photon cloud stand-in (once per test run); the game reaches it through PHOTON_SERVER.</summary>
+		public static void PhotonRelay()
+		{
+			if (photonServer == null)
+			{
+				int port = FreePort();
+				StartServer("PhotonServer", port.ToString());
+				photonServer = "127.0.0.1:" + port;
+				Environment.SetEnvironmentVariable("PHOTON_SERVER", photonServer);
+			}
+		}
+
+		static void StartServer(string name, string port)
+		{
+			Process p = Start(Dll("stubs/" + name, name), port);
+			WaitForPort(int.Parse(port));
+		}
+
+		/// <summary>A second game process running a script of Play commands (the other player).</summary>
+		public static Process SecondGame(string script, out StringWriter output)
+		{
+			string file = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".play");
+			File.WriteAllText(file, script);
+			StringWriter sw = output = new StringWriter();
+			Process p = Start(Dll("002_DalvoMex/Play", "Play"), "--script " + file, NewPrefs(), sw);
+			return p;
+		}
+
+		static Process Start(string dll, string args, string prefs = null, StringWriter output = null)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			info.RedirectStandardError = true;
+			if (prefs != null)
+				info.Environment["DALVOMEX_PREFS"] = prefs;
+			if (accountProxy != null)
+				info.Environment["http_proxy"] = accountProxy;
+			if (photonServer != null)
+				info.Environment["PHOTON_SERVER"] = photonServer;
+			Process p = Process.Start(info);
+			p.OutputDataReceived += (s, e) => { if (e.Data != null && output != null) lock (output) output.WriteLine(e.Data); };
+			p.ErrorDataReceived += (s, e) => { };
+			p.BeginOutputReadLine();
+			p.BeginErrorReadLine();
+			children.Add(p);
+			return p;
+		}
+
+		static string Dll(string project, string name)
+		{
+			string dir = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
+			string dll = Path.Combine(Root, project, "bin", dir, "net10.0", name + ".dll");
+			Assert.True(File.Exists(dll), dll + " is not built (build the solution first)");
+			return dll;
+		}
+
+		static void WaitForPort(int port)
+		{
+			Stopwatch sw = Stopwatch.StartNew();
+			while (true)
+			{
+				try
+				{
+					using (TcpClient c = new TcpClient())
+					{
+						c.Connect(IPAddress.Loopback, port);
+						return;
+					}
+				}
+				catch (SocketException)
+				{
+					Assert.True(sw.Elapsed.TotalSeconds < 20, "server on port " + port + " did not start");
+					Thread.Sleep(100);
+				}
+			}
+		}
+
+		static int FreePort()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		static void Kill(Process p)
+		{
+			try { if (!p.HasExited) p.Kill(true); } catch (InvalidOperationException) { }
+		}
+
+		static string FindRoot()
+		{
+			string dir = AppContext.BaseDirectory;
+			while (dir != null && !File.Exists(Path.Combine(dir, "DalvoMex.sln")))
+				dir = Path.GetDirectoryName(dir);
+			return dir;
+		}
+	}
+}

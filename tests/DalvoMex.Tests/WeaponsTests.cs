@@ -1,0 +1,258 @@
+// Issue 7, the player and his weapons: moving and looking, firing and reloading, switching, hits, the shop's
+// guns and ammo, played in a single-player map through Play; then the rules they rest on.
+using System;
+using System.Linq;
+using Play;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DalvoMex.Tests
+{
+	public class WeaponsTests
+	{
+		public WeaponsTests()
+		{
+			TestHost.Boot();
+			Run("click AgreeButton");
+			Run("click FirstMenu/Singleplayer");
+			Run("click ChooseMap");
+			Run("click Slots/MotelSP");
+			Run("click Maps/Play");
+			Run("wait 0.2");
+			Assert.Equal("MotelSP", Run("scene"));
+		}
+
+		// ---- helpers ----
+
+		static string Run(string command) => TestHost.Run(command);
+		static string Ammo => Host.Find("HUD/AmmoText").GetComponent<Text>().text;
+		static string Grenades => Host.Find("HUD/NadeButton/Count").GetComponent<Text>().text;
+		static GameObject Player => GameObject.FindGameObjectWithTag("Player").transform.root.gameObject;
+		static WeaponManager Weapons => WeaponManager.i;
+		static WeaponScript Gun(string name) => Weapons.allWeapons.Find(w => w.weaponName == name);
+
+		// A gun of the game's list carried from now on, selected.
+		static WeaponScript Carry(string name)
+		{
+			ConnectMenu.instance.Loadout.Add(GameResources.instance.GameWeapons.Find(w => w.Name == name));
+			Weapons.ReInit();
+			AmmoDisplay.instance.SetGuns();
+			Run("wait 0.1");
+			Assert.Equal(name, Weapons.SelectedWeapon.weaponName);
+			return Weapons.SelectedWeapon;
+		}
+
+		// An enemy from the map's AI prefab, standing still in front of the player (lower: the eye's ray meets the head).
+		static AI Enemy(float z = 5, float y = 0)
+		{
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Ai/Zombie"), new Vector3(0, y, z), Quaternion.Euler(0, 180, 0));
+			AiSpawner.Instance.aiAlive.Add(go);
+			go.GetComponent<UnityEngine.AI.NavMeshAgent>().speed = 0;
+			return go.GetComponent<AI>();
+		}
+
+		// ---- the jobs ----
+
+		[Fact]
+		public void KeysMoveThePlayerTheMouseTurnsTheViewAndTheHeadBobs()
+		{
+			Transform player = Player.transform, cam = Camera.main.transform;
+			float start = player.position.z, eye = cam.localPosition.y;
+			Run("key w 0.5");
+			float walked = player.position.z - start;
+			Assert.InRange(walked, 2.5f, 3.5f);
+			Assert.NotEqual(eye, cam.localPosition.y);
+
+			Run("key c");
+			Assert.True(Player.GetComponent<FPScontroller>().crouch);
+			start = player.position.z;
+			Run("key w 0.5");
+			Assert.InRange(player.position.z - start, 1f, walked / 2 + 0.1f);
+
+			PlayerPrefs.SetFloat("sensitivity", 2);
+			float yaw = player.eulerAngles.y;
+			Run("mouse 10 0");
+			Assert.Equal(yaw + 20, player.eulerAngles.y, 2);
+		}
+
+		[Fact]
+		public void Mouse0FiresReloadsThrowsAndStabs()
+		{
+			Assert.Equal("12 | 4", Ammo);
+			Run("key fire");
+			Assert.Equal("11 | 4", Ammo);
+
+			WeaponScript pistol = Weapons.SelectedWeapon;
+			pistol.machineGun.bulletsLeft = 1;
+			Run("key fire 1");
+			Assert.Equal("0 | 4", Ammo);
+			Assert.True(pistol.noBullets);
+			Run("key r");
+			Run("wait 2");
+			Assert.Equal("12 | 3", Ammo);
+
+			WeaponScript shotgun = Carry("Shotgun");
+			AI ai = Enemy(2, 0.3f);
+			ai.health = 1000;
+			Run("key fire");
+			Assert.Equal("7 | 4", Ammo);
+			Assert.Equal(1000 - shotgun.ShotGun.fractions * 12, ai.health);
+
+			Run("key g");
+			Assert.Equal("0", Grenades);
+			Assert.NotNull(GameObject.Find("Nade"));
+			Run("wait 2");
+			Assert.Null(GameObject.Find("Nade"));
+			Assert.Equal("Shotgun", Weapons.SelectedWeapon.weaponName);
+
+			Run("key v");
+			Assert.Equal("∞", Ammo);
+			Assert.True(Weapons.allWeapons[0].isStabbingOrThrowingNade);
+			Run("wait 1");
+			Assert.Equal("Shotgun", Weapons.SelectedWeapon.weaponName);
+		}
+
+		[Fact]
+		public void KeysTheWheelAndTheTouchButtonsSwitchWeaponsAndTheGridMarksIt()
+		{
+			Carry("Uzi");
+			Transform grid = Host.Find("HUD/WeaponsGrid").transform;
+			Func<int, Sprite> mark = i => grid.GetChild(i).GetChild(1).GetComponent<Image>().sprite;
+			Sprite on = AmmoDisplay.instance.weaponSelectedSprite, off = AmmoDisplay.instance.weaponNotSelectedSprite;
+
+			Run("key 1");
+			Assert.Equal("Pistol", Weapons.SelectedWeapon.weaponName);
+			Assert.Equal("12 | 4", Ammo);
+			Assert.Same(on, mark(0));
+			Assert.Same(off, mark(1));
+
+			Input.SetAxis("Mouse ScrollWheel", 0.1f);
+			Host.Frame();
+			Input.SetAxis("Mouse ScrollWheel", 0);
+			Run("wait 0.1");
+			Assert.Equal("Uzi", Weapons.SelectedWeapon.weaponName);
+			Assert.Equal("25 | 4", Ammo);
+			Assert.Same(on, mark(1));
+
+			ExecuteEvents.Execute(grid.GetChild(0).gameObject, new PointerEventData(EventSystem.current) { clickTime = 1 }, ExecuteEvents.pointerClickHandler);
+			Run("wait 0.1");
+			Assert.Equal("Pistol", Weapons.SelectedWeapon.weaponName);
+			Assert.Same(on, mark(0));
+		}
+
+		[Fact]
+		public void AShotMakesTheAiReactAndAKillPaysItsRewardAndLeavesTheSpawner()
+		{
+			Weapons.SelectedWeapon.errorAngle = 0;
+			AI body = Enemy();
+			int health = body.health;
+			Run("key fire");
+			Assert.Equal(health - 20, body.health);
+			Assert.Equal(States.nul, body.state);
+
+			SinglePlayerGameManager sp = SinglePlayerGameManager.Instance;
+			int points = sp.upgradePoints;
+			body.health = 10;
+			Run("wait 0.3");
+			Run("key fire");
+			Assert.DoesNotContain(body.gameObject, AiSpawner.Instance.aiAlive);
+			Assert.Equal(points + body.KillReward, sp.upgradePoints);
+			Assert.Equal("+$" + body.KillReward, sp.expForKillText.text);
+
+			Run("wait 1");
+			AI head = Enemy(5, -0.25f);
+			head.health = 30;
+			Run("key fire");
+			Assert.DoesNotContain(head.gameObject, AiSpawner.Instance.aiAlive);
+			Assert.Contains("HEADSHOT", sp.expForKillText.text);
+		}
+
+		[Fact]
+		public void ABoughtGunWorksAtOnceAndBoughtAmmoRefillsEveryGun()
+		{
+			Run("look GunShop");
+			Run("key w 0.8");
+			Run("look GunShop");
+			Run("key e");
+			Run("click Slots/Shotgun");
+			Run("click BuyGunMenu/Close");
+			Assert.Equal("Shotgun", Weapons.SelectedWeapon.weaponName);
+			Run("key fire");
+			Assert.Equal("7 | 4", Ammo);
+
+			Gun("Pistol").machineGun.bulletsLeft = 0;
+			Gun("Pistol").machineGun.clips = 0;
+			new GameObject("Shop").AddComponent<SingleplayerBuyAmmo>().BuyAmmo(Player);
+			Run("wait 0.1");
+			Assert.Equal("8 | 4", Ammo);
+			Assert.Equal(12, Gun("Pistol").machineGun.bulletsLeft);
+			Assert.Equal(4, Gun("Pistol").machineGun.clips);
+		}
+
+		[Fact]
+		public void TheOpenGunShopStopsFiring()
+		{
+			Run("look GunShop");
+			Run("key w 0.8");
+			Run("look GunShop");
+			Run("key e");
+			Assert.True(Host.Find("Menus/BuyGunMenu").activeInHierarchy);
+			Run("key fire");
+			Assert.Equal("12 | 4", Ammo);
+			Run("click BuyGunMenu/Close");
+			Run("key fire");
+			Assert.Equal("11 | 4", Ammo);
+		}
+
+		// ---- the rules ----
+
+		[Fact]
+		public void AReloadNeedsASpareClipAndRoomInTheClip()
+		{
+			WeaponScript pistol = Weapons.SelectedWeapon;
+			Assert.False(pistol.Reload());
+			pistol.machineGun.bulletsLeft = 3;
+			pistol.machineGun.clips = 0;
+			Assert.False(pistol.Reload());
+			pistol.machineGun.clips = 2;
+			Assert.True(pistol.Reload());
+			Assert.False(pistol.Fire());
+			Run("wait 2");
+			Assert.Equal(12, pistol.machineGun.bulletsLeft);
+			Assert.Equal(1, pistol.machineGun.clips);
+			Assert.True(pistol.Fire());
+			Assert.False(pistol.Fire());
+		}
+
+		[Fact]
+		public void SwitchingStaysWithinTheCarriedWeapons()
+		{
+			Carry("Uzi");
+			Weapons.TouchSwitchWeapon(9);
+			Weapons.TouchSwitchWeapon(-1);
+			Assert.Equal(3, Weapons.index);
+			Run("key 5");
+			Assert.Equal("Uzi", Weapons.SelectedWeapon.weaponName);
+			Assert.Single(Weapons.allWeapons, w => w.gameObject.activeSelf);
+			Input.SetAxis("Mouse ScrollWheel", 0.1f);
+			Host.Frame();
+			Input.SetAxis("Mouse ScrollWheel", 0);
+			Assert.Equal(2, Weapons.index);
+		}
+
+		[Fact]
+		public void OnlyOtherTeamsAreEnemiesOutsideDeathmatch()
+		{
+			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "TeamName", "SWAT" } });
+			PhotonPlayer mate = new PhotonPlayer(false, 2, "mate"), foe = new PhotonPlayer(false, 3, "foe");
+			mate.customProperties["TeamName"] = "SWAT";
+			foe.customProperties["TeamName"] = "Mercenary";
+			Assert.False(WeaponScript.IsEnemy(mate));
+			Assert.True(WeaponScript.IsEnemy(foe));
+			Assert.False(WeaponScript.IsEnemy(PhotonNetwork.player));
+			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "TeamName", "Humans" } });
+		}
+	}
+}
