@@ -305,6 +305,12 @@ namespace Play
 			string path = sp < 0 ? rest : rest.Substring(0, sp);
 			string text = sp < 0 ? "" : rest.Substring(sp + 1);
 			GameObject go = Resolve(path, true);
+			Slider slider = go.GetComponent<Slider>();
+			if (slider != null && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
+			{
+				slider.value = v; // a drag to that value (the release's click follows with `click`)
+				return "";
+			}
 			InputField input = go.GetComponent<InputField>() ?? go.GetComponentInChildren<InputField>();
 			if (input == null)
 				throw new CommandError(PathOf(go) + " has no InputField");
@@ -423,7 +429,7 @@ namespace Play
 				cam.transform.LookAt(to);
 				return "";
 			}
-			float sensitivity = Settings.instance ? Settings.instance.Sensitivity : 3f;
+			float sensitivity = FPSMouseLook.Sensitivity;
 			float dx = 0, dy = 0;
 			if (yawLook != null)
 			{
@@ -488,6 +494,9 @@ namespace Play
 		static GameObject Resolve(string path, bool mustBeActive)
 		{
 			path = (path ?? "").Trim();
+			int pick = 0, hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out pick))
+				path = path.Substring(0, hash); // PATH#N: the N-th of same-named objects (list rows)
 			if (path.Length == 0)
 				throw new CommandError("no path given");
 			List<GameObject> all = Engine.SceneObjects.ToList();
@@ -505,6 +514,8 @@ namespace Play
 					return active[0];
 				if (active.Count > 1)
 					found = active;
+				if (pick > 0 && pick <= found.Count)
+					return found[pick - 1];
 				if (found.Count > 1)
 					throw new CommandError("'" + path + "' is ambiguous: " + string.Join(", ", found.Select(PathOf)));
 			}

@@ -75,7 +75,8 @@ public static class AccountUtility
 		account.gamesPlayed = ReadInt(values, 5);
 		account.gamesWon = ReadInt(values, 6);
 
-		// Total experience into level and the experience within that level, as Login does.
+		// Total experience into level and the experience within that level, as Login does. The row
+		// (RankingPlayerSpot.Feed) adds one to the level, so it is kept one lower, as the KDR parsing does.
 		float exp = ReadInt(values, 2);
 		int level = 1;
 		float baseExp = GameResources.instance != null ? GameResources.instance.baseExp : 0;
@@ -86,7 +87,7 @@ public static class AccountUtility
 			level++;
 		}
 
-		account.level = level;
+		account.level = level - 1;
 		account.experience = exp;
 	}
 

@@ -35,14 +35,25 @@ public class FPSMouseLook : MonoBehaviour
 			rotationY -= 360f;
 	}
 
+	/// <summary>
+	/// Settings' sensitivity where the scene has a Settings object, else the value both settings
+	/// panels save (3 when none is saved, as Settings starts).
+	/// </summary>
+	public static float Sensitivity
+	{
+		get
+		{
+			float saved = PlayerPrefs.GetFloat("sensitivity");
+			return Settings.instance ? Settings.instance.Sensitivity : saved != 0 ? Mathf.Clamp(saved, 0.1f, 10) : 3f;
+		}
+	}
+
 	void Update()
 	{
 		if (GameResources.instance && !GameResources.instance.CursorLocked || view && !view.isMine)
 			return;
 
-		// Settings where the scene has one, else the value both settings panels save.
-		float saved = PlayerPrefs.GetFloat("sensitivity");
-		float sensitivity = Settings.instance ? Settings.instance.Sensitivity : saved != 0 ? Mathf.Clamp(saved, 0.1f, 10) : 2.5f;
+		float sensitivity = Sensitivity;
 
 		if (axes == RotationAxes.MouseX || axes == RotationAxes.MouseXAndY)
 		{

@@ -3,9 +3,10 @@ using UnityEngine.AI;
 
 /// <summary>
 /// The zombie MultiplayerWaveManager spawns over the network in WaveZombies. The master client
-/// moves it toward the nearest survivor and sends its pose and its hits to the others; weapon
-/// damage reaches every client through ApplyDamage. On death it leaves the wave's alive list and
-/// the spectator list, and the killer gets the kill and the reward.
+/// moves it toward the nearest survivor and sends its pose and its hits to the others; a weapon
+/// hit goes through the server to every client, so all of them count the same hits in the same
+/// order. On death it leaves the wave's alive list and the spectator list, and the killer gets
+/// the kill and the reward. Child 0 is the camera the zombie spectator looks through.
 /// </summary>
 public class MultiplayerWaveZombie : Photon.MonoBehaviour
 {
@@ -57,12 +58,11 @@ public class MultiplayerWaveZombie : Photon.MonoBehaviour
 			if (agent && agent.enabled)
 			{
 				agent.speed = speed;
+				agent.stoppingDistance = attackDistance * 0.8f;
 				agent.SetDestination(target.transform.position);
 			}
 			else
-			{
 				transform.position = Vector3.MoveTowards(transform.position, target.transform.position, speed * Time.deltaTime);
-			}
 
 			attackTimer += Time.deltaTime;
 			if (Vector3.Distance(transform.position, target.transform.position) <= attackDistance && attackTimer >= attackRate)
@@ -73,6 +73,8 @@ public class MultiplayerWaveZombie : Photon.MonoBehaviour
 					photonView.RPC("HitPlayer", PhotonTargets.All, targetView.viewID);
 			}
 		}
+		else if (agent && agent.enabled)
+			agent.SetDestination(transform.position);
 
 		syncTimer += Time.deltaTime;
 		if (syncTimer >= 0.1f)
@@ -82,6 +84,9 @@ public class MultiplayerWaveZombie : Photon.MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The nearest living survivor of WaveHumanSpectatorManager's list, null when none is left.
+	/// </summary>
 	GameObject NearestSurvivor()
 	{
 		if (!WaveHumanSpectatorManager.instance)
@@ -111,13 +116,13 @@ public class MultiplayerWaveZombie : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs on every client, as PlayerDamage expects.
+	/// Runs on every client; only the victim's own client deals the damage (PlayerDamage).
 	/// </summary>
 	[PunRPC]
 	void HitPlayer(int playerViewId)
 	{
 		PhotonView view = PhotonView.Find(playerViewId);
-		if (view == null)
+		if (view == null || dead)
 			return;
 
 		if (attackSound && Audio.instance)
@@ -129,31 +134,51 @@ public class MultiplayerWaveZombie : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// A weapon hit; the shooter sends it to all clients.
+	/// A weapon hit by the local player (WeaponScript): sent through the server to every client.
 	/// </summary>
-	[PunRPC]
 	public void ApplyDamage(int dmg, PhotonPlayer attacker, bool headshot)
+	{
+		if (!dead)
+			photonView.RPC("Damage", PhotonTargets.AllViaServer, dmg, attacker != null ? attacker.ID : -1, headshot);
+	}
+
+	[PunRPC]
+	void Damage(int dmg, int attackerId, bool headshot)
 	{
 		if (dead)
 			return;
 
 		health -= dmg;
-		if (health > 0)
-			return;
+		if (health <= 0)
+			Die(attackerId, headshot);
+	}
 
+	/// <summary>
+	/// On every client: the body goes out of play; the killer's client counts the kill and the
+	/// reward; the master removes the zombie from the network.
+	/// </summary>
+	void Die(int attackerId, bool headshot)
+	{
 		dead = true;
+		health = 0;
+		if (agent)
+			agent.enabled = false;
+		foreach (Renderer r in GetComponentsInChildren<Renderer>())
+			r.enabled = false;
+		foreach (Collider c in GetComponentsInChildren<Collider>())
+			c.enabled = false;
 
 		if (MultiplayerWaveManager.instance)
 			MultiplayerWaveManager.instance.aiAlive.Remove(gameObject);
 		if (WaveZombieSpectatorManager.instance)
 			WaveZombieSpectatorManager.instance.ZombieDied(gameObject);
 
-		if (attacker != null && attacker.ID == PhotonNetwork.player.ID)
+		if (attackerId == PhotonNetwork.player.ID)
 		{
-			int kills = 0;
-			if (PhotonNetwork.player.customProperties["Kills"] != null)
-				kills = (int)PhotonNetwork.player.customProperties["Kills"];
-			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "Kills", kills + 1 } }, null, false);
+			object kills = PhotonNetwork.player.customProperties["Kills"];
+			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "Kills", (kills != null ? (int)kills : 0) + 1 } }, null, false);
+			if (Authentication.instance)
+				Authentication.instance.MyAccount.KillZombieSp++;
 
 			if (IngameInterface.instance)
 			{

@@ -32,6 +32,10 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 	/// </summary>
 	void Start()
 	{
+		// WaveZombies: every copy of a player is a survivor the zombies chase and the dead watch.
+		if (WaveHumanSpectatorManager.instance)
+			WaveHumanSpectatorManager.instance.PlayerSpawned(gameObject);
+
 		if (photonView.isMine)
 		{
 			if (GameResources.instance)

@@ -71,6 +71,8 @@ public class RoomMultiplayerMenu : MonoBehaviour
 	float rankUpTimer;
 	float pingTimer;
 	bool hadHumans;
+	bool hadSurvivors;
+	string waveResult = "All waves cleared: the survivors win!";
 	double endedRoundStart = -1;
 
 	void Awake()
@@ -116,6 +118,8 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			StartCoroutine(RespawnAfter(0f));
 		else if (gameMode == "Zombies")
 			ShowZombiesChooser();
+		else if (gameMode == "WaveZombies")
+			ShowWaveChooser();
 	}
 
 	/// <summary>
@@ -160,6 +164,8 @@ public class RoomMultiplayerMenu : MonoBehaviour
 		}
 
 		UpdateHud();
+		if (gameMode == "WaveZombies")
+			WaveUpdate();
 
 		if (CFInput.GetKeyDown(KeyCode.Escape) && !roundEnded)
 		{
@@ -411,6 +417,51 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			ui.InitalCharacterChooserZombiesTeamHumans.SetActive(false);
 			ui.InitalCharacterChooserZombiesTeamZombies.SetActive(false);
 		}
+		else if (Player)
+		{
+			// WaveZombies: the wave brought him in; the chooser and spectating end.
+			ui.InitalCharacterChooserZombies.SetActive(false);
+			ui.InitalCharacterChooserWeapons.SetActive(false);
+			if (WaveHumanSpectatorManager.instance)
+				WaveHumanSpectatorManager.instance.enabled = false;
+			if (WaveZombieSpectatorManager.instance)
+				WaveZombieSpectatorManager.instance.enabled = false;
+		}
+	}
+
+	/// <summary>
+	/// WaveZombies' first chooser: a survivor's character and the loadout, until the first wave.
+	/// </summary>
+	void ShowWaveChooser()
+	{
+		IngameInterface ui = IngameInterface.instance;
+		ui.waveModeUiParent.SetActive(true);
+		ui.InitalCharacterChooserZombies.SetActive(true);
+		ui.InitalCharacterChooserZombiesTeamHumans.SetActive(true);
+		ui.InitalCharacterChooserZombiesTeamZombies.SetActive(false);
+		ui.InitalCharacterChooserWeapons.SetActive(true);
+		GameResources.instance.CursorLocked = false;
+	}
+
+	/// <summary>
+	/// Whether a survivor still lives (WaveHumanSpectatorManager lists every client's players).
+	/// </summary>
+	public bool SurvivorsLeft()
+	{
+		return WaveHumanSpectatorManager.instance && WaveHumanSpectatorManager.instance.players.Exists(p => p != null);
+	}
+
+	/// <summary>
+	/// Once survivors have played, none left alive is the game over on every client.
+	/// </summary>
+	void WaveUpdate()
+	{
+		if (gameOver || !WaveHumanSpectatorManager.instance)
+			return;
+		if (SurvivorsLeft())
+			hadSurvivors = true;
+		else if (hadSurvivors)
+			GameOver();
 	}
 
 	void ShowZombiesChooser()
@@ -447,6 +498,14 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			// A dead human rises as a zombie.
 			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "TeamName", team_2.teamName } }, null, false);
 			StartCoroutine(RespawnAfter(respawnDelay));
+		}
+		else if (gameMode == "WaveZombies")
+		{
+			// He watches the others until the next wave brings him back; the last one ends the game.
+			if (!SurvivorsLeft())
+				GameOver();
+			else if (roomCamera)
+				roomCamera.SetActive(false);
 		}
 	}
 
@@ -544,26 +603,96 @@ public class RoomMultiplayerMenu : MonoBehaviour
 		ActiveVehicles.RemoveAll(v => v.name == kind);
 	}
 
+	/// <summary>
+	/// WaveZombies' game-over panel (its RestartTimer counts down to "Restarting..."): the result,
+	/// the game paused, the account's progress pushed.
+	/// </summary>
 	public void ShowGameOverUIWave(bool show)
 	{
-		if (gameOverUiWave)
-			gameOverUiWave.SetActive(show);
+		if (!gameOverUiWave)
+			return;
+		gameOverUiWave.SetActive(show);
+		if (!show)
+			return;
+
+		Transform result = gameOverUiWave.transform.Find("Result");
+		if (result)
+			result.GetComponent<Text>().text = waveResult;
+		isPaused = true;
+		weaponsAvailableGrid.SetActive(false);
+		IngameInterface.instance.SetScreen(-1);
+		GameResources.instance.CursorLocked = false;
+		if (Authentication.instance)
+			Authentication.instance.PushProgress();
 	}
 
 	/// <summary>
-	/// Ends the match for this client.
+	/// WaveZombies: no survivor left. The waves stop, the dead go on watching the zombies, the
+	/// game-over panel shows and the game starts again after restartDelay seconds.
 	/// </summary>
 	public void GameOver()
 	{
+		if (gameOver)
+			return;
 		gameOver = true;
+		if (gameMode != "WaveZombies")
+			return;
+
+		MultiplayerWaveManager waves = MultiplayerWaveManager.instance;
+		if (waves)
+		{
+			waves.enabled = false;
+			waves.GetComponent<AudioSource>().Stop();
+		}
+		// With no zombie to watch either, spectating ends (the two would hand over to each other forever).
+		WaveZombieSpectatorManager zombies = WaveZombieSpectatorManager.instance;
+		if (zombies && !zombies.players.Exists(z => z != null))
+		{
+			if (WaveHumanSpectatorManager.instance)
+				WaveHumanSpectatorManager.instance.enabled = false;
+			zombies.enabled = false;
+			WaveHumanSpectatorManager.instance = null;
+			WaveZombieSpectatorManager.instance = null;
+		}
+		if (roomCamera)
+			roomCamera.SetActive(true);
+
+		waveResult = "All survivors are dead.";
+		if (Audio.instance)
+			Audio.instance.PlaySound(IngameInterface.instance.LoseSound, 1, transform.position, true);
+		ShowGameOverUIWave(true);
+		StartCoroutine(Restart(restartDelay));
 	}
 
 	/// <summary>
-	/// Starts the match again after the given seconds.
+	/// Starts the match again after the given seconds. WaveZombies loads the map anew on every
+	/// client; the master comes a second later, so its new wave clock (a buffered RPC, the old
+	/// ones cleared) finds the others' new map.
 	/// </summary>
 	public IEnumerator Restart(int seconds)
 	{
 		yield return new WaitForSeconds(seconds);
-		NewRound();
+		if (gameMode != "WaveZombies")
+		{
+			NewRound();
+			yield break;
+		}
+
+		if (PhotonNetwork.isMasterClient)
+		{
+			yield return new WaitForSeconds(1);
+			MultiplayerWaveManager waves = MultiplayerWaveManager.instance;
+			if (waves)
+			{
+				foreach (GameObject zombie in waves.aiAlive)
+					if (zombie)
+						PhotonNetwork.Destroy(zombie);
+				PhotonNetwork.RemoveRPCs(waves.GetComponent<PhotonView>());
+			}
+		}
+		if (Player)
+			PhotonNetwork.Destroy(Player);
+		Player = null;
+		PhotonNetwork.LoadLevel(Application.loadedLevelName);
 	}
 }

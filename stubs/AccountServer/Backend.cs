@@ -155,9 +155,10 @@ namespace AccountServer
 				.Select(n => n.ToString(CultureInfo.InvariantCulture)));
 		}
 
+		// The game reads the total with int.Parse, so it never goes past int.MaxValue.
 		static long Exp(Record r)
 		{
-			return (long)Math.Floor(r.Experience);
+			return (long)Math.Floor(Math.Min(r.Experience, int.MaxValue));
 		}
 
 		string GetExp(string email)

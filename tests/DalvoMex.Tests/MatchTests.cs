@@ -45,13 +45,31 @@ namespace DalvoMex.Tests
 			Lobby();
 			string room = "Match" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			RoomOptions options = new RoomOptions { maxPlayers = 8 };
-			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "RoundTime", minutes } };
-			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName" };
+			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "RoundTime", minutes }, { "Password", "" } };
+			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName", "Password" };
 			PhotonNetwork.CreateRoom(room, options, TypedLobby.Default);
 			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.isActiveAndEnabled, "the map");
 			Host.Frames(0.1f);
 			return room;
 		}
+
+		/// <summary>The other player: a Play process that joins the room from the lobby's Find list, then runs the commands.</summary>
+		static Process Other(string commands, out StringWriter output)
+		{
+			return TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 2\n" +
+				"click LoadoutPanel/Pistol\nclick Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
+		}
+
+		static string Finish(Process other, StringWriter output)
+		{
+			Assert.True(other.WaitForExit(60000), "the other player did not finish");
+			other.WaitForExit();
+			lock (output) return output.ToString();
+		}
+
+		/// <summary>The other player's body as this client holds it.</summary>
+		static PlayerNetworkController OtherBody() =>
+			UnityEngine.Object.FindObjectsOfType<PlayerNetworkController>().FirstOrDefault(p => !p.photonView.isMine);
 
 		static void Join(int team) => Run("click " + Board + (team == 0 ? "TeamA" : "TeamB") + "/JoinTeam");
 
@@ -191,6 +209,94 @@ namespace DalvoMex.Tests
 			Host.Frames(0.1f);
 			Assert.True(Match.roundEnded);
 			Assert.True(Active("IngameUI/WinScreen/TeamB/ZombieIcon") && Active("IngameUI/WinScreen/Main/Victory"));
+		}
+
+		[Fact]
+		public void TwoPlayersJoinTheTeamsAndBothScoreboardsListThem()
+		{
+			Enter("TDM");
+			Join(0);
+			string me = PhotonNetwork.player.name;
+			Assert.Equal(-15f, Match.Player.transform.position.x);
+			Process other = Other("click IngameUI/Scores/TeamA/JoinTeam\nshow\nclick IngameUI/Scores/TeamB/JoinTeam\nwait 1\nkey Tab\nshow\nwait 2", out StringWriter output);
+
+			TestHost.WaitUntil(() => Match.team2Count == 1 && OtherBody(), "the other player on team B", 40);
+			string him = PhotonNetwork.otherPlayers[0].name;
+			Assert.Equal("SWAT: 1", Text(Board + "TeamA/Name"));
+			Assert.Equal("Mercenary: 1", Text(Board + "TeamB/Name"));
+			Assert.Equal(me + " 0/0", Rows("TeamA"));
+			Assert.Equal(him + " 0/0", Rows("TeamB"));
+			Assert.EndsWith("ms", Match.playerData[him].scorePlayerSlot.Ping.text);
+			Assert.Equal("icons/1", Match.playerData[him].scorePlayerSlot.RankSprite.sprite.name);
+			Assert.Equal("Mercenary", PhotonNetwork.otherPlayers[0].customProperties["TeamName"]);
+			TestHost.WaitUntil(() => OtherBody().transform.position.x > 14, "his body at his spawn");
+
+			string seen = Finish(other, output);
+			Assert.Contains("Team SWAT has more players, join the other team!", seen);
+			Assert.Contains("Scores/TeamA/Content/ScorePlayerSlot(Clone)/Name  \"" + me + "\"", seen);
+			Assert.Contains("Scores/TeamB/Content/ScorePlayerSlot(Clone)/Name  \"" + him + "\"", seen);
+			Assert.Contains("Scores/TeamB/Name  \"Mercenary: 1\"", seen);
+		}
+
+		[Fact]
+		public void AKillReachesTheOtherPlayerWhoDiesAndJoinsAgain()
+		{
+			Enter("TDM");
+			Join(0);
+			Process other = Other("click IngameUI/Scores/TeamB/JoinTeam\nwait 5\nshow\nclick IngameUI/Scores/TeamB/JoinTeam\nwait 3", out StringWriter output);
+			TestHost.WaitUntil(() => OtherBody(), "the other player's body", 40);
+			string him = PhotonNetwork.otherPlayers[0].name;
+
+			// A shot of ours (the weapons' part) as it lands on his body here.
+			OtherBody().GetComponent<PlayerDamage>().TotalDamage(1000, PhotonNetwork.player);
+			Host.Frames(0.1f);
+			Assert.Equal(1, Prop("Kills"));
+			Assert.Equal("1", Text("IngameUI/HUD/TimeAndScoresTDM/TeamAScore"));
+			TestHost.WaitUntil(() => Rows("TeamB") == him + " 0/1" && !OtherBody(), "his death here");
+			TestHost.WaitUntil(() => OtherBody(), "him back", 15);
+
+			string seen = Finish(other, output);
+			Assert.Contains("Scores/TeamB/Content/ScorePlayerSlot(Clone)/Deaths  \"1\"", seen);
+			Assert.Contains("Scores/TeamA/Content/ScorePlayerSlot(Clone)/Kills  \"1\"", seen);
+			Assert.Contains("TimeAndScoresTDM/TeamAScore  \"1\"", seen);
+		}
+
+		[Fact]
+		public void ThePlayerWhoStaysSeesTheLeaverGoAndBecomesMaster()
+		{
+			Enter("TDM");
+			Join(0);
+			Process other = Other("click IngameUI/Scores/TeamB/JoinTeam\nwait 6\nkey Tab\nshow", out StringWriter output);
+			TestHost.WaitUntil(() => Match.team2Count == 1, "the other player on team B", 40);
+			string him = PhotonNetwork.otherPlayers[0].name;
+			Run("key Escape");
+			Run("click IngameUI/Menu/Disconnect");
+			Host.Frames(1.5f);
+
+			string seen = Finish(other, output);
+			Assert.Contains("The master client is now " + him, seen);
+			Assert.Contains("Scores/TeamA/Name  \"SWAT: 0\"", seen);
+			Assert.DoesNotContain("Scores/TeamA/Content", seen.Substring(seen.LastIndexOf("> show")));
+		}
+
+		[Fact]
+		public void NameplatesShowTheOthersInView()
+		{
+			Enter("DM");
+			Process other = Other("wait 5", out StringWriter output);
+			TestHost.WaitUntil(() => OtherBody(), "the other player's body", 40);
+			string him = PhotonNetwork.otherPlayers[0].name;
+
+			Match.Player.transform.LookAt(OtherBody().transform.position);
+			Host.Frames(0.1f);
+			Nameplate plate = NameplatesHandler.instance.NamePlates.Single();
+			Assert.True(plate.plateUI.gameObject.activeSelf);
+			Assert.Equal(him, plate.plateUI.GetComponent<Text>().text);
+
+			Match.Player.transform.LookAt(Match.Player.transform.position - (OtherBody().transform.position - Match.Player.transform.position));
+			Host.Frames(0.1f);
+			Assert.False(plate.plateUI.gameObject.activeSelf);
+			Finish(other, output);
 		}
 
 		// ---- the rules ----

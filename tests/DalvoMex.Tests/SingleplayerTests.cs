@@ -59,7 +59,7 @@ namespace DalvoMex.Tests
 				Run("click Modes/" + mode);
 			}
 			if (valueName != null)
-				Host.Find("Values/" + valueName + "/Value").GetComponent<Text>().text = value;
+				Run("type Values/" + valueName + "/Input " + value);
 			Run("click ChooseMap");
 			Run("click Slots/" + map);
 			Run("click Maps/Play");
@@ -99,12 +99,15 @@ namespace DalvoMex.Tests
 		{
 			if (Engine.SceneObjects.Count(g => g.name == target.name) > 1)
 				target.name = "Target" + target.GetInstanceID();
-			Run("look " + target.name);
-			Vector3 d = target.transform.position - Player.transform.position;
-			d.y = 0;
-			if (d.magnitude > reach)
-				Run("key W " + ((d.magnitude - reach) / 6f).ToString(System.Globalization.CultureInfo.InvariantCulture));
-			Run("look " + target.name);
+			for (int i = 0; i < 30; i++)
+			{
+				Run("look " + target.name);
+				Vector3 d = target.transform.position - Player.transform.position;
+				d.y = 0;
+				if (d.magnitude <= reach)
+					break;
+				Run("key W " + Mathf.Min(0.5f, (d.magnitude - reach) / 6f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+			}
 		}
 
 		// ---- jobs ----
@@ -430,6 +433,8 @@ namespace DalvoMex.Tests
 					Assert.EndsWith(chain[i + 1] + ";", PlayerPrefs.GetString("ZombiesUnlockedGameModes"));
 					PlayerPrefs.SetString("Zombies" + chain[i + 1] + "UnlockedMaps", "MotelSP;TitanicSP;");
 				}
+				else
+					Assert.Equal("Congratulations you have completed every map for every mode of the zombies enemy type!", Text("HUD/Unlocked"));
 				Run("click WinScreen/Menu");
 				Wait(1.2f);
 			}

@@ -137,6 +137,10 @@ namespace DalvoMex.Tests
 
 		static string Dll(string project, string name)
 		{
+			string baseDir = Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory);
+			string artifacts = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(baseDir)), name, Path.GetFileName(baseDir), name + ".dll");
+			if (File.Exists(artifacts))
+				return artifacts; // built with --artifacts-path: the projects lie side by side
 			string dir = AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug";
 			string dll = Path.Combine(Root, project, "bin", dir, "net10.0", name + ".dll");
 			Assert.True(File.Exists(dll), dll + " is not built (build the solution first)");

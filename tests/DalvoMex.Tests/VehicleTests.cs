@@ -36,8 +36,8 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby");
 			string room = "Cars" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			RoomOptions options = new RoomOptions { maxPlayers = 8 };
-			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "RoundTime", 10 } };
-			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName" };
+			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "Password", "" }, { "Version", 1 }, { "RoundTime", 10 } };
+			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName", "Password", "Version" };
 			PhotonNetwork.CreateRoom(room, options, TypedLobby.Default);
 			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.isActiveAndEnabled, "the map");
 			Host.Frames(0.1f);
@@ -72,6 +72,28 @@ namespace DalvoMex.Tests
 			Host.Frames(0.3f);
 			return vehicle.GetComponent<VehicleBehaviour>();
 		}
+
+		/// <summary>Someone of the team in the room as this client sees him, with his player's body at a place.</summary>
+		static PlayerDamage Stranger(string name, string team, Vector3 at)
+		{
+			PhotonPlayer p = new PhotonPlayer(false, 90 + name.Length, name);
+			p.customProperties["TeamName"] = team;
+			p.customProperties["Kills"] = 0;
+			p.customProperties["Deaths"] = 0;
+			// Listed among the room's players, as the relay would have told this client.
+			var actors = (System.Collections.Generic.SortedDictionary<int, PhotonPlayer>)typeof(PhotonNetwork).GetField("actors", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			actors[p.ID] = p;
+			Match.SyncPlayer(p);
+			GameObject body = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("_BatGuys (1)"), at, Quaternion.identity);
+			body.GetComponent<PhotonView>().ownerId = p.ID;
+			return body.GetComponent<PlayerDamage>();
+		}
+
+		static object Prop(string key) => PhotonNetwork.player.customProperties[key];
+
+		/// <summary>Turns the chase camera's pitch (degrees, down positive) with the mouse.</summary>
+		static void Pitch(float degrees) =>
+			Run("mouse 0 " + (-degrees / Settings.instance.OriginalSensitivity).ToString(System.Globalization.CultureInfo.InvariantCulture));
 
 		// ---- the jobs ----
 
@@ -213,8 +235,236 @@ namespace DalvoMex.Tests
 			Assert.True(Vector3.Distance(Match.Player.transform.position, car.transform.position - car.transform.right * 5 + Vector3.up * 2) < 0.5f);
 			Assert.True(Match.Player.GetComponent<CharacterController>().enabled);
 			Assert.True(WeaponManager.i.gameObject.activeInHierarchy);
-			Assert.Empty(PlayerSync.GetPlayersInVehicle());
+			Assert.False(PlayerSync.GetPlayersInVehicle().ContainsKey(Match.Player.GetPhotonView().viewID));
 			Assert.DoesNotContain("Car(Clone)/HUD", TestHost.Show());
+		}
+
+		[Fact]
+		public void ShotsAndRammingHurtTheOtherTeamAndAWreckKillsItsDriverAndItsSpawnMakesANewOne()
+		{
+			Enter();
+			Join(0);
+			GameObject car = Vehicle("Car", "SWAT");
+			GetIn(car);
+			PlayerDamage bob = Stranger("Bob", "Mercenary", car.transform.position + Vector3.forward * 15);
+			PlayerDamage ally = Stranger("Al", "SWAT", car.transform.position + Vector3.forward * 25);
+			Pitch(9.5f);
+			Run("key mouse 1");
+			Host.Frames(0.2f);
+			Assert.True(!bob || bob.hp <= 0, "Bob's hp " + (bob ? bob.hp : 0));
+			Assert.Equal(1, Prop("Kills"));
+			Pitch(-9.5f);
+
+			// Ramming: 25 damage a unit of speed.
+			PlayerDamage carl = Stranger("Carl", "Mercenary", car.transform.position + Vector3.forward * 14);
+			Run("key w 1.5");
+			Assert.True(!carl || carl.hp < 100, "Carl's hp " + (carl ? carl.hp : 0));
+			Assert.Equal(100, ally.hp);
+
+			// A wreck from the world's damage (lava, the perimeter) takes its driver along.
+			car.GetComponent<VehicleDamage>().ApplyDamage(150);
+			Host.Frames(0.2f);
+			Assert.False(car);
+			Assert.Null(Match.Player);
+			Assert.Equal(1, Prop("Deaths"));
+			Assert.Contains(Engine.SceneObjects, g => g.name == "CarWreck(Clone)");
+			Assert.Empty(Match.ActiveVehicles);
+			Vector3 spawn = Vehicles.SpawnPoints[0].position;
+			Host.Frames(10.5f);
+			Assert.Contains(Engine.SceneObjects, g => g.name == "Car(Clone)" && Vector3.Distance(g.transform.position, spawn) < 1);
+		}
+
+		[Fact]
+		public void LeavingThePerimeterWarnsAndKillsTheDriverAndAnEmptyUsedVehicleIsDestroyed()
+		{
+			Enter();
+			Join(0);
+			GameObject car = Vehicle("Car", "SWAT");
+			GetIn(car);
+			Vector3 inside = car.transform.position;
+			car.transform.position = new Vector3(inside.x, 0, -Vehicles.PerimeterHalfSize - 10);
+			Host.Frames(0.5f);
+			Assert.Equal("OUT OF BATTLE PERIMETER. GO BACK OR YOU WILL DIE.", Feedback);
+			Assert.Equal("9", IngameFeedback.instance.count.text);
+			car.transform.position = inside;
+			Host.Frames(0.2f);
+			Assert.Equal("", Feedback);
+			Host.Frames(10f);
+			Assert.NotNull(Match.Player);
+
+			car.transform.position = new Vector3(inside.x, 0, -Vehicles.PerimeterHalfSize - 10);
+			Host.Frames(10.2f);
+			Assert.Null(Match.Player);
+			Assert.Equal(1, Prop("Deaths"));
+			Assert.True(car, "the empty car is still there for a while");
+			Host.Frames(10.2f);
+			Assert.False(car);
+			Assert.Contains(Engine.SceneObjects, g => g.name == "CarWreck(Clone)");
+		}
+
+		[Fact]
+		public void InSinglePlayerTheCarIsEnteredDrivenRunsAiOverForTheRewardAndIsLeft()
+		{
+			if (PhotonNetwork.connected)
+				PhotonNetwork.Disconnect();
+			TestHost.Boot();
+			Run("click AgreeButton");
+			PlayerPrefs.SetString("UnlockedEnemys", "Zombies;Humans;ImZombie;");
+			PlayerPrefs.SetString("ZombiesUnlockedGameModes", "SpTime;");
+			PlayerPrefs.SetString("ZombiesSpTimeUnlockedMaps", "MotelSP;");
+			PlayerPrefs.SetString("LastSpEnemy", "Zombies");
+			PlayerPrefs.SetString("LastSpMode", "SpTime");
+			Run("click FirstMenu/Singleplayer");
+			Run("click ChooseMap");
+			Run("click Slots/MotelSP");
+			Run("click Maps/Play");
+			Run("wait 0.2");
+			Assert.Equal("MotelSP", Run("scene"));
+
+			GameObject car = Host.Find("SpCar");
+			VehicleBehaviour vb = car.GetComponent<VehicleBehaviour>();
+			Transform me = GameObject.FindWithTag("Player").transform.root;
+			while (Vector3.Distance(me.position, car.transform.position) > 3.5f)
+			{
+				Run("look SpCar");
+				Run("key w 0.2");
+			}
+			Run("look SpCar");
+			Assert.Equal("[E] To Enter", IngameFeedback.instance.text.text);
+			Run("key e");
+			Assert.True(vb.IsBeingDriven);
+			Assert.Equal(CameraMode.VehicleChase, VehicleDetector.instance.mode);
+			Assert.True(car.GetComponent<SinglePlayerDamage>().enabled);
+
+			GameObject zombie = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Ai/Zombie"), car.transform.position + car.transform.forward * 6, Quaternion.identity);
+			AI ai = zombie.GetComponent<AI>();
+			int points = SinglePlayerGameManager.Instance.upgradePoints;
+			Vector3 z0 = zombie.transform.position, c0 = car.transform.position;
+			Run("key w 1.5");
+			Assert.True(ai.health <= 0, "zombie " + z0 + " -> " + (zombie ? zombie.transform.position.ToString() : "gone") + " car " + c0 + " -> " + car.transform.position + " hp " + ai.health);
+			Assert.Equal(points + ai.KillReward, SinglePlayerGameManager.Instance.upgradePoints);
+
+			Run("key e");
+			Assert.False(vb.IsBeingDriven);
+			Assert.Equal(CameraMode.FPS, VehicleDetector.instance.mode);
+			Assert.True(Vector3.Distance(vb.transform.position - vb.transform.right * 5, GameObject.FindWithTag("Player").transform.position) < 3);
+		}
+
+		[Fact]
+		public void APlayerWhoJoinsLaterSeesTheDriverInHisCarAndHisOwnCarIsShotDownWithHim()
+		{
+			Enter();
+			Join(0);
+			GameObject car = Vehicle("Car", "SWAT");
+			GetIn(car);
+			GameObject carB = Vehicle("Car", "Mercenary");
+			VehicleBehaviour theirs = carB.GetComponent<VehicleBehaviour>();
+
+			// Bob comes in later, sees the room, joins the Mercenaries and gets into their car.
+			Process bob = TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 1.5\n" +
+				"click Canvas/Lobby/Menu/Loadout\nclick LoadoutPanel/Pistol\nclick Canvas/Lobby/Menu/Find\nwait 1\nclick MatchSpot(Clone)/Join\nwait 3\nobjects (Clone)\n" +
+				"click IngameUI/Scores/TeamB/JoinTeam\nlook VehicleHandler/CarSpawnB\nkey w 3\nlook VehicleHandler/CarSpawnB\nkey e\nwait 15\nquit\n", out StringWriter output);
+			try { TestHost.WaitUntil(() => theirs.IsBeingDriven, "Bob in his car", 40); }
+			catch (Exception e) { lock (output) throw new Exception(e.Message + "\n" + output, e); }
+			string seen;
+			lock (output)
+				seen = output.ToString();
+			string me = Line(seen, "_Soldier (1)(Clone)"), myCar = Line(seen, "Car(Clone)  (-22");
+			Assert.True(me != null && myCar != null && me.Substring(me.IndexOf("  (")) == myCar.Substring(myCar.IndexOf("  (")), seen);
+			Assert.Equal(PlayerSync.GetPlayersInVehicle()[theirs.PlayerInside.GetPhotonView().viewID], carB.GetPhotonView().viewID);
+
+			// Turned to Bob's car (+x) and aimed a little down: the machine gun wrecks it with Bob in it.
+			Run("mouse " + (90 / Settings.instance.OriginalSensitivity).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+			Pitch(4.4f);
+			Run("key mouse 2");
+			TestHost.WaitUntil(() => !carB, "Bob's car wrecked", 15);
+			Assert.Equal(1, Prop("Kills"));
+			TestHost.WaitUntil(() => Engine.SceneObjects.Any(g => g.name == "CarWreck(Clone)"), "the wreck", 5);
+			bob.Kill();
+		}
+
+		static string Line(string output, string start) =>
+			output.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(start));
+
+		// ---- the rules ----
+
+		[Fact]
+		public void TheOtherTeamsCarIsRefusedUnlessStealingIsAllowed()
+		{
+			Enter();
+			Join(0);
+			GameObject car = Vehicle("Car", "Mercenary");
+			VehicleBehaviour vb = GetIn(car);
+			Assert.NotEqual("[E] To Enter", Feedback);
+			Assert.False(vb.IsBeingDriven);
+			Match.AllowVehicleStealing = true;
+			Run("key e");
+			Host.Frames(0.3f);
+			Assert.True(vb.IsBeingDriven && vb.PlayerInside == Match.Player);
+		}
+
+		[Fact]
+		public void ASecondVehicleOfAKindIsRefusedWhileTheFirstIsActive()
+		{
+			Enter();
+			Join(0);
+			Match.ActiveVehicles.Add(new VehicleKind { name = "Car", actor = new GameObject("MyOtherCar") });
+			VehicleBehaviour vb = GetIn(Vehicle("Car", "SWAT"));
+			Assert.Equal("Your other Vehicle is still active!", Feedback);
+			Assert.False(vb.IsBeingDriven);
+
+			Match.RemoveActiveVehicle("Car");
+			Host.Frames(1f);
+			Run("key e");
+			Host.Frames(0.3f);
+			Assert.True(vb.IsBeingDriven);
+			Assert.Same(vb.kind, Match.ActiveVehicles.Single());
+		}
+
+		[Fact]
+		public void AWeaponSetFiresItsBurstThenCoolsDownBeforeFiringAgain()
+		{
+			Enter();
+			Join(0);
+			VehicleBehaviour vb = GetIn(Vehicle("Car", "SWAT"));
+			Pitch(10);
+			Run("key 2");
+			VehicleWeaponSet rockets = vb.CurWeapon;
+			Assert.Equal(("Rockets", 4, 5f), (rockets.Name, rockets.AmmoToSpendTilCooldown, rockets.Cooldown));
+			Run("key mouse 2.2");
+			Assert.Equal(4, rockets.CurAmmoSpent);
+			Assert.True(rockets.CurCooldown > 2);
+			Run("key mouse 2");
+			Assert.Equal(4, rockets.CurAmmoSpent);
+			Host.Frames(3f);
+			Assert.Equal(0, rockets.CurAmmoSpent);
+			Run("key mouse 0.6");
+			Assert.Equal(1, rockets.CurAmmoSpent);
+		}
+
+		[Fact]
+		public void PlayerSyncKeepsOnePairAPlayerAndSeatsTheListedRiders()
+		{
+			Enter();
+			PlayerSync.GetPlayersInVehicle().Clear();
+			PlayerSync.AddToList(1001, 501);
+			PlayerSync.AddToList(1001, 502);
+			Assert.Equal(502, PlayerSync.GetPlayersInVehicle()[1001]);
+			Assert.True(PlayerSync.HasVehicle(502));
+			Assert.False(PlayerSync.HasVehicle(1001));
+			PlayerSync.RemoveToList(1001);
+			Assert.Empty(PlayerSync.GetPlayersInVehicle());
+
+			// What the master sends a player who joins: player and vehicle view pairs.
+			PlayerDamage bob = Stranger("Bob", "SWAT", new Vector3(0, 0, 30));
+			GameObject car = Vehicle("Car", "SWAT");
+			int bobView = bob.photonView.viewID, carView = car.GetPhotonView().viewID;
+			UnityEngine.Object.FindObjectOfType<PlayerSync>().InitPlayersInVehicleList(new[] { 4242, carView, bobView, carView, 7 });
+			VehicleBehaviour vb = car.GetComponent<VehicleBehaviour>();
+			Assert.True(vb.IsBeingDriven && vb.PlayerInside == bob.gameObject);
+			Assert.Equal(bob.photonView.ownerId, car.GetPhotonView().ownerId);
+			Assert.Equal(carView, PlayerSync.GetPlayersInVehicle()[bobView]);
+			Assert.False(bob.GetComponentInChildren<Renderer>().enabled);
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace Play
 			// ---- the map ----
 			GameObject map = Obj("Map");
 			Box("Ground", map, new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200));
-			Add<KillPlayerIfTouch>(Box("Lava", map, new Vector3(-15, 0.5f, 14), new Vector3(6, 1, 4)));
+			Add<KillPlayerIfTouch>(Box("Lava", map, new Vector3(-15, 0.5f, 24), new Vector3(6, 1, 4)));
 			List<Transform> spawnA = SpawnPoints("SpawnSWAT", map, -15);
 			List<Transform> spawnB = SpawnPoints("SpawnMercenary", map, 15);
 			bool zombieMode = PhotonNetwork.room != null && ((string)PhotonNetwork.room.customProperties["GameMode"] ?? "").Contains("Zombies");
@@ -153,7 +153,7 @@ namespace Play
 			GameObject myWeapons = Panel("MyWeapons", canvas, false);
 			MenuButton("Resume", myWeapons, "Resume", ButtonAction.IngameResume, "ingame");
 
-			InGameWinScreen win = WinScreen(canvas, out Text winText);
+			InGameWinScreen win = WinScreen(canvas, zombieMode, out Text winText);
 
 			GameObject buyMenu = Panel("BuyMenu", canvas, false);
 			GameObject buyGunMenu = Panel("BuyGunMenu", canvas, false);
@@ -244,6 +244,7 @@ namespace Play
 			Add<WaveHumanSpectatorManager>(Obj("WaveHumanSpectatorManager"), s => { s.HUD = Panel("HumanSpectatorHUD", canvas, false); s.enabled = false; });
 			Add<WaveZombieSpectatorManager>(Obj("WaveZombieSpectatorManager"), s => { s.HUD = Panel("ZombieSpectatorHUD", canvas, false); s.enabled = false; });
 			Vehicles.AddToMap(map, hud);
+			WaveZombies.Build(canvas, map);
 		}
 
 		static List<Transform> SpawnPoints(string name, GameObject map, float x)
@@ -261,7 +262,7 @@ namespace Play
 		// A team's spawn shield: enemy shots stop on it (it flashes), its own team's pass.
 		static void Shield(string name, GameObject map, float x, string team, Color color)
 		{
-			GameObject shield = Box(name, map, new Vector3(x, 2, 0), new Vector3(10, 4, 10));
+			GameObject shield = Box(name, map, new Vector3(x, 2, 0), new Vector3(8, 4, 8));
 			shield.GetComponent<BoxCollider>().isTrigger = true;
 			Add<SpawnProtection>(shield, s => { s.Team = team; s.ProtectionColor = color; s.HitClip = Clip("Sounds/shieldHit"); });
 		}
@@ -324,7 +325,7 @@ namespace Play
 			return Prefab("UI/ScorePlayerSlot", slot);
 		}
 
-		static InGameWinScreen WinScreen(GameObject canvas, out Text winText)
+		static InGameWinScreen WinScreen(GameObject canvas, bool zombieMode, out Text winText)
 		{
 			GameObject screen = Panel("WinScreen", canvas, false);
 			winText = Label("WinText", screen, "");
@@ -346,7 +347,8 @@ namespace Play
 				w.mainVictoryTextObj = Hidden("Victory", main, "VICTORY");
 				w.mainDeafeatTextObj = Hidden("Defeat", main, "DEFEAT");
 				w.mainDrawTextObj = Hidden("Draw", main, "DRAW");
-				Label("Name", teamA, "SWAT");
+				Label("Name", teamA, zombieMode ? "Humans" : "SWAT");
+				Label("Name", teamB, zombieMode ? "Zombies" : "Mercenary");
 				w.teamAVictoryTextObj = Hidden("Victory", teamA, "Victory");
 				w.teamADeafeatTextObj = Hidden("Defeat", teamA, "Defeat");
 				w.teamADrawTextObj = Hidden("Draw", teamA, "Draw");

@@ -105,6 +105,7 @@ namespace Play
 
 			GameObject body = new GameObject("Body");
 			body.transform.SetParent(root.transform, false);
+			body.transform.localPosition = new Vector3(0, 1, 0);
 			body.AddComponent<MeshRenderer>();
 			Animation anim = body.AddComponent<Animation>();
 			CharacterAnimation ca = body.AddComponent<CharacterAnimation>();

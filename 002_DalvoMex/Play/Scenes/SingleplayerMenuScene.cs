@@ -125,11 +125,16 @@ namespace Play
 			return new SingleplayerCreateMenu.SingleplayerGameMode { name = name, button = button.gameObject, check = check, padlock = padlock };
 		}
 
+		// A value field: the InputField shows what is typed in its Text child, which the menu reads.
 		static GameObject Value(GameObject parent, string name, string caption, string value)
 		{
 			GameObject row = Panel(name, parent);
 			Label("Caption", row, caption);
-			return Label("Value", row, value).gameObject;
+			InputField input = Field("Input", row);
+			input.text = value;
+			Text text = Label("Value", input.gameObject, value);
+			input.onValueChanged.AddListener(v => text.text = v);
+			return text.gameObject;
 		}
 	}
 }

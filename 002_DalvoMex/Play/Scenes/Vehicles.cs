@@ -13,12 +13,12 @@ namespace Play
 	{
 		/// <summary>
 		/// The multiplayer map's vehicle spawn points: prefab, team (0 team_1, 1 team_2), position.
-		/// Each team's car stands near its player spawn.
+		/// They stand beside and behind each team's player spawn (x -15 and 15).
 		/// </summary>
 		public static readonly (string prefab, int team, Vector3 position)[] SpawnPoints =
 		{
-			("Car", 0, new Vector3(-32, 0, 26)), ("Tank", 0, new Vector3(-17, 0, 30)), ("Helicopter", 0, new Vector3(-52, 0, 26)),
-			("Car", 1, new Vector3(32, 0, 26)), ("Tank", 1, new Vector3(17, 0, 30)), ("Helicopter", 1, new Vector3(52, 0, 26)),
+			("Car", 0, new Vector3(-22, 0, -16)), ("Tank", 0, new Vector3(-40, 0, -16)), ("Helicopter", 0, new Vector3(-40, 0, 6)),
+			("Car", 1, new Vector3(22, 0, -16)), ("Tank", 1, new Vector3(40, 0, -16)), ("Helicopter", 1, new Vector3(40, 0, 6)),
 		};
 
 		/// <summary>The PERIMETER's half size on the ground: leaving it kills a driver.</summary>
