@@ -596,7 +596,7 @@ public class Authentication : MonoBehaviour
 						Account acc = Authentication.instance.MyAccount;
 						
 						acc.level = PlayerPrefs.GetInt("Level");
-						acc.experience = PlayerPrefs.GetInt("OldExp");
+						acc.experience = PlayerPrefs.GetInt("Experience");
 						acc.kills = PlayerPrefs.GetInt("Kills");
 						acc.deaths = PlayerPrefs.GetInt("Deaths");
 						

@@ -128,7 +128,7 @@ namespace DalvoMex.Tests
 		public void RegisteringWithGuestProgressAsksToKeepOrResetIt(bool keep)
 		{
 			string email = NewEmail();
-			Start(null, () => { PlayerPrefs.SetInt("Level", 3); PlayerPrefs.SetInt("Kills", 5); PlayerPrefs.SetInt("Deaths", 2); });
+			Start(null, () => { PlayerPrefs.SetInt("Level", 3); PlayerPrefs.SetInt("Experience", 40); PlayerPrefs.SetInt("Kills", 5); PlayerPrefs.SetInt("Deaths", 2); });
 			Run("click FirstMenu/CreateAccount");
 			Register(email, "pw", "pw");
 			TestHost.WaitUntil(() => Active(Login + "KeepOrResetStats"), "the keep or reset panel");
@@ -136,9 +136,10 @@ namespace DalvoMex.Tests
 			WaitForWelcome();
 
 			Assert.Equal(keep ? "3" : "1", Text(Welcome + "Level"));
+			Assert.Equal(keep ? 40 : 0, TestHost.Find<Slider>(Welcome + "Experience").value);
 			Assert.Equal(keep ? Statistics(5, 2, 0, 0, 3) : Statistics(0, 0, 0, 0, 1), Text(Welcome + "Statistics"));
 			if (keep)
-				TestHost.WaitUntil(() => Stats(email)[2] == "5" && Stats(email)[6] == "2", "the kept kills on the server");
+				TestHost.WaitUntil(() => Stats(email)[2] == "5" && Stats(email)[6] == "2" && Post("GetExp.php", "email", email) == "x;340", "the kept progress on the server");
 			else
 				Assert.Equal("0", Stats(email)[2]);
 		}

@@ -29,6 +29,11 @@ namespace DalvoMex.Tests
 		/// <summary>A guest in the lobby of a fresh game, the relay running.</summary>
 		static void Lobby()
 		{
+			// A second game left from a failed test would keep its room in the lobby's list.
+			foreach (Process p in others)
+				if (!p.HasExited)
+					p.Kill(true);
+			others.Clear();
 			TestHost.PhotonRelay();
 			if (PhotonNetwork.connected)
 				PhotonNetwork.Disconnect();
@@ -54,10 +59,18 @@ namespace DalvoMex.Tests
 		}
 
 		/// <summary>The other player: a Play process that joins the room from the lobby's Find list, then runs the commands.</summary>
+		static readonly System.Collections.Generic.List<Process> others = new System.Collections.Generic.List<Process>();
+
 		static Process Other(string commands, out StringWriter output)
 		{
-			return TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 2\n" +
-				"click LoadoutPanel/Pistol\nclick Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
+			return Track(TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 2\n" +
+				"click LoadoutPanel/Pistol\nclick Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output));
+		}
+
+		static Process Track(Process p)
+		{
+			others.Add(p);
+			return p;
 		}
 
 		static string Finish(Process other, StringWriter output)
@@ -287,13 +300,16 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => OtherBody(), "the other player's body", 40);
 			string him = PhotonNetwork.otherPlayers[0].name;
 
-			Match.Player.transform.LookAt(OtherBody().transform.position);
+			// We step so that he stands in front of our view, then behind it.
+			Vector3 view = Camera.main.transform.forward;
+			view.y = 0;
+			Match.Player.transform.position = OtherBody().transform.position - view.normalized * 6;
 			Host.Frames(0.1f);
 			Nameplate plate = NameplatesHandler.instance.NamePlates.Single();
 			Assert.True(plate.plateUI.gameObject.activeSelf);
 			Assert.Equal(him, plate.plateUI.GetComponent<Text>().text);
 
-			Match.Player.transform.LookAt(Match.Player.transform.position - (OtherBody().transform.position - Match.Player.transform.position));
+			Match.Player.transform.position = OtherBody().transform.position + view.normalized * 6;
 			Host.Frames(0.1f);
 			Assert.False(plate.plateUI.gameObject.activeSelf);
 			Finish(other, output);

@@ -100,7 +100,13 @@ namespace DalvoMex.Tests
 
 		static void StartServer(string name, string port)
 		{
-			Process p = Start(Dll("stubs/" + name, name), port);
+			// A watchdog shell ends the server when the test process is gone (the runner may kill it without ProcessExit).
+			string command = "dotnet \"" + Dll("stubs/" + name, name) + "\" " + port + " & s=$!; while kill -0 " + Environment.ProcessId
+				+ " 2>/dev/null; do sleep 1; done; kill $s";
+			ProcessStartInfo info = new ProcessStartInfo("sh", new[] { "-c", command });
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			children.Add(Process.Start(info));
 			WaitForPort(int.Parse(port));
 		}
 

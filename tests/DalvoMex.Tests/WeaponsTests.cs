@@ -266,13 +266,12 @@ namespace DalvoMex.Tests
 			string room = "W" + Guid.NewGuid().ToString("N").Substring(0, 6);
 			const string login = "click AgreeButton\nwait 0.5\nclick FirstMenu/PlayAsGuest\nwait 1\nclick Regions/Europe\nwait 2\nclick LoadoutPanel/Uzi\n";
 			TestHost.SecondGame(login + "click Menu/Create\nclick Modes/TDM\ntype MatchName " + room + "\nclick CreatePanel/CreateRoom\nwait 3\nclick TeamB/JoinTeam\n"
-				+ "wait 8\nlook _Soldier (1)(Clone)/Body\nkey w 2.5\nlook _Soldier (1)(Clone)/Body\nobjects Clone\nkey fire 2\nshow\nwait 3\nquit\n", out System.IO.StringWriter shooterLog);
+				+ "wait 8\nlook _Soldier (1)(Clone)/Body\nkey w 2.5\nlook _Soldier (1)(Clone)/Body\nkey fire 2\nwait 3\nquit\n", out _);
 
 			TestHost.Boot();
 			foreach (string line in login.Split('\n').Take(6))
 				TestHost.Run(line);
-			try { TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Host.Run("scene") == "Main", "the lobby"); }
-			catch { System.IO.File.WriteAllText("/tmp/wdebug.txt", Host.Run("scene") + " " + PhotonNetwork.connected + " " + PhotonNetwork.insideLobby + "\n" + Host.Run("show") + TestHost.Output); throw; }
+			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Host.Run("scene") == "Main", "the lobby");
 			TestHost.Run("click LoadoutPanel/Uzi");
 			System.Diagnostics.Stopwatch sinceTry = System.Diagnostics.Stopwatch.StartNew();
 			TestHost.WaitUntil(() =>
@@ -289,21 +288,18 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => RoomMultiplayerMenu.instance.Player, "our player");
 			PlayerDamage me = RoomMultiplayerMenu.instance.Player.GetComponent<PlayerDamage>();
 			PhotonPlayer shooter = PhotonNetwork.otherPlayers[0];
-			string dbg = "";
-			foreach (RaycastHit h in Physics.RaycastAll(new Vector3(0, 1.7f, 2), new Vector3(-15, -0.7f, 0), 300))
-				dbg += h.collider.name + "@" + h.distance + " layer " + h.collider.gameObject.layer + " trig " + h.collider.isTrigger + "; ";
-			dbg += " me " + me.transform.position + " team " + PhotonNetwork.player.customProperties["TeamName"] + " shooter team " + shooter.customProperties["TeamName"];
-			System.IO.File.WriteAllText("/tmp/wdebug2.txt", dbg);
+			// Out of the spawn shield, which stops enemy shots.
+			TestHost.WaitUntil(() => GameObject.Find("_BatGuys (1)(Clone)"), "the shooter's player");
+			TestHost.Run("look _BatGuys (1)(Clone)/Body");
+			TestHost.Run("key w 1");
 
 			bool replayed = false;
-			try {
 			TestHost.WaitUntil(() =>
 			{
 				PlayerNetworkController copy = GameResources.instance.PlayerActors.Find(p => p && p.photonView.owner == shooter);
 				replayed |= copy && copy.GetComponentInChildren<Animation>().IsPlaying("Fire");
 				return me.dead;
 			}, "the shooter's shots", 40);
-			} catch { System.IO.File.WriteAllText("/tmp/wdebug.txt", "hp " + me.hp + " replayed " + replayed + "\n" + Host.Run("objects Clone") + "\n" + shooterLog + "\n---\n" + TestHost.Output); throw; }
 			Assert.True(replayed);
 			TestHost.WaitUntil(() => shooter.customProperties["Kills"] is int kills && kills == 1, "the shooter's kill");
 		}

@@ -91,7 +91,7 @@ namespace Play
 			return list;
 		}
 
-		// The networked zombie: body and head colliders, a NavMeshAgent, and child 0 its spectator camera.
+		// The networked zombie: child 0 its spectator camera, body and head colliders, a NavMeshAgent.
 		static GameObject Zombie()
 		{
 			GameObject z = Obj(ZombiePrefab);
@@ -99,8 +99,10 @@ namespace Play
 			cam.transform.localPosition = new Vector3(0, 3, -4);
 			cam.tag = "MainCamera";
 			Add<Camera>(cam);
-			Add<MeshRenderer>(z);
-			Add<BoxCollider>(z, c => { c.center = new Vector3(0, 0.75f, 0); c.size = new Vector3(0.8f, 1.5f, 0.8f); });
+			GameObject body = Obj("Body", z);
+			body.transform.localPosition = new Vector3(0, 0.75f, 0);
+			Add<MeshRenderer>(body);
+			Add<BoxCollider>(body, c => c.size = new Vector3(0.8f, 1.5f, 0.8f));
 			GameObject head = Obj("Head", z);
 			head.transform.localPosition = new Vector3(0, 1.75f, 0);
 			Add<BoxCollider>(head, c => c.size = new Vector3(0.4f, 0.4f, 0.4f));

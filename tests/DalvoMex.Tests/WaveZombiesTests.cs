@@ -1,0 +1,295 @@
+// Issue 10, WaveZombies: waves over the network, the networked zombie, buying, spectating, game over and
+// restart, played through Play's map scene (a second Play process is the other survivor); then the wave
+// bookkeeping they rest on.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Play;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DalvoMex.Tests
+{
+	public class WaveZombiesTests
+	{
+		const string Map = "Canyon";
+		const string Hud = "IngameUI/WaveModeUI/WaveHUD/";
+		const string Login = "click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Asia\nwait 2\nclick LoadoutPanel/Pistol\n";
+
+		// ---- helpers ----
+
+		static string Run(string command) => TestHost.Run(command);
+		static string Text(string path) => Host.Find(path).GetComponent<Text>().text;
+		static GameObject Maybe(string path) { try { return Host.Find(path); } catch (Exception) { return null; } }
+		static bool Active(string path) { GameObject go = Maybe(path); return go != null && go.activeInHierarchy; }
+		static RoomMultiplayerMenu Match => RoomMultiplayerMenu.instance;
+		static MultiplayerWaveManager Waves => MultiplayerWaveManager.instance;
+		static MultiplayerWaveZombie[] Zombies() => UnityEngine.Object.FindObjectsOfType<MultiplayerWaveZombie>();
+
+		/// <summary>A guest in the Asia lobby of a fresh game, the relay running.</summary>
+		static void Lobby()
+		{
+			TestHost.PhotonRelay();
+			if (PhotonNetwork.connected)
+				PhotonNetwork.Disconnect();
+			TestHost.Boot();
+			Run("click AgreeButton");
+			Run("click FirstMenu/PlayAsGuest");
+			Run("click Regions/Asia");
+			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby");
+			Run("click LoadoutPanel/Pistol");
+		}
+
+		/// <summary>Creates a WaveZombies room in the lobby's Create panel (max players one step down: 3).</summary>
+		static void Create(int zombiesPerPlayer = 4)
+		{
+			Lobby();
+			Run("click Menu/Create");
+			Run("click Modes/WaveZombies");
+			Run("click WaveMaxPlayers/Previous");
+			ConnectMenu.instance.maxAi = zombiesPerPlayer;
+			Run("type MatchName Waves" + Guid.NewGuid().ToString("N").Substring(0, 6));
+			Run("click CreatePanel/CreateRoom");
+			TestHost.WaitUntil(() => Run("scene") == Map && Waves && Match && PhotonNetwork.isMasterClient, "the map");
+		}
+
+		/// <summary>The other survivor: a Play process that joins from the Find list, then runs the commands.</summary>
+		static Process Other(string commands, out StringWriter output)
+		{
+			Process p = TestHost.SecondGame(Login + "click Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
+			TestHost.WaitUntil(() => PhotonNetwork.room.playerCount == 2, "the other player", 30);
+			return p;
+		}
+
+		static string Finish(Process other, StringWriter output)
+		{
+			Assert.True(other.WaitForExit(60000), "the other player did not finish");
+			other.WaitForExit();
+			lock (output) return output.ToString();
+		}
+
+		/// <summary>The master's waves from now on: one a size.</summary>
+		static void SetWaves(params int[] sizes) => Waves.zombieWaves = WaveZombies.Waves(Waves.zombieWaves[0].spawnPoints, sizes);
+
+		/// <summary>Shortens the countdown to about a second and waits for the wave to bring the local player in.</summary>
+		static void StartWave()
+		{
+			Waves.timeBetweenWaves = (int)Math.Round(PhotonNetwork.time - Waves.lastTimeWaveEnded) + 1;
+			TestHost.WaitUntil(() => Match.Player && Zombies().Length > 0, "the wave");
+		}
+
+		static PlayerNetworkController OtherBody() =>
+			UnityEngine.Object.FindObjectsOfType<PlayerNetworkController>().FirstOrDefault(p => !p.photonView.isMine && !p.GetComponent<PlayerDamage>().dead);
+
+		/// <summary>The only zombie stands still five metres before the player, who aims at its head (or body) and fires until it dies.</summary>
+		static void ShootZombie(bool head)
+		{
+			MultiplayerWaveZombie z = Zombies().Single();
+			z.speed = 0;
+			Transform me = Match.Player.transform;
+			z.transform.position = me.position + me.forward * 5;
+			while (z)
+			{
+				int health = z.health;
+				Run("look WaveZombie(Clone)/" + (head ? "Head" : "Body"));
+				Run("key fire");
+				TestHost.WaitUntil(() => !z || z.health < health, "the hit", 5);
+				Host.Frames(0.35f);
+			}
+		}
+
+		static void Kill(GameObject body, PhotonPlayer attacker = null) => body.GetComponent<PlayerDamage>().TotalDamage(1000, attacker);
+
+		// ---- the jobs ----
+
+		[Fact]
+		public void AWaveRoomCountsDownThenTheFirstWaveBringsEveryoneInAsHumans()
+		{
+			Create();
+			Assert.Equal("WaveZombies", PhotonNetwork.room.customProperties["GameMode"]);
+			Assert.Equal(3, PhotonNetwork.room.maxPlayers);
+			Assert.Matches(@"^The next wave begins in \d+ seconds\.$", Text(Hud + "Countdown"));
+			Assert.True(Active("InitalCharacterChooserZombies/TeamHumans") && Match.Player == null);
+
+			Process other = Other("wait 5\nshow", out StringWriter output);
+			StartWave();
+			Assert.Equal("Humans", PhotonNetwork.player.customProperties["TeamName"]);
+			TestHost.WaitUntil(() => OtherBody(), "the other survivor");
+			Assert.False(Active("InitalCharacterChooserZombies/TeamHumans") || Active(Hud + "Countdown"));
+			Assert.Contains("Survivors alive: 2", Finish(other, output));
+		}
+
+		[Fact]
+		public void ZombiesSpawnAtTheWavePointsUpToTheCapChaseTheNearestSurvivorAndHurtHim()
+		{
+			Create(zombiesPerPlayer: 1);
+			SetWaves(3, 1);
+			StartWave();
+			MultiplayerWaveZombie z = Zombies().Single();
+			Assert.Contains(Waves.zombieWaves[0].spawnPoints, p => Vector3.Distance(p.position, z.transform.position) < 1);
+			Assert.Equal("Ai remaining: 3", Text(Hud + "AiRemaining"));
+			Assert.Equal("Wave#: 1/2", Text(Hud + "CurrentWave"));
+			Host.Frames(1);
+			Assert.Single(Zombies());
+
+			PlayerDamage me = Match.Player.GetComponent<PlayerDamage>();
+			float far = Vector3.Distance(z.transform.position, me.transform.position);
+			z.speed = 15;
+			TestHost.WaitUntil(() => me.hp < 100, "the zombie's bite");
+			Assert.True(Vector3.Distance(z.transform.position, me.transform.position) < Math.Min(far, 2.5f));
+		}
+
+		[Fact]
+		public void KillingAZombieRemovesItEverywherePaysTheKillerAndTheNextWaveBringsTheDeadBack()
+		{
+			Create(zombiesPerPlayer: 1);
+			SetWaves(1, 1);
+			Process other = Other("wait 9\nshow", out StringWriter output);
+			StartWave();
+			TestHost.WaitUntil(() => OtherBody(), "the other survivor");
+			Host.Frames(0.1f);
+			Kill(OtherBody().gameObject, PhotonNetwork.player);
+			TestHost.WaitUntil(() => !OtherBody() && Waves.aiAlive.Count == 1, "the other's death");
+
+			int zombieKills = Authentication.instance.MyAccount.KillZombieSp;
+			ShootZombie(head: true);
+			Assert.Equal("+$130<color=red> HEADSHOT !!!</color>", Text("IngameUI/HUD/ExpForKill"));
+			Assert.Equal("Upgrade points: 1130", Text("IngameUI/HUD/UpgradePoints"));
+			Assert.Equal(1, PhotonNetwork.player.customProperties["Kills"]);
+			Assert.Equal(zombieKills + 1, Authentication.instance.MyAccount.KillZombieSp);
+
+			// The wave is spent: the next countdown, and the dead survivor is back.
+			TestHost.WaitUntil(() => Active(Hud + "Countdown") && OtherBody(), "the next wave");
+			Assert.Equal("Wave#: 2/2", Text(Hud + "CurrentWave"));
+			Assert.Equal("Kills: 1", Text(Hud + "Kills"));
+			Assert.Contains("Survivors alive: 2", Finish(other, output));
+		}
+
+		[Fact]
+		public void ShopsOpenWithESellGunsAmmoAndHealthForUpgradePointsAndTabClosesThem()
+		{
+			Create();
+			StartWave();
+			Host.Frames(1.2f);
+			Run("look GunShop");
+			Run("key e");
+			Assert.True(Active("IngameUI/BuyGunMenu") && Match.isPaused);
+			Run("click BuyGunMenu/Slots/Shotgun");
+			Assert.Equal("Upgrade points: 450", Text("IngameUI/HUD/UpgradePoints"));
+			Assert.Contains(ConnectMenu.instance.Loadout, w => w.Name == "Shotgun");
+			Assert.Contains(Match.Player.GetComponentInChildren<WeaponManager>().allWeapons, w => w.weaponName == "Shotgun");
+			Run("click BuyGunMenu/Slots/Uzi");
+			Assert.Equal("You need $700 to buy a Uzi", Text("FeedbackCanvas/FeedbackObj/FeedbackText"));
+			Run("key tab");
+			Assert.False(Active("IngameUI/BuyGunMenu") || Match.isPaused);
+
+			PlayerDamage me = Match.Player.GetComponent<PlayerDamage>();
+			me.TotalDamage(60);
+			TestHost.WaitUntil(() => me.hp == 40, "the wound");
+			Run("look HealthAndAmmoShop");
+			Run("key e");
+			Run("click BuyMenu/BuyHp");
+			Assert.Equal(90, me.hp);
+			Run("click BuyMenu/BuyHp");
+			Assert.Equal("You need $200 to buy health", Text("FeedbackCanvas/FeedbackObj/FeedbackText"));
+			Assert.Equal("Upgrade points: 250", Text("IngameUI/HUD/UpgradePoints"));
+			Run("key tab");
+			Assert.False(Active("IngameUI/BuyMenu"));
+		}
+
+		[Fact]
+		public void ADeadSurvivorWatchesTheOthersThenTheZombiesAndTheLastDeathIsGameOverForEveryone()
+		{
+			Create(zombiesPerPlayer: 1);
+			SetWaves(3);
+			Process other = Other("wait 8\nshow", out StringWriter output);
+			StartWave();
+			TestHost.WaitUntil(() => OtherBody(), "the other survivor");
+			Host.Frames(0.1f);
+			GameObject survivor = OtherBody().gameObject;
+
+			Kill(Match.Player);
+			TestHost.WaitUntil(() => Match.Player == null && WaveHumanSpectatorManager.instance.isActiveAndEnabled, "spectating");
+			Assert.True(Active("IngameUI/HumanSpectatorHUD/Title") && survivor.transform.GetChild(0).gameObject.activeSelf);
+			Run("click HumanSpectatorHUD/Switch");
+			Assert.True(survivor.transform.GetChild(0).gameObject.activeSelf);
+			Assert.Equal("Survivors alive: 1", Text(Hud + "SurvivorsAlive"));
+
+			// The other dies last: he watches the zombies; it is game over on both.
+			Kill(survivor, PhotonNetwork.player);
+			TestHost.WaitUntil(() => Match.gameOver, "the game over");
+			Assert.Equal("All survivors are dead.", Text("IngameUI/GameOverUIWave/Result"));
+			string seen = Finish(other, output);
+			Assert.Contains("IngameUI/ZombieSpectatorHUD/Title  \"Spectating the zombies\"", seen);
+			Assert.Contains("All survivors are dead.", seen);
+		}
+
+		[Fact]
+		public void TheLastWaveClearedWinsAndTheRoundStartsAgainTenSecondsLater()
+		{
+			Create();
+			SetWaves(1);
+			StartWave();
+			ShootZombie(head: false);
+			TestHost.WaitUntil(() => Match.gameOver, "the win");
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.clip && a.clip.name == "Sounds/waveWin" && a.isPlaying);
+			Assert.Equal("All waves cleared: the survivors win!", Text("IngameUI/GameOverUIWave/Result"));
+			Assert.Equal("00:10", Text("IngameUI/GameOverUIWave/RestartTimer"));
+			Host.Frames(9.5f);
+			Assert.Equal("Restarting...", Text("IngameUI/GameOverUIWave/RestartTimer"));
+
+			Host.Frames(2f);
+			TestHost.WaitUntil(() => Match && !Match.gameOver && Waves && Waves.isActiveAndEnabled && Active(Hud + "Countdown"), "the new round");
+			Assert.False(Active("IngameUI/GameOverUIWave"));
+			Assert.Equal("Wave#: 1/3", Text(Hud + "CurrentWave"));
+		}
+
+		[Fact]
+		public void WhenTheMasterLeavesTheOtherBecomesMasterAndTheWavesGoOn()
+		{
+			Lobby();
+			Process host = TestHost.SecondGame(Login + "click Menu/Create\nclick Modes/WaveZombies\nclick CreatePanel/CreateRoom\nwait 13\nquit\n", out StringWriter _);
+			Run("click Menu/Find");
+			TestHost.WaitUntil(() => Active("Rooms/MatchSpot(Clone)/Join"), "the host's room", 20);
+			Run("click Rooms/MatchSpot(Clone)/Join");
+			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.Player, "the first wave", 30);
+			Assert.False(PhotonNetwork.isMasterClient);
+
+			TestHost.WaitUntil(() => PhotonNetwork.isMasterClient, "the host's leaving", 20);
+			Assert.True(Active(Hud + "Popup"));
+			Assert.Equal("The host left: this wave starts again.", Text(Hud + "Popup/Text"));
+			Assert.True(Active(Hud + "Countdown"));
+			Run("click Popup/OK");
+			StartWave();
+			Assert.True(Waves.aiAlive.Count > 0 && Zombies().All(z => z.photonView.isMine));
+			host.WaitForExit();
+		}
+
+		// ---- the wave bookkeeping ----
+
+		[Fact]
+		public void AWaveMergesTheEntriesOfOnePrefab()
+		{
+			TestHost.Boot();
+			Resources.Register("Test/Zombie", new GameObject("Zombie"));
+			Resources.Register("Test/Runner", new GameObject("Runner"));
+			Wave w = new Wave("Wave 1", new[] { "{\"prefab\":\"Test/Zombie\",\"numberToSpawn\":3}", "{\"prefab\":\"Test/Runner\",\"numberToSpawn\":1}", "{\"prefab\":\"Test/Zombie\",\"numberToSpawn\":2}" });
+			Assert.Equal(new[] { "Zombie 5", "Runner 1" }, w.Ai.Select(a => a.prefab.name + " " + a.numberToSpawn));
+		}
+
+		[Fact]
+		public void TheCapIsZombiesPerPlayerTimesPlayersAtMost25AndRemainingCountsTheUnspawnedAndTheAlive()
+		{
+			Create(zombiesPerPlayer: 30);
+			SetWaves(30);
+			StartWave();
+			TestHost.WaitUntil(() => Waves.aiAlive.Count == 25, "the cap");
+			Host.Frames(0.5f);
+			Assert.Equal(25, Waves.aiAlive.Count);
+			Assert.Equal(5, Waves.zombieWaves[0].Ai.Sum(a => a.numberToSpawn));
+			Assert.Equal("Ai remaining: 30", Text(Hud + "AiRemaining"));
+		}
+	}
+}
