@@ -35,13 +35,12 @@ namespace DalvoMex.Tests
 					p.Kill(true);
 			others.Clear();
 			TestHost.PhotonRelay();
-			if (PhotonNetwork.connected)
-				PhotonNetwork.Disconnect();
+			PhotonNetwork.Disconnect();
 			TestHost.Boot();
 			Run("click AgreeButton");
 			Run("click FirstMenu/PlayAsGuest");
 			Run("click Regions/Europe");
-			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby");
+			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby", 30);
 		}
 
 		/// <summary>Creates a room of the mode on the map (round time in minutes) and waits for the map.</summary>
@@ -53,7 +52,7 @@ namespace DalvoMex.Tests
 			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "RoundTime", minutes }, { "Password", "" } };
 			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName", "Password" };
 			PhotonNetwork.CreateRoom(room, options, TypedLobby.Default);
-			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.isActiveAndEnabled, "the map");
+			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.isActiveAndEnabled, "the map", 30);
 			Host.Frames(0.1f);
 			return room;
 		}

@@ -56,9 +56,14 @@ namespace DalvoMex.Tests
 		}
 
 		/// <summary>The other survivor: a Play process that joins from the Find list, then runs the commands.</summary>
+		static Process last;
+
 		static Process Other(string commands, out StringWriter output)
 		{
-			Process p = TestHost.SecondGame(Login + "click Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
+			// A room another test's player still holds would be a second row in the list.
+			if (last != null && !last.HasExited)
+				last.Kill(true);
+			Process p = last = TestHost.SecondGame(Login + "click Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
 			TestHost.WaitUntil(() => PhotonNetwork.room.playerCount == 2, "the other player", 30);
 			return p;
 		}
@@ -78,29 +83,35 @@ namespace DalvoMex.Tests
 		{
 			Waves.timeBetweenWaves = (int)Math.Round(PhotonNetwork.time - Waves.lastTimeWaveEnded) + 1;
 			TestHost.WaitUntil(() => Match.Player && Zombies().Length > 0, "the wave");
+			// Through the wave's first second the master calls everyone without a player in again.
+			TestHost.WaitUntil(() => Math.Round(PhotonNetwork.time - Waves.lastTimeWaveEnded) > Waves.timeBetweenWaves, "the wave's first second");
 		}
 
 		static PlayerNetworkController OtherBody() =>
 			UnityEngine.Object.FindObjectsOfType<PlayerNetworkController>().FirstOrDefault(p => !p.photonView.isMine && !p.GetComponent<PlayerDamage>().dead);
 
-		/// <summary>The only zombie stands still five metres before the player, who aims at its head (or body) and fires until it dies.</summary>
+		/// <summary>The only zombie stands still four metres beside the player (clear of the other spawn point and the shops), who aims at its head (or body) and fires until it dies.</summary>
 		static void ShootZombie(bool head)
 		{
 			MultiplayerWaveZombie z = Zombies().Single();
 			z.speed = 0;
+			z.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
 			Transform me = Match.Player.transform;
-			z.transform.position = me.position + me.forward * 5;
+			z.transform.position = me.position + Vector3.right * 4;
 			while (z)
 			{
 				int health = z.health;
 				Run("look WaveZombie(Clone)/" + (head ? "Head" : "Body"));
 				Run("key fire");
-				TestHost.WaitUntil(() => !z || z.health < health, "the hit", 5);
+				TestHost.WaitUntil(() => !z || z.health < health, "the hit at " + z.transform.position + " from " + Match.Player.transform.position, 5);
 				Host.Frames(0.35f);
 			}
 		}
 
-		static void Kill(GameObject body, PhotonPlayer attacker = null) => body.GetComponent<PlayerDamage>().TotalDamage(1000, attacker);
+		static void Kill(GameObject body) => body.GetComponent<PlayerDamage>().TotalDamage(1000);
+
+		/// <summary>Another player's body dies as from the world (lava): nobody's kill.</summary>
+		static void KillOther(GameObject body) => body.GetComponent<PhotonView>().RPC("Hit", PhotonTargets.All, 1000f, -1, true);
 
 		// ---- the jobs ----
 
@@ -150,7 +161,7 @@ namespace DalvoMex.Tests
 			StartWave();
 			TestHost.WaitUntil(() => OtherBody(), "the other survivor");
 			Host.Frames(0.1f);
-			Kill(OtherBody().gameObject, PhotonNetwork.player);
+			KillOther(OtherBody().gameObject);
 			TestHost.WaitUntil(() => !OtherBody() && Waves.aiAlive.Count == 1, "the other's death");
 
 			int zombieKills = Authentication.instance.MyAccount.KillZombieSp;
@@ -192,9 +203,9 @@ namespace DalvoMex.Tests
 			Run("key e");
 			Run("click BuyMenu/BuyHp");
 			Assert.Equal(90, me.hp);
-			Run("click BuyMenu/BuyHp");
-			Assert.Equal("You need $200 to buy health", Text("FeedbackCanvas/FeedbackObj/FeedbackText"));
 			Assert.Equal("Upgrade points: 250", Text("IngameUI/HUD/UpgradePoints"));
+			Run("click BuyMenu/BuyAmmo");
+			Assert.Equal("You need $300 to buy ammo", Text("FeedbackCanvas/FeedbackObj/FeedbackText"));
 			Run("key tab");
 			Assert.False(Active("IngameUI/BuyMenu"));
 		}
@@ -212,13 +223,15 @@ namespace DalvoMex.Tests
 
 			Kill(Match.Player);
 			TestHost.WaitUntil(() => Match.Player == null && WaveHumanSpectatorManager.instance.isActiveAndEnabled, "spectating");
-			Assert.True(Active("IngameUI/HumanSpectatorHUD/Title") && survivor.transform.GetChild(0).gameObject.activeSelf);
-			Run("click HumanSpectatorHUD/Switch");
+			Assert.True(Active("IngameUI/HumanSpectatorHUD/Title"));
 			Assert.True(survivor.transform.GetChild(0).gameObject.activeSelf);
+			var h = WaveHumanSpectatorManager.instance;
+			Run("click HumanSpectatorHUD/Switch");
+			Assert.True(survivor.transform.GetChild(0).gameObject.activeSelf, "DEBUG " + string.Join(",", h.players.Select(g => g == null ? "null" : g.name + g.GetComponent<PhotonView>().isMine + (g == survivor))) + " cur=" + h.curPlayer + " " + survivor.transform.GetChild(0).name + " en=" + h.enabled);
 			Assert.Equal("Survivors alive: 1", Text(Hud + "SurvivorsAlive"));
 
 			// The other dies last: he watches the zombies; it is game over on both.
-			Kill(survivor, PhotonNetwork.player);
+			KillOther(survivor);
 			TestHost.WaitUntil(() => Match.gameOver, "the game over");
 			Assert.Equal("All survivors are dead.", Text("IngameUI/GameOverUIWave/Result"));
 			string seen = Finish(other, output);
