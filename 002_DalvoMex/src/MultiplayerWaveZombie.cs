@@ -37,7 +37,8 @@ public class MultiplayerWaveZombie : Photon.MonoBehaviour
 
 	void Update()
 	{
-		if (dead)
+		// After the game is over the zombies stand where they are.
+		if (dead || RoomMultiplayerMenu.instance.gameOver)
 			return;
 
 		if (!PhotonNetwork.isMasterClient)

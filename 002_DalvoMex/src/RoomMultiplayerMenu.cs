@@ -458,6 +458,8 @@ public class RoomMultiplayerMenu : MonoBehaviour
 	{
 		if (gameOver || !WaveHumanSpectatorManager.instance)
 			return;
+		// A player who left the room took his body along.
+		WaveHumanSpectatorManager.instance.players.RemoveAll(p => p == null);
 		if (SurvivorsLeft())
 			hadSurvivors = true;
 		else if (hadSurvivors)

@@ -107,6 +107,10 @@ public class WeaponManager : MonoBehaviour
 		if (n < 0 || n >= allWeapons.Count || !allWeapons[n] || Busy())
 			return;
 		Select(n);
+		// In a match the grid is marked only when it is built (single player marks it each step).
+		AmmoDisplay hud = AmmoDisplay.instance;
+		if (IsLocal() && hud && hud.mode == AmmoDisplayMode.Player && hud.weaponManager == this && RoomMultiplayerMenu.instance && RoomMultiplayerMenu.instance.isActiveAndEnabled)
+			hud.SetGuns();
 	}
 
 	void Select(int n)

@@ -1,8 +1,9 @@
 // Stand-in for the store asset's helicopter controller: flies the helicopter from the keys
-// (PressedKeyCode) only on the client of its local driver (without one it sinks to the ground), in a plain way: the engine force
+// (PressedKeyCode) only on the client of its local driver, in a plain way: the engine force
 // climbs or sinks it around the hover force, forward/back and strafe keys move it, turn keys
-// yaw it. The rotors spin with the engine force. Space speeds up, Left Ctrl slows down,
-// W/S forward/back, A/D turn, the left/right arrows strafe.
+// yaw it; without a driver its engine is off and it sinks to the ground. The rotors spin with
+// the engine force. Space speeds up, Left Ctrl slows down, W/S forward/back, A/D turn, the
+// left/right arrows strafe.
 using UnityEngine;
 
 public class HelicopterController : MonoBehaviour

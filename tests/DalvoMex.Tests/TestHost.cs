@@ -32,6 +32,7 @@ namespace DalvoMex.Tests
 		public static void Boot(string prefs = null)
 		{
 			Host.RealTime = false;
+			PhotonNetwork.Disconnect(); // a previous test's room would make this game a networked one
 			PlayerPrefs.UseFile(prefs ?? NewPrefs());
 			log = new StringWriter();
 			Console.SetOut(log);

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using Play;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -63,15 +62,19 @@ namespace DalvoMex.Tests
 			UnityEngine.Object.Destroy(mark);
 		}
 
-		/// <summary>The local player walks up to the vehicle and gets in with E.</summary>
-		static VehicleBehaviour GetIn(GameObject vehicle)
+		/// <summary>The local player walks up to the vehicle and presses E; the seat comes back through the relay.</summary>
+		static VehicleBehaviour GetIn(GameObject vehicle, bool seated = true)
 		{
 			WalkUpTo(vehicle);
 			Run("key w 1");
 			Run("key e");
-			Host.Frames(0.3f);
-			return vehicle.GetComponent<VehicleBehaviour>();
+			VehicleBehaviour vb = vehicle.GetComponent<VehicleBehaviour>();
+			if (seated)
+				Seated(vb);
+			return vb;
 		}
+
+		static void Seated(VehicleBehaviour vb) => TestHost.WaitUntil(() => vb.IsBeingDriven && vb.PlayerInside == Match.Player, "the seat", 5);
 
 		/// <summary>Someone of the team in the room as this client sees him, with his player's body at a place.</summary>
 		static PlayerDamage Stranger(string name, string team, Vector3 at)
@@ -129,10 +132,9 @@ namespace DalvoMex.Tests
 			Run("key w 1");
 			Assert.Equal("[E] To Enter", Feedback);
 			Run("key e");
-			Host.Frames(0.3f);
-
 			VehicleBehaviour vb = car.GetComponent<VehicleBehaviour>();
-			Assert.True(vb.IsBeingDriven && vb.PlayerInside == Match.Player && vb.photonView.isMine);
+			Seated(vb);
+			Assert.True(vb.photonView.isMine);
 			Assert.Equal(CameraMode.VehicleChase, VehicleDetector.instance.mode);
 			Assert.Equal(AmmoDisplayMode.Vehicle, AmmoDisplay.instance.mode);
 			Assert.Equal(vb.photonView.viewID, PlayerSync.GetPlayersInVehicle()[Match.Player.GetPhotonView().viewID]);
@@ -251,7 +253,7 @@ namespace DalvoMex.Tests
 			Pitch(9.5f);
 			Run("key mouse 1");
 			Host.Frames(0.2f);
-			Assert.True(!bob || bob.hp <= 0, "Bob's hp " + (bob ? bob.hp : 0));
+			Assert.True(!bob || bob.hp <= 0);
 			Assert.Equal(1, Prop("Kills"));
 			Pitch(-9.5f);
 
@@ -339,9 +341,8 @@ namespace DalvoMex.Tests
 			GameObject zombie = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Ai/Zombie"), car.transform.position + car.transform.forward * 6, Quaternion.identity);
 			AI ai = zombie.GetComponent<AI>();
 			int points = SinglePlayerGameManager.Instance.upgradePoints;
-			Vector3 z0 = zombie.transform.position, c0 = car.transform.position;
 			Run("key w 1.5");
-			Assert.True(ai.health <= 0, "zombie " + z0 + " -> " + (zombie ? zombie.transform.position.ToString() : "gone") + " car " + c0 + " -> " + car.transform.position + " hp " + ai.health);
+			Assert.True(ai.health <= 0);
 			Assert.Equal(points + ai.KillReward, SinglePlayerGameManager.Instance.upgradePoints);
 
 			Run("key e");
@@ -394,13 +395,12 @@ namespace DalvoMex.Tests
 			Enter();
 			Join(0);
 			GameObject car = Vehicle("Car", "Mercenary");
-			VehicleBehaviour vb = GetIn(car);
+			VehicleBehaviour vb = GetIn(car, false);
 			Assert.NotEqual("[E] To Enter", Feedback);
 			Assert.False(vb.IsBeingDriven);
 			Match.AllowVehicleStealing = true;
 			Run("key e");
-			Host.Frames(0.3f);
-			Assert.True(vb.IsBeingDriven && vb.PlayerInside == Match.Player);
+			Seated(vb);
 		}
 
 		[Fact]
@@ -409,15 +409,14 @@ namespace DalvoMex.Tests
 			Enter();
 			Join(0);
 			Match.ActiveVehicles.Add(new VehicleKind { name = "Car", actor = new GameObject("MyOtherCar") });
-			VehicleBehaviour vb = GetIn(Vehicle("Car", "SWAT"));
+			VehicleBehaviour vb = GetIn(Vehicle("Car", "SWAT"), false);
 			Assert.Equal("Your other Vehicle is still active!", Feedback);
 			Assert.False(vb.IsBeingDriven);
 
 			Match.RemoveActiveVehicle("Car");
 			Host.Frames(1f);
 			Run("key e");
-			Host.Frames(0.3f);
-			Assert.True(vb.IsBeingDriven);
+			Seated(vb);
 			Assert.Same(vb.kind, Match.ActiveVehicles.Single());
 		}
 

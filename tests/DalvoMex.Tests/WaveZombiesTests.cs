@@ -12,8 +12,15 @@ using Xunit;
 
 namespace DalvoMex.Tests
 {
-	public class WaveZombiesTests
+	public class WaveZombiesTests : IDisposable
 	{
+		/// <summary>Leaves the room, so no later test finds itself still in a WaveZombies room.</summary>
+		public void Dispose()
+		{
+			if (PhotonNetwork.connected)
+				PhotonNetwork.Disconnect();
+		}
+
 		const string Map = "Canyon";
 		const string Hud = "IngameUI/WaveModeUI/WaveHUD/";
 		const string Login = "click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Asia\nwait 2\nclick LoadoutPanel/Pistol\n";
@@ -79,12 +86,13 @@ namespace DalvoMex.Tests
 		static void SetWaves(params int[] sizes) => Waves.zombieWaves = WaveZombies.Waves(Waves.zombieWaves[0].spawnPoints, sizes);
 
 		/// <summary>Shortens the countdown to about a second and waits for the wave to bring the local player in.</summary>
-		static void StartWave()
+		static void StartWave(bool pastFirstSecond = true)
 		{
 			Waves.timeBetweenWaves = (int)Math.Round(PhotonNetwork.time - Waves.lastTimeWaveEnded) + 1;
 			TestHost.WaitUntil(() => Match.Player && Zombies().Length > 0, "the wave");
 			// Through the wave's first second the master calls everyone without a player in again.
-			TestHost.WaitUntil(() => Math.Round(PhotonNetwork.time - Waves.lastTimeWaveEnded) > Waves.timeBetweenWaves, "the wave's first second");
+			if (pastFirstSecond)
+				TestHost.WaitUntil(() => Math.Round(PhotonNetwork.time - Waves.lastTimeWaveEnded) > Waves.timeBetweenWaves, "the wave's first second");
 		}
 
 		static PlayerNetworkController OtherBody() =>
@@ -137,9 +145,9 @@ namespace DalvoMex.Tests
 		{
 			Create(zombiesPerPlayer: 1);
 			SetWaves(3, 1);
-			StartWave();
+			StartWave(pastFirstSecond: false);
 			MultiplayerWaveZombie z = Zombies().Single();
-			Assert.Contains(Waves.zombieWaves[0].spawnPoints, p => Vector3.Distance(p.position, z.transform.position) < 1);
+			Assert.Contains(Waves.zombieWaves[0].spawnPoints, p => Vector3.Distance(p.position, z.transform.position) < 0.5f);
 			Assert.Equal("Ai remaining: 3", Text(Hud + "AiRemaining"));
 			Assert.Equal("Wave#: 1/2", Text(Hud + "CurrentWave"));
 			Host.Frames(1);
@@ -225,9 +233,8 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => Match.Player == null && WaveHumanSpectatorManager.instance.isActiveAndEnabled, "spectating");
 			Assert.True(Active("IngameUI/HumanSpectatorHUD/Title"));
 			Assert.True(survivor.transform.GetChild(0).gameObject.activeSelf);
-			var h = WaveHumanSpectatorManager.instance;
 			Run("click HumanSpectatorHUD/Switch");
-			Assert.True(survivor.transform.GetChild(0).gameObject.activeSelf, "DEBUG " + string.Join(",", h.players.Select(g => g == null ? "null" : g.name + g.GetComponent<PhotonView>().isMine + (g == survivor))) + " cur=" + h.curPlayer + " " + survivor.transform.GetChild(0).name + " en=" + h.enabled);
+			Assert.True(survivor.transform.GetChild(0).gameObject.activeSelf);
 			Assert.Equal("Survivors alive: 1", Text(Hud + "SurvivorsAlive"));
 
 			// The other dies last: he watches the zombies; it is game over on both.
