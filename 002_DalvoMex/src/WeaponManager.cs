@@ -29,7 +29,7 @@ public class WeaponManager : MonoBehaviour
 			i = this;
 
 		// Out of a room the local player's team decides the HUD and the hands' animations.
-		if (PhotonNetwork.room == null && PhotonNetwork.player.customProperties["TeamName"] == null)
+		if (PhotonNetwork.room == null)
 		{
 			bool zombie = ConnectMenu.instance && ConnectMenu.instance.enemyType == "ImZombie";
 			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "TeamName", zombie ? "Zombies" : "Humans" } });

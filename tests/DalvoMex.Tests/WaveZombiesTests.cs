@@ -56,15 +56,15 @@ namespace DalvoMex.Tests
 			Run("click Menu/Create");
 			Run("click Modes/WaveZombies");
 			Run("click WaveMaxPlayers/Previous");
-			ConnectMenu.instance.maxAi = zombiesPerPlayer;
+			ConnectMenu.instance.maxAi = zombiesPerPlayer; // the lobby shows it; nothing in the game's code changes it
 			Run("type MatchName Waves" + Guid.NewGuid().ToString("N").Substring(0, 6));
 			Run("click CreatePanel/CreateRoom");
 			TestHost.WaitUntil(() => Run("scene") == Map && Waves && Match && PhotonNetwork.isMasterClient, "the map");
 		}
 
-		/// <summary>The other survivor: a Play process that joins from the Find list, then runs the commands.</summary>
 		static Process last;
 
+		/// <summary>The other survivor: a Play process that joins from the Find list, then runs the commands.</summary>
 		static Process Other(string commands, out StringWriter output)
 		{
 			// A room another test's player still holds would be a second row in the list.
