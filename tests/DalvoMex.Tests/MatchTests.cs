@@ -29,11 +29,7 @@ namespace DalvoMex.Tests
 		/// <summary>A guest in the lobby of a fresh game, the relay running.</summary>
 		static void Lobby()
 		{
-			// A second game left from a failed test would keep its room in the lobby's list.
-			foreach (Process p in others)
-				if (!p.HasExited)
-					p.Kill(true);
-			others.Clear();
+			TestHost.EndSecondGames();
 			TestHost.PhotonRelay();
 			PhotonNetwork.Disconnect();
 			TestHost.Boot();
@@ -58,18 +54,10 @@ namespace DalvoMex.Tests
 		}
 
 		/// <summary>The other player: a Play process that joins the room from the lobby's Find list, then runs the commands.</summary>
-		static readonly System.Collections.Generic.List<Process> others = new System.Collections.Generic.List<Process>();
-
 		static Process Other(string commands, out StringWriter output)
 		{
-			return Track(TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 2\n" +
-				"click LoadoutPanel/Pistol\nclick Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output));
-		}
-
-		static Process Track(Process p)
-		{
-			others.Add(p);
-			return p;
+			return TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 2\n" +
+				"click LoadoutPanel/Pistol\nclick Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
 		}
 
 		static string Finish(Process other, StringWriter output)

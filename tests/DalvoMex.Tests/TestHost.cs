@@ -19,7 +19,7 @@ namespace DalvoMex.Tests
 	{
 		public static readonly string Root = FindRoot();
 		static readonly string Temp = Directory.CreateTempSubdirectory("dalvomex-tests").FullName;
-		static readonly List<Process> children = new List<Process>();
+		static readonly List<Process> children = new List<Process>(), secondGames = new List<Process>();
 		static string accountProxy, photonServer;
 		static StringWriter log;
 
@@ -118,7 +118,16 @@ namespace DalvoMex.Tests
 			File.WriteAllText(file, script);
 			StringWriter sw = output = new StringWriter();
 			Process p = Start(Dll("002_DalvoMex/Play", "Play"), "--script " + file, NewPrefs(), sw);
+			secondGames.Add(p);
 			return p;
+		}
+
+		/// <summary>Ends the second games still running (a failed test's room would stay in the lobby's list).</summary>
+		public static void EndSecondGames()
+		{
+			foreach (Process p in secondGames)
+				Kill(p);
+			secondGames.Clear();
 		}
 
 		static Process Start(string dll, string args, string prefs = null, StringWriter output = null)

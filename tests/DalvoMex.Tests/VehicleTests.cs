@@ -25,6 +25,7 @@ namespace DalvoMex.Tests
 		/// <summary>Creates a room of the mode on the map as a guest (the master) and waits for the map.</summary>
 		static string Enter(string mode = "TDM")
 		{
+			TestHost.EndSecondGames();
 			TestHost.PhotonRelay();
 			if (PhotonNetwork.connected)
 				PhotonNetwork.Disconnect();
