@@ -20,6 +20,7 @@ public class FPScontroller : MonoBehaviour
 
 	CharacterController controller;
 	PhotonView view;
+	float fallSpeed;
 
 	void Awake()
 	{
@@ -66,6 +67,13 @@ public class FPScontroller : MonoBehaviour
 		Vector3 move = (transform.forward * forward + transform.right * side).normalized * speed;
 
 		controller.Move(move * Time.deltaTime);
-		grounded = true;
+
+		// Falls onto what is below (a player set down above the ground, e.g. beside a vehicle he left).
+		RaycastHit hit;
+		float height = Physics.Raycast(transform.position + Vector3.up * 0.5f, Vector3.down, out hit, 1000f) ? transform.position.y - hit.point.y : 0;
+		grounded = height <= 0.01f;
+		fallSpeed = grounded ? 0 : fallSpeed + 9.81f * Time.deltaTime;
+		if (!grounded)
+			controller.Move(Vector3.down * Mathf.Min(fallSpeed * Time.deltaTime, height));
 	}
 }

@@ -240,6 +240,8 @@ namespace DalvoMex.Tests
 			Assert.True(WeaponManager.i.gameObject.activeInHierarchy);
 			Assert.False(PlayerSync.GetPlayersInVehicle().ContainsKey(Match.Player.GetPhotonView().viewID));
 			Assert.DoesNotContain("Car(Clone)/HUD", TestHost.Show());
+			Host.Frames(1f);
+			Assert.InRange(Match.Player.transform.position.y, -0.05f, 0.05f); // he has come down onto the ground
 		}
 
 		[Fact]
