@@ -455,10 +455,10 @@ namespace DalvoMex.Tests
 
 			Run("click WinScreen/Restart");
 			Run("wait 0.1");
-			MatchClock(35.5);
+			MatchClock(35);
 			SinglePlayerGameManager.Instance.EndGame(true);
 			Wait(0.1f);
-			Assert.Equal(35, PlayerPrefs.GetInt("SpWave best time"));
+			Assert.InRange(PlayerPrefs.GetInt("SpWave best time"), 35, 36); // the game's clock is the wall clock
 		}
 
 		[Fact]
