@@ -455,7 +455,7 @@ namespace DalvoMex.Tests
 
 			Run("click WinScreen/Restart");
 			Run("wait 0.1");
-			MatchClock(35);
+			MatchClock(35.5);
 			SinglePlayerGameManager.Instance.EndGame(true);
 			Wait(0.1f);
 			Assert.InRange(PlayerPrefs.GetInt("SpWave best time"), 35, 36); // the game's clock is the wall clock
