@@ -120,9 +120,10 @@ namespace Play
 			return menu;
 		}
 
-		static GameObject LoginInterfacePanel(GameObject canvas, out LoginInterface li)
+		// Also the lobby's login screen (LobbyInterface screen 11), there named "LoginPanel" and hidden.
+		public static GameObject LoginInterfacePanel(GameObject parent, out LoginInterface li, string name = "LoginInterface", bool active = true)
 		{
-			GameObject panel = Panel("LoginInterface", canvas);
+			GameObject panel = Panel(name, parent, active);
 			Text feedback = Label("Feedback", panel, LoginHelp);
 
 			GameObject main = Panel("Main", panel);

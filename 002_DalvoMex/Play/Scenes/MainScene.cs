@@ -74,7 +74,7 @@ namespace Play
 			Label("Text", li.HowToPlay, "Move with W/A/S/D (Z/Q/S/D), aim with the mouse, fire with the left button, R reloads, 1-9 switch weapons, E enters vehicles.");
 			li.Credits = Panel("Credits", lobby, false);
 			Label("Text", li.Credits, "Made by the game's studio. Thanks for playing!");
-			li.Login = LoginPanel(lobby);
+			li.Login = LoginScene.LoginInterfacePanel(lobby, out LoginInterface _, "LoginPanel", false);
 			li.LoginPrompt = Panel("LoginPrompt", lobby, false);
 			Label("Text", li.LoginPrompt, "Log in with your remembered account?");
 			Button("Yes", li.LoginPrompt, "Yes", () => li.LoginPromptResponed(true));
@@ -311,53 +311,6 @@ namespace Play
 		static void Region(GameObject panel, string name, string region, UnityEngine.Events.UnityAction connect)
 		{
 			Button(name, panel, region, () => { ConnectMenu.instance.ConnectingTo(region); connect(); });
-		}
-
-		// Screen 11: the login form (guests asking for the leaderboards come here).
-		static GameObject LoginPanel(GameObject lobby)
-		{
-			GameObject panel = Panel("LoginPanel", lobby, false);
-			Text feedback = Label("Feedback", panel, LoginScene.LoginHelp);
-			GameObject main = Panel("Main", panel);
-			InputField username = Field("Username", main);
-			InputField password = Field("Password", main);
-			MenuButton("LoginButton", main, "Login", ButtonAction.Login, "login");
-			MenuButton("ShowRegister", main, "Create account", ButtonAction.ShowRegister, "login");
-			MenuButton("ShowRecover", main, "Forgot your password?", ButtonAction.Recover, "login");
-
-			GameObject register = Panel("Register", panel, false);
-			InputField regUser = Field("RegisterUsername", register);
-			InputField regPass = Field("RegisterPassword", register);
-			InputField regConfirm = Field("RegisterPasswordConfirm", register);
-			MenuButton("RegisterButton", register, "Register", ButtonAction.Register, "login");
-			MenuButton("BackToLogin", register, "Back", ButtonAction.GoLoginMain, "login");
-
-			GameObject recover = Panel("Recover", panel, false);
-			Label("Help", recover, LoginScene.RecoverHelp);
-			InputField recUser = Field("RecoverUsername", recover);
-			MenuButton("RecoverButton", recover, "Send", ButtonAction.DoRecover, "login");
-			MenuButton("BackToLogin", recover, "Back", ButtonAction.GoLoginMain, "login");
-
-			GameObject keep = Panel("KeepOrResetStats", panel, false);
-			Label("Text", keep, "This device holds progress of a guest. Keep it on your new account or reset it?");
-			MenuButton("KeepStats", keep, "Keep", ButtonAction.KeepStats, "stats");
-			MenuButton("ResetStats", keep, "Reset", ButtonAction.ResetStats, "stats");
-
-			Add<LoginInterface>(panel, l =>
-			{
-				l.Feedback = feedback;
-				l.Main = main;
-				l.Register = register;
-				l.Recover = recover;
-				l.Username = username;
-				l.Password = password;
-				l.RegisterUsername = regUser;
-				l.RegisterPassword = regPass;
-				l.RegisterPasswordConfirm = regConfirm;
-				l.RecoverUsername = recUser;
-				l.keepOrResetStatsPanel = keep;
-			});
-			return panel;
 		}
 	}
 }
