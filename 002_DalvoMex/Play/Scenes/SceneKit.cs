@@ -133,6 +133,27 @@ namespace Play
 			return go;
 		}
 
+		// A shop the player opens with E, found by its tag.
+		public static T Shop<T>(string name, string tag, GameObject parent, Vector3 position) where T : Component
+		{
+			GameObject shop = Box(name, parent, position, new Vector3(1.5f, 2, 1.5f));
+			shop.tag = tag;
+			return Add<T>(shop);
+		}
+
+		// A slot of the gun shop: buys weapon id for its price.
+		public static void GunSlot(GameObject parent, Weapon weapon, int id, int price)
+		{
+			GameObject slot = Obj(weapon.Name, parent);
+			Add<Image>(slot);
+			Image icon = Picture("Icon", slot, weapon.Icon);
+			Text priceText = Label("Price", slot, "");
+			GameObject lockIcon = Obj("Lock", slot, false);
+			Add<Image>(lockIcon);
+			Add<LevelRequirement>(slot, l => l.Level = weapon.LevelRequired);
+			Add<WeaponSlot>(slot, w => { w.WeaponId = id; w.weaponPrice = price; w.weaponPriceText = priceText; w.Ico = icon; w.Lock = lockIcon; w.selected = Sprite("UI/slotSelected"); w.unselected = Sprite("UI/slot"); w.locked = Sprite("UI/slotLocked"); });
+		}
+
 		// ---- prefabs ----
 		// Makes a GameObject a prefab loadable by path (out of the scene, sent no messages until instantiated).
 		public static GameObject Prefab(string path, GameObject root)

@@ -113,7 +113,7 @@ namespace Play
 			GameObject slots = Panel("Slots", gunMenu);
 			List<Weapon> weapons = GameResources.instance ? GameResources.instance.GameWeapons : PlayerPrefab.Weapons();
 			for (int i = 0; i < weapons.Count; i++)
-				GunSlot(slots, weapons[i], i);
+				GunSlot(slots, weapons[i], i, 250 * (i + 1));
 			Button("Close", gunMenu, "Close", () => SingleplayerBuyGunMenu.Instance.HideMenu());
 
 			GameObject win = Panel("WinScreen", menus, false);
@@ -196,8 +196,8 @@ namespace Play
 				a.waveSpawnPoints = waveSpawns;
 			});
 
-			Shop<SingleplayerBuyHpAndAmmoMenu>("HealthAndAmmoShop", "BuyHealthAndAmmoObject", new Vector3(5, 1, 8)).m_buySound = Clip("Sounds/buy");
-			Shop<SingleplayerBuyGunMenu>("GunShop", "BuyGunObject", new Vector3(-5, 1, 8)).m_buySound = Clip("Sounds/buy");
+			Shop<SingleplayerBuyHpAndAmmoMenu>("HealthAndAmmoShop", "BuyHealthAndAmmoObject", null, new Vector3(5, 1, 8)).m_buySound = Clip("Sounds/buy");
+			Shop<SingleplayerBuyGunMenu>("GunShop", "BuyGunObject", null, new Vector3(-5, 1, 8)).m_buySound = Clip("Sounds/buy");
 			Vehicles.AddToSingleplayerMap(hud);
 
 			// One player spawn a mode; waves have none in the game's code, so the scene holds that player.
@@ -229,26 +229,6 @@ namespace Play
 				list.Add(p.transform);
 			}
 			return list;
-		}
-
-		static T Shop<T>(string name, string tag, Vector3 position) where T : Component
-		{
-			GameObject shop = Box(name, null, position, new Vector3(1.5f, 2, 1.5f));
-			shop.tag = tag;
-			return Add<T>(shop);
-		}
-
-		// A slot of the gun shop: buys weapon id for its price (the Inspector's LevelRequirement).
-		static void GunSlot(GameObject parent, Weapon weapon, int id)
-		{
-			GameObject slot = Obj(weapon.Name, parent);
-			Add<Image>(slot);
-			Image icon = Picture("Icon", slot, weapon.Icon);
-			Text price = Label("Price", slot, "");
-			GameObject lockIcon = Obj("Lock", slot, false);
-			Add<Image>(lockIcon);
-			Add<LevelRequirement>(slot, l => l.Level = weapon.LevelRequired);
-			Add<WeaponSlot>(slot, w => { w.WeaponId = id; w.weaponPrice = 250 * (id + 1); w.weaponPriceText = price; w.Ico = icon; w.Lock = lockIcon; w.selected = Sprite("UI/slotSelected"); w.unselected = Sprite("UI/slot"); w.locked = Sprite("UI/slotLocked"); });
 		}
 
 		static List<Wave> Waves(string prefab, string what)

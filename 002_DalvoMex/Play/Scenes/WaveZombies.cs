@@ -56,7 +56,7 @@ namespace Play
 			GameObject slots = Panel("Slots", gunMenu);
 			List<Weapon> weapons = GameResources.instance.GameWeapons.Count > 0 ? GameResources.instance.GameWeapons : PlayerPrefab.Weapons();
 			for (int i = 0; i < weapons.Count; i++)
-				GunSlot(slots, weapons[i], i);
+				GunSlot(slots, weapons[i], i, 100 + 150 * i);
 
 			SpectatorHud(ui.Find("HumanSpectatorHUD").gameObject, "Spectating the survivors", () => WaveHumanSpectatorManager.instance.Switch());
 			SpectatorHud(ui.Find("ZombieSpectatorHUD").gameObject, "Spectating the zombies", () => WaveZombieSpectatorManager.instance.Switch());
@@ -116,26 +116,6 @@ namespace Play
 				m.attackSound = Clip("Sounds/zombieAttack");
 			});
 			return z;
-		}
-
-		static T Shop<T>(string name, string tag, GameObject map, Vector3 position) where T : Component
-		{
-			GameObject shop = Box(name, map, position, new Vector3(1.5f, 2, 1.5f));
-			shop.tag = tag;
-			return Add<T>(shop);
-		}
-
-		// A slot of the gun shop: buys weapon id for its price.
-		static void GunSlot(GameObject parent, Weapon weapon, int id)
-		{
-			GameObject slot = Obj(weapon.Name, parent);
-			Add<Image>(slot);
-			Image icon = Picture("Icon", slot, weapon.Icon);
-			Text price = Label("Price", slot, "");
-			GameObject lockIcon = Obj("Lock", slot, false);
-			Add<Image>(lockIcon);
-			Add<LevelRequirement>(slot, l => l.Level = weapon.LevelRequired);
-			Add<WeaponSlot>(slot, w => { w.WeaponId = id; w.weaponPrice = 100 + 150 * id; w.weaponPriceText = price; w.Ico = icon; w.Lock = lockIcon; w.selected = Sprite("UI/slotSelected"); w.unselected = Sprite("UI/slot"); w.locked = Sprite("UI/slotLocked"); });
 		}
 
 		static void SpectatorHud(GameObject hud, string title, UnityEngine.Events.UnityAction next)
