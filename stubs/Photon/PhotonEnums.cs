@@ -1,4 +1,4 @@
-// Stand-in for the PUN client library's enums and attribute: PhotonTargets, CloudRegionCode, ClientState, PeerState, DisconnectCause, PunRPC.
+// Stand-in for the PUN client library's enums and attribute: PhotonTargets, CloudRegionCode, ClientState, DisconnectCause, PunRPC.
 using System;
 
 public enum PhotonTargets
@@ -50,30 +50,6 @@ public enum ClientState
 	ConnectedToNameServer,
 	DisconnectingFromNameServer,
 	Authenticating
-}
-
-public enum PeerState
-{
-	Uninitialized,
-	PeerCreated,
-	Connecting,
-	Connected,
-	Queued,
-	Authenticated,
-	JoinedLobby,
-	DisconnectingFromMasterserver,
-	ConnectingToGameserver,
-	ConnectedToGameserver,
-	Joining,
-	Joined,
-	Leaving,
-	DisconnectingFromGameserver,
-	ConnectingToMasterserver,
-	ConnectedComingFromGameserver,
-	QueuedComingFromGameserver,
-	Disconnecting,
-	Disconnected,
-	ConnectedToMaster
 }
 
 public enum DisconnectCause

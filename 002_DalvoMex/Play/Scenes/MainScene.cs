@@ -140,22 +140,7 @@ namespace Play
 				{
 					if (c.team != team)
 						continue;
-					GameObject tile = Obj(c.prefab, grid);
-					Image ico = Add<Image>(tile);
-					GameObject lockIcon = Picture("Lock", tile, Sprite("UI/lock")).gameObject;
-					CharacterSelect s = Add<CharacterSelect>(tile, cs =>
-					{
-						cs.characterPrefab = Prefab("Lobby/" + c.prefab, Obj(c.prefab));
-						cs.characterTeam = team;
-						cs.isDefault = c.isDefault;
-						cs.levelReq = c.level;
-						cs.selected = Sprite("Characters/selected");
-						cs.unselected = Sprite("Characters/unselected");
-						cs.locked = Sprite("Characters/locked");
-						cs.Ico = ico;
-						cs.Lock = lockIcon;
-					});
-					Add<Button>(tile).onClick.AddListener(s.Select);
+					MultiplayerMapScene.CharacterTile(grid, c, Prefab("Lobby/" + c.prefab, Obj(c.prefab)));
 				}
 			}
 			return panel;

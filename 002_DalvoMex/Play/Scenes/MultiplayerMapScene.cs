@@ -282,6 +282,27 @@ namespace Play
 			Add<TeamPicker>(join.gameObject, t => t.TeamID = teamId);
 		}
 
+		// One character tile (also the lobby's): CharacterSelect with its icons, a lock, and a click that selects it.
+		public static void CharacterTile(GameObject grid, (string prefab, int team, int level, bool isDefault) c, GameObject prefab)
+		{
+			GameObject tile = Obj(c.prefab, grid);
+			Image ico = Add<Image>(tile);
+			GameObject lockIcon = Picture("Lock", tile, Sprite("UI/lock")).gameObject;
+			CharacterSelect s = Add<CharacterSelect>(tile, cs =>
+			{
+				cs.characterPrefab = prefab;
+				cs.characterTeam = c.team;
+				cs.isDefault = c.isDefault;
+				cs.levelReq = c.level;
+				cs.selected = Sprite("Characters/selected");
+				cs.unselected = Sprite("Characters/unselected");
+				cs.locked = Sprite("Characters/locked");
+				cs.Ico = ico;
+				cs.Lock = lockIcon;
+			});
+			Add<Button>(tile).onClick.AddListener(s.Select);
+		}
+
 		// A panel of character tiles (panel / Grid / tile: CharacterSelect looks four levels up).
 		static GameObject Tiles(GameObject parent, string name, int team)
 		{
@@ -291,22 +312,7 @@ namespace Play
 			{
 				if (c.team != team)
 					continue;
-				GameObject tile = Obj(c.prefab, grid);
-				Image ico = Add<Image>(tile);
-				GameObject lockIcon = Picture("Lock", tile, Sprite("UI/lock")).gameObject;
-				Add<CharacterSelect>(tile, s =>
-				{
-					s.characterPrefab = Resources.Load(c.prefab) as GameObject;
-					s.characterTeam = team;
-					s.isDefault = c.isDefault;
-					s.levelReq = c.level;
-					s.selected = Sprite("Characters/selected");
-					s.unselected = Sprite("Characters/unselected");
-					s.locked = Sprite("Characters/locked");
-					s.Ico = ico;
-					s.Lock = lockIcon;
-				});
-				Add<Button>(tile).onClick.AddListener(tile.GetComponent<CharacterSelect>().Select);
+				CharacterTile(grid, c, Resources.Load(c.prefab) as GameObject);
 			}
 			return panel;
 		}
