@@ -54,7 +54,7 @@ public class Bullet : MonoBehaviour
 			{
 				// A spawn shield stops the other team's shots; other triggers let them through.
 				SpawnProtection shield = hit.collider.GetComponent<SpawnProtection>();
-				if (!shield || PhotonNetwork.room == null || shield.Team == MyTeam())
+				if (!shield || PhotonNetwork.room == null || shield.Team == WeaponScript.MyTeam())
 					continue;
 				shield.GetHit();
 			}
@@ -66,11 +66,6 @@ public class Bullet : MonoBehaviour
 			return;
 		}
 		transform.position += transform.forward * step;
-	}
-
-	static string MyTeam()
-	{
-		return PhotonNetwork.player.customProperties["TeamName"] as string;
 	}
 
 	/// <summary>
@@ -93,8 +88,12 @@ public class Bullet : MonoBehaviour
 			{
 				VehicleBehaviour vb = vd.GetComponent<VehicleBehaviour>();
 				HelicopterBehaviour hb = vd.GetComponent<HelicopterBehaviour>();
-				string team = vb ? vb.teamName : hb ? hb.teamName : null;
-				if (RoomMultiplayerMenu.instance.gameMode == "DM" || team != MyTeam())
+				string team = null;
+				if (vb)
+					team = vb.teamName;
+				else if (hb)
+					team = hb.teamName;
+				if (RoomMultiplayerMenu.instance.gameMode == "DM" || team != WeaponScript.MyTeam())
 					vd.ApplyDamage(damage, PhotonNetwork.player);
 			}
 			return;

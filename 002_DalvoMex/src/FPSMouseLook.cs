@@ -44,7 +44,11 @@ public class FPSMouseLook : MonoBehaviour
 		get
 		{
 			float saved = PlayerPrefs.GetFloat("sensitivity");
-			return Settings.instance ? Settings.instance.Sensitivity : saved != 0 ? Mathf.Clamp(saved, 0.1f, 10) : 3f;
+			if (Settings.instance)
+				return Settings.instance.Sensitivity;
+			if (saved != 0)
+				return Mathf.Clamp(saved, 0.1f, 10);
+			return 3f;
 		}
 	}
 

@@ -63,7 +63,13 @@ public class FPScontroller : MonoBehaviour
 		Walking = forward != 0 || side != 0;
 		Running = Walking && !crouch && !prone && forward > 0 && CFInput.GetKey(KeyCode.LeftShift);
 
-		float speed = prone ? proneSpeed : crouch ? crouchSpeed : Running ? runSpeed : walkSpeed;
+		float speed = walkSpeed;
+		if (prone)
+			speed = proneSpeed;
+		else if (crouch)
+			speed = crouchSpeed;
+		else if (Running)
+			speed = runSpeed;
 		Vector3 move = (transform.forward * forward + transform.right * side).normalized * speed;
 
 		controller.Move(move * Time.deltaTime);

@@ -67,10 +67,10 @@ public class MultiplayerBuyAmmoAndHp : Singleton<MultiplayerBuyAmmoAndHp>
 		if (!player || !Pay(ammoPrice, "ammo"))
 			return;
 
-		foreach (WeaponScript weapon in player.GetComponentInChildren<WeaponManager>().allWeapons)
-		{
-			weapon.RefillAmmo();
-		}
+		SingleplayerBuyAmmo buyAmmo = GetComponent<SingleplayerBuyAmmo>();
+		if (!buyAmmo)
+			buyAmmo = gameObject.AddComponent<SingleplayerBuyAmmo>();
+		buyAmmo.BuyAmmo(player);
 	}
 
 	bool Pay(int price, string what)

@@ -176,8 +176,7 @@ public class MultiplayerWaveZombie : Photon.MonoBehaviour
 
 		if (attackerId == PhotonNetwork.player.ID)
 		{
-			object kills = PhotonNetwork.player.customProperties["Kills"];
-			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "Kills", (kills != null ? (int)kills : 0) + 1 } }, null, false);
+			PlayerDamage.AddToOwnProperty("Kills");
 			if (Authentication.instance)
 				Authentication.instance.MyAccount.KillZombieSp++;
 

@@ -90,7 +90,11 @@ public class PlayerDamage : Photon.MonoBehaviour
 			Authentication.instance.MyAccount.kills++;
 
 			string team = (string)PhotonNetwork.player.customProperties["TeamName"];
-			string key = team == rmm.team_1.teamName ? "Team1Score" : team == rmm.team_2.teamName ? "Team2Score" : null;
+			string key = null;
+			if (team == rmm.team_1.teamName)
+				key = "Team1Score";
+			else if (team == rmm.team_2.teamName)
+				key = "Team2Score";
 			PhotonPlayer victim = photonView.owner;
 			if (key != null && rmm.gameMode != "DM" && (victim == null || team != (string)victim.customProperties["TeamName"]))
 			{
@@ -115,7 +119,7 @@ public class PlayerDamage : Photon.MonoBehaviour
 		}
 	}
 
-	static void AddToOwnProperty(string key)
+	public static void AddToOwnProperty(string key)
 	{
 		object value = PhotonNetwork.player.customProperties[key];
 		PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { key, (value != null ? (int)value : 0) + 1 } }, null, false);

@@ -46,8 +46,10 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		if (transform.childCount > 0)
 			transform.GetChild(0).gameObject.SetActive(false);
 		foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>(true))
+		{
 			if (b is FPScontroller || b is FPSMouseLook || b is CameraBob || b is VehicleDetector || b is WeaponManager || b is AmmoDisplay || b is CharacterAnimation)
 				b.enabled = false;
+		}
 
 		GameObject local = RoomMultiplayerMenu.instance ? RoomMultiplayerMenu.instance.Player : null;
 		if (VehicleDetector.instance && VehicleDetector.instance.transform.root == transform)
@@ -152,7 +154,11 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		Animation anim = body ? body.GetComponent<Animation>() : null;
 		if (anim && body.Animations != null)
 		{
-			AnimationClip clip = kind == (int)WeaponScript.gunType.KNIFE ? body.Animations.knifeHit : kind == (int)WeaponScript.gunType.GRENADE_LAUNCHER ? body.Animations.throwNade : body.Animations.fireStill;
+			AnimationClip clip = body.Animations.fireStill;
+			if (kind == (int)WeaponScript.gunType.KNIFE)
+				clip = body.Animations.knifeHit;
+			else if (kind == (int)WeaponScript.gunType.GRENADE_LAUNCHER)
+				clip = body.Animations.throwNade;
 			if (clip)
 				anim.Play(clip.name);
 		}
@@ -195,7 +201,11 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 	{
 		VehicleBehaviour car = vehicle.GetComponent<VehicleBehaviour>();
 		HelicopterBehaviour heli = vehicle.GetComponent<HelicopterBehaviour>();
-		return car ? car.PlayerInside : heli ? heli.PlayerInside : null;
+		if (car)
+			return car.PlayerInside;
+		if (heli)
+			return heli.PlayerInside;
+		return null;
 	}
 
 	/// <summary>
@@ -227,7 +237,9 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		seat = view.transform;
 		// Ignore Raycast: aim and interaction rays pass through the driven vehicle (exit sets 0).
 		foreach (Transform t in view.GetComponentsInChildren<Transform>(true))
+		{
 			t.gameObject.layer = 2;
+		}
 		ShowBody(false);
 
 		if (!photonView.isMine)
@@ -240,7 +252,9 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		VehicleDetector detector = GetComponentInChildren<VehicleDetector>(true);
 		detector.CurrentVehicle = view.transform;
 		foreach (FPSMouseLook look in GetComponentsInChildren<FPSMouseLook>())
+		{
 			look.enabled = false;
+		}
 		if (car)
 		{
 			car.EnterVehicle();
@@ -255,7 +269,9 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		}
 		GetComponent<CharacterController>().enabled = false;
 		foreach (GameObject go in detector.ObjectsToDisableWhenUsingVehicle)
+		{
 			go.SetActive(false);
+		}
 		WeaponManager weapons = GetComponentInChildren<WeaponManager>();
 		if (weapons)
 			weapons.HideAllWeapons();
@@ -278,7 +294,9 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 	void ShowBody(bool show)
 	{
 		foreach (Renderer r in GetComponentsInChildren<Renderer>())
+		{
 			r.enabled = show;
+		}
 		CharacterController cc = GetComponent<CharacterController>();
 		if (cc && !photonView.isMine)
 			cc.enabled = show;
@@ -298,7 +316,9 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		ShowBody(true);
 		if (photonView.isMine)
 			foreach (FPSMouseLook look in GetComponentsInChildren<FPSMouseLook>(true))
+			{
 				look.enabled = true;
+			}
 	}
 
 	/// <summary>

@@ -107,7 +107,9 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			StartRoundClock();
 
 		foreach (PhotonPlayer p in PhotonNetwork.playerList)
+		{
 			SyncPlayer(p);
+		}
 		if (IngameInterface.instance)
 			IngameInterface.instance.UpdatePlayerCount();
 
@@ -148,8 +150,14 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			return;
 
 		ExitGames.Client.Photon.Hashtable room = PhotonNetwork.room.customProperties;
-		if (room["Team1Score"] != null) team1Score = (int)room["Team1Score"];
-		if (room["Team2Score"] != null) team2Score = (int)room["Team2Score"];
+		if (room["Team1Score"] != null)
+		{
+			team1Score = (int)room["Team1Score"];
+		}
+		if (room["Team2Score"] != null)
+		{
+			team2Score = (int)room["Team2Score"];
+		}
 
 		// The clock runs from the master's "RoundStart"; a round ended here waits for the next one.
 		if (room["RoundStart"] != null && !roundEnded && !gameOver && gameMode != "WaveZombies" && (double)room["RoundStart"] != endedRoundStart)
@@ -200,16 +208,35 @@ public class RoomMultiplayerMenu : MonoBehaviour
 		string clock = Mathf.FloorToInt(roundTimeLeft / 60f).ToString("00") + ":" + Mathf.FloorToInt(roundTimeLeft % 60f).ToString("00");
 		leadingPlayer = LeadingPlayer();
 
-		if (ui.Time) ui.Time.text = clock;
-		if (ui.TimeDM) ui.TimeDM.text = clock;
-		if (ui.TeamAScore) ui.TeamAScore.text = team1Score.ToString();
-		if (ui.TeamBScore) ui.TeamBScore.text = team2Score.ToString();
-		if (ui.BestPlayerScore) ui.BestPlayerScore.text = leadingPlayer;
-		if (ui.BestPlayerKills) ui.BestPlayerKills.text = (playerData.ContainsKey(leadingPlayer) ? playerData[leadingPlayer].kills : 0).ToString();
+		if (ui.Time)
+		{
+			ui.Time.text = clock;
+		}
+		if (ui.TimeDM)
+		{
+			ui.TimeDM.text = clock;
+		}
+		if (ui.TeamAScore)
+		{
+			ui.TeamAScore.text = team1Score.ToString();
+		}
+		if (ui.TeamBScore)
+		{
+			ui.TeamBScore.text = team2Score.ToString();
+		}
+		if (ui.BestPlayerScore)
+		{
+			ui.BestPlayerScore.text = leadingPlayer;
+		}
+		if (ui.BestPlayerKills)
+		{
+			ui.BestPlayerKills.text = (playerData.ContainsKey(leadingPlayer) ? playerData[leadingPlayer].kills : 0).ToString();
+		}
 
 		// The plates over the others carry their name and rank.
 		if (NameplatesHandler.instance)
 			foreach (Nameplate n in NameplatesHandler.instance.NamePlates)
+			{
 				if (n.plateUI && n.plateUI.GetComponent<Text>())
 				{
 					n.plateUI.GetComponent<Text>().text = n.player.name;
@@ -217,6 +244,7 @@ public class RoomMultiplayerMenu : MonoBehaviour
 					if (rank && n.player.customProperties["level"] != null)
 						rank.sprite = GameResources.instance.GetRankSpriteByLevel((int)n.player.customProperties["level"]);
 				}
+			}
 	}
 
 	/// <summary>
@@ -226,8 +254,10 @@ public class RoomMultiplayerMenu : MonoBehaviour
 	{
 		PlayerData best = null;
 		foreach (PlayerData pd in playerData.Values)
+		{
 			if (best == null || pd.kills > best.kills || (pd.kills == best.kills && pd.deaths < best.deaths))
 				best = pd;
+		}
 		return best == null ? "" : best.name;
 	}
 
@@ -306,11 +336,6 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			RemovePlayer(pd);
 	}
 
-	void OnMasterClientSwitched(PhotonPlayer newMaster)
-	{
-		Debug.Log("The master client is now " + newMaster.name);
-	}
-
 	/// <summary>
 	/// The prefab name picked with CharacterSelect for the team (DM uses the Humans pick).
 	/// </summary>
@@ -326,7 +351,11 @@ public class RoomMultiplayerMenu : MonoBehaviour
 		else
 			key = "Team1_SelectedCharacter";
 
-		string fallback = team == "Zombies" ? "_Zombies (1)" : team == team_2.teamName && gameMode == "TDM" ? "_BatGuys (1)" : "_Soldier (1)";
+		string fallback = "_Soldier (1)";
+		if (team == "Zombies")
+			fallback = "_Zombies (1)";
+		else if (team == team_2.teamName && gameMode == "TDM")
+			fallback = "_BatGuys (1)";
 		string name = PlayerPrefs.GetString(key, fallback);
 		return Resources.Load(name) != null ? name : fallback;
 	}
@@ -687,8 +716,10 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			if (waves)
 			{
 				foreach (GameObject zombie in waves.aiAlive)
+				{
 					if (zombie)
 						PhotonNetwork.Destroy(zombie);
+				}
 				PhotonNetwork.RemoveRPCs(waves.GetComponent<PhotonView>());
 			}
 		}

@@ -94,8 +94,16 @@ public class WeaponManager : MonoBehaviour
 			added.canFire = was.canFire;
 			was.canFire = true;
 		}
-		if (SelectedWeapon)
-			Select(added && before.Count > 0 ? allWeapons.IndexOf(added) : at >= 0 ? at : allWeapons.Count > 2 ? 2 : 0);
+		if (!SelectedWeapon)
+			return;
+		if (added && before.Count > 0)
+			Select(allWeapons.IndexOf(added));
+		else if (at >= 0)
+			Select(at);
+		else if (allWeapons.Count > 2)
+			Select(2);
+		else
+			Select(0);
 	}
 
 	/// <summary>

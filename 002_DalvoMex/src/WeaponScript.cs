@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using DalvoMex.Utilities.Unity.Singleton;
 
 /// <summary>
@@ -257,7 +258,7 @@ public class WeaponScript : MonoBehaviour
 		}
 	}
 
-	static string MyTeam()
+	public static string MyTeam()
 	{
 		return PhotonNetwork.player.customProperties["TeamName"] as string;
 	}
@@ -355,7 +356,7 @@ public class WeaponScript : MonoBehaviour
 		Destroy(nade);
 		if (!doDamage)
 			yield break;
-		System.Collections.Generic.List<Transform> done = new System.Collections.Generic.List<Transform>();
+		List<Transform> done = new List<Transform>();
 		foreach (Collider c in Physics.OverlapSphere(at, blastRadius))
 		{
 			Transform root = c.transform.root;

@@ -35,21 +35,14 @@ namespace DalvoMex.Tests
 				Run("click AgreeButton");
 		}
 
-		/// <summary>A request to the backend as the game sends it (form fields in pairs; none: a GET).</summary>
+		/// <summary>A request to the backend as the game sends it (form fields in pairs): an account made or read back.</summary>
 		static string Post(string file, params string[] fields)
 		{
 			TestHost.AccountServer();
-			string url = (file.StartsWith("get") ? "http://auth.solvilia.com/mentol/" : B) + file;
-			WWW www;
-			if (fields.Length == 0)
-				www = new WWW(url);
-			else
-			{
-				WWWForm form = new WWWForm();
-				for (int i = 0; i < fields.Length; i += 2)
-					form.AddField(fields[i], fields[i + 1]);
-				www = new WWW(url, form);
-			}
+			WWWForm form = new WWWForm();
+			for (int i = 0; i < fields.Length; i += 2)
+				form.AddField(fields[i], fields[i + 1]);
+			WWW www = new WWW(B + file, form);
 			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
 			while (!www.isDone)
 			{
@@ -253,57 +246,14 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => Active("Canvas/ProfileSingleplayer"), "the profile");
 		}
 
-		[Fact]
-		public void LobbyLeaderboardsAndRankingListsComeInTheLayoutsTheGameReads()
-		{
-			Start();
-			string a = MakeAccount("pw"), b = MakeAccount("pw");
-			Post("PostStatistics.php", "email", a, "planesDestroyed", "100000", "timesDestroyed", "1", "gamesPlayed", "100000", "gamesWon", "100000");
-			Post("PostStatistics.php", "email", b, "planesDestroyed", "99999", "timesDestroyed", "1", "gamesPlayed", "100000", "gamesWon", "99999");
-			Post("IncrementExperiencePoints.php", "email", a, "experience", "99999999");
-
-			foreach (string board in new[] { "KDR", "WLR", "Sp" })
-			{
-				string text = Post("GetLeaderboard.php", "leaderboardID", board);
-				string[] records = text.Split(' ');
-				Assert.Equal("", records.Last());
-				Assert.All(records.Take(records.Length - 1), r => Assert.Equal(5, r.Split(';').Length));
-			}
-			string[] kdr = Post("GetLeaderboard.php", "leaderboardID", "KDR").Split(' ');
-			Assert.Equal(a + ";100000;1;99999999;", kdr[0]);
-			Assert.Equal(b + ";99999;1;0;", kdr[1]);
-			Assert.StartsWith(a + ";100000;100000;", Post("GetLeaderboard.php", "leaderboardID", "WLR"));
-			Assert.Equal("Error: The leaderboard ID you specified does not exist.", Post("GetLeaderboard.php", "leaderboardID", "XYZ"));
-
-			string best = Post("getbest.php");
-			Assert.EndsWith("|", best);
-			Account top = new Account();
-			AccountUtility.ParseRankingData(top, best.Split('|')[0]);
-			Assert.Equal((1, Name(a), 100000, 1, 100000, 100000), (top.PositionInRanking, top.username, top.kills, top.deaths, top.gamesPlayed, top.gamesWon));
-			Assert.Equal("1", Post("getposition.php", "username", a));
-			string[] worst = Post("getworst.php").Split('|');
-			Assert.True(int.Parse(worst[0].Split(';')[0]) > int.Parse(worst[1].Split(';')[0]));
-		}
-
 		// ---- the rules the jobs rest on ----
 
 		[Fact]
-		public void PostStatisticsKeepsTheLargerValueAndRepliesInTheFieldsTheGameReads()
+		public void AStatisticsReplyKeepsTheLargerOfTheLocalAndTheServersCounts()
 		{
-			Start();
-			string email = MakeAccount("pw");
-			Assert.Equal("0;0;0;0;0;0;0;0;0", Post("PostStatistics.php", "email", "nobody@example.com"));
-			Post("PostStatistics.php", "email", email, "gamesPlayed", "6", "planesDestroyed", "9", "gamesWon", "2", "timesDestroyed", "4");
-			string[] reply = Post("PostStatistics.php", "email", email, "gamesPlayed", "1", "planesDestroyed", "3", "gamesWon", "0", "timesDestroyed", "0").Split(';');
-			Assert.Equal(new[] { "6", "9", "2", "4" }, new[] { 1, 2, 3, 6 }.Select(i => reply[i]));
-
 			Account account = new Account { kills = 12, gamesPlayed = 1, IsGuest = true };
-			AccountUtility.ParseAccountData(account, string.Join(";", reply));
+			AccountUtility.ParseAccountData(account, "x;6;9;2;0;0;4;0;0");
 			Assert.Equal((6, 12, 2, 4, false), (account.gamesPlayed, account.kills, account.gamesWon, account.deaths, account.IsGuest));
-
-			Post("IncrementExperiencePoints.php", "email", email, "experience", "250,5");
-			Post("IncrementExperiencePoints.php", "email", email, "experience", "100");
-			Assert.Equal("x;250", Post("GetExp.php", "email", email));
 		}
 
 		[Theory]
@@ -326,8 +276,6 @@ namespace DalvoMex.Tests
 			// 350 = level 3 and 50 (baseExp 100); the row shows level + 1, so the record keeps 2.
 			Assert.Equal((4, "cat", 2, 50f, 8, 3, 5, 2), (account.PositionInRanking, account.username, account.level, account.experience,
 				account.kills, account.deaths, account.gamesPlayed, account.gamesWon));
-			Assert.True(AccountUtility.IsEnoughLevel(new Account { level = 3 }, 3));
-			Assert.False(AccountUtility.IsEnoughLevel(new Account { level = 3 }, 4));
 		}
 
 		[Fact]

@@ -21,34 +21,16 @@ namespace DalvoMex.Tests
 		static string Popup => Feedback.instance.FeedbackObj.activeInHierarchy ? Feedback.instance.FeedbackText.text : "";
 		static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 6);
 
-		/// <summary>A fresh game at LOGIN (or restarted on the PlayerPrefs file given), the relay running.</summary>
-		static void AtLogin(string prefs = null)
-		{
-			TestHost.PhotonRelay();
-			if (PhotonNetwork.connected)
-				PhotonNetwork.Disconnect();
-			TestHost.Boot(prefs);
-			if (Run("scene") == "Privacy")
-				Run("click AgreeButton");
-		}
+		static void AtLogin(string prefs = null) => TestHost.AtLogin(prefs);
 
-		/// <summary>A guest in the USA lobby.</summary>
-		static void Lobby(string prefs = null)
-		{
-			AtLogin(prefs);
-			Run("click FirstMenu/PlayAsGuest");
-			Run("click Regions/USA");
-			WaitForLobby();
-		}
+		static void Lobby(string prefs = null) => TestHost.Lobby("USA", prefs);
 
-		static void WaitForLobby() =>
-			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main" && LobbyInterface.instance, "the lobby");
+		static void WaitForLobby() => TestHost.WaitForLobby();
 
 		/// <summary>Another player: a guest who makes a room in the USA lobby with the create commands given, then stays a while.</summary>
 		static Process Creator(string create)
 		{
-			return TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/USA\nwait 2\nclick LoadoutPanel/Pistol\n" +
-				"click Menu/Create\n" + create + "\nclick CreateRoom\nwait 25\nquit\n", out StringWriter _);
+			return TestHost.SecondGame(TestHost.GuestInLobby("USA") + "click Menu/Create\n" + create + "\nclick CreateRoom\nwait 25\nquit\n", out StringWriter _);
 		}
 
 		/// <summary>The Join button of the listed room of that name, as a Play path.</summary>

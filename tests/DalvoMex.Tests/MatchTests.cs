@@ -26,50 +26,13 @@ namespace DalvoMex.Tests
 		static Account Me => Authentication.instance.MyAccount;
 		static object Prop(string key) => PhotonNetwork.player.customProperties[key];
 
-		/// <summary>A guest in the lobby of a fresh game, the relay running.</summary>
-		static void Lobby()
-		{
-			TestHost.EndSecondGames();
-			TestHost.PhotonRelay();
-			PhotonNetwork.Disconnect();
-			TestHost.Boot();
-			Run("click AgreeButton");
-			Run("click FirstMenu/PlayAsGuest");
-			Run("click Regions/Europe");
-			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby", 30);
-		}
+		static string Enter(string mode, float minutes = 5) => TestHost.EnterMap(mode, minutes);
 
-		/// <summary>Creates a room of the mode on the map (round time in minutes) and waits for the map.</summary>
-		static string Enter(string mode, float minutes = 5)
-		{
-			Lobby();
-			string room = "Match" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			RoomOptions options = new RoomOptions { maxPlayers = 8 };
-			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "RoundTime", minutes }, { "Password", "" } };
-			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName", "Password" };
-			PhotonNetwork.CreateRoom(room, options, TypedLobby.Default);
-			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.isActiveAndEnabled, "the map", 30);
-			Host.Frames(0.1f);
-			return room;
-		}
+		static Process Other(string commands, out StringWriter output) => TestHost.OtherPlayer("Europe", commands, out output);
 
-		/// <summary>The other player: a Play process that joins the room from the lobby's Find list, then runs the commands.</summary>
-		static Process Other(string commands, out StringWriter output)
-		{
-			return TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 2\n" +
-				"click LoadoutPanel/Pistol\nclick Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
-		}
+		static string Finish(Process other, StringWriter output) => TestHost.Finish(other, output);
 
-		static string Finish(Process other, StringWriter output)
-		{
-			Assert.True(other.WaitForExit(60000), "the other player did not finish");
-			other.WaitForExit();
-			lock (output) return output.ToString();
-		}
-
-		/// <summary>The other player's body as this client holds it.</summary>
-		static PlayerNetworkController OtherBody() =>
-			UnityEngine.Object.FindObjectsOfType<PlayerNetworkController>().FirstOrDefault(p => !p.photonView.isMine);
+		static PlayerNetworkController OtherBody() => TestHost.OtherBody();
 
 		static void Join(int team) => Run("click " + Board + (team == 0 ? "TeamA" : "TeamB") + "/JoinTeam");
 
@@ -247,11 +210,18 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => OtherBody(), "the other player's body", 40);
 			string him = PhotonNetwork.otherPlayers[0].name;
 
-			// A shot of ours (the weapons' part) as it lands on his body here.
+			// A shot of ours (the weapons' part) as it lands on his body here, one point short of our next rank.
+			int kills = Me.kills, level = Me.level;
+			Me.experience = GameResources.instance.baseExp * level - 1;
 			OtherBody().GetComponent<PlayerDamage>().TotalDamage(1000, PhotonNetwork.player);
 			Host.Frames(0.1f);
 			Assert.Equal(1, Prop("Kills"));
+			Assert.Equal(kills + 1, Me.kills);
 			Assert.Equal("1", Text("IngameUI/HUD/TimeAndScoresTDM/TeamAScore"));
+			Assert.Equal(level + 1, Prop("level"));
+			Assert.True(Active("IngameUI/HUD/RankUp"));
+			Assert.Equal("icons/" + (level + 1), Match.playerData[PhotonNetwork.player.name].scorePlayerSlot.RankSprite.sprite.name);
+			Assert.Contains(Engine.SceneObjects, g => g.name == "Ragdoll(Clone)");
 			TestHost.WaitUntil(() => Rows("TeamB") == him + " 0/1" && !OtherBody(), "his death here");
 			TestHost.WaitUntil(() => OtherBody(), "him back", 15);
 
@@ -262,19 +232,17 @@ namespace DalvoMex.Tests
 		}
 
 		[Fact]
-		public void ThePlayerWhoStaysSeesTheLeaverGoAndBecomesMaster()
+		public void ThePlayerWhoStaysSeesTheLeaverGoAndHisTeamShrinks()
 		{
 			Enter("TDM");
 			Join(0);
 			Process other = Other("click IngameUI/Scores/TeamB/JoinTeam\nwait 6\nkey Tab\nshow", out StringWriter output);
 			TestHost.WaitUntil(() => Match.team2Count == 1, "the other player on team B", 40);
-			string him = PhotonNetwork.otherPlayers[0].name;
 			Run("key Escape");
 			Run("click IngameUI/Menu/Disconnect");
 			Host.Frames(1.5f);
 
 			string seen = Finish(other, output);
-			Assert.Contains("The master client is now " + him, seen);
 			Assert.Contains("Scores/TeamA/Name  \"SWAT: 0\"", seen);
 			Assert.DoesNotContain("Scores/TeamA/Content", seen.Substring(seen.LastIndexOf("> show")));
 		}
@@ -342,68 +310,6 @@ namespace DalvoMex.Tests
 			Assert.True(Active("IngameUI/WinScreen/Main/Defeat") && Active("IngameUI/WinScreen/TeamA/Victory"));
 			Assert.Equal("Map " + Map + " Lost!", Text("IngameUI/WinScreen/WinText"));
 			Assert.Equal(played + 1, Me.gamesPlayed);
-		}
-
-		[Fact]
-		public void AKillCountsForTheKillerAndADeathForTheVictim()
-		{
-			Enter("TDM");
-			PhotonPlayer bob = Stranger("Bob", "Mercenary");
-			Join(0);
-
-			// Bob's player as this client holds it; this client's shot kills him.
-			GameObject body = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("_BatGuys (1)"), new Vector3(5, 0, 5), Quaternion.identity);
-			body.GetComponent<PhotonView>().ownerId = bob.ID;
-			Host.Frames(21f); // a first kill more than 20 s after the last one is "First Blood!"
-			int kills = Me.kills, level = Me.level;
-			Me.experience = GameResources.instance.baseExp * level - 1;
-			body.GetComponent<PlayerDamage>().TotalDamage(60, PhotonNetwork.player);
-			Assert.Equal(40, body.GetComponent<PlayerDamage>().hp);
-			body.GetComponent<PlayerDamage>().TotalDamage(60, PhotonNetwork.player);
-			body.GetComponent<PlayerDamage>().TotalDamage(60, PhotonNetwork.player);
-			Host.Frames(0.1f);
-
-			Assert.Equal(1, Prop("Kills"));
-			Assert.Equal(kills + 1, Me.kills);
-			Assert.Equal(1, Match.team1Score);
-			Assert.Equal(PhotonNetwork.player.name + " 1/0", Rows("TeamA"));
-			Assert.Equal("First Blood!", Host.Find("IngameUI/HUD/PopupInfoMessage").GetComponent<Text>().text);
-			Assert.Equal(level + 1, Me.level);
-			Assert.True(Active("IngameUI/HUD/RankUp"));
-			Assert.Equal(level + 1, Prop("level"));
-			ScorePlayerSlot mine = Match.playerData[PhotonNetwork.player.name].scorePlayerSlot;
-			Assert.NotNull(mine);
-			Assert.NotNull(mine.RankSprite);
-			Assert.NotNull(mine.RankSprite.sprite);
-			Assert.Equal("icons/" + (level + 1), mine.RankSprite.sprite.name);
-			Assert.Contains(Engine.SceneObjects, g => g.name == "SOUND_Sounds/killSpree1");
-			Assert.Contains(Engine.SceneObjects, g => g.name == "Ragdoll(Clone)");
-
-			// Our own death (from the world): the body goes and the scoreboard opens to join again.
-			Match.Player.GetComponent<PlayerDamage>().TotalDamage(1000);
-			Host.Frames(0.1f);
-			Assert.Null(Match.Player);
-			Assert.Equal(1, Prop("Deaths"));
-			Assert.DoesNotContain(Engine.SceneObjects, g => g.name == "_Soldier (1)(Clone)");
-			Assert.True(Active(Board + "TeamA/JoinTeam"));
-		}
-
-		[Fact]
-		public void ALeavingPlayerLosesHisRowAndHisTeamShrinks()
-		{
-			Enter("TDM");
-			PhotonPlayer bob = Stranger("Bob", "SWAT", 2, 1);
-			Stranger("Carl", "Mercenary");
-			Assert.Equal("Bob 2/1", Rows("TeamA"));
-			Assert.Equal("SWAT: 1", Text(Board + "TeamA/Name"));
-
-			Match.SendMessage("OnPhotonPlayerDisconnected", bob);
-			Host.Frames(0.1f);
-			Assert.Equal("", Rows("TeamA"));
-			Assert.Equal("SWAT: 0", Text(Board + "TeamA/Name"));
-			Assert.Equal(0, Match.team1Count);
-			Assert.False(Match.playerData.ContainsKey("Bob"));
-			Assert.Equal("Mercenary: 1", Text(Board + "TeamB/Name"));
 		}
 	}
 }

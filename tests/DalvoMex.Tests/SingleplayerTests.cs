@@ -265,14 +265,19 @@ namespace DalvoMex.Tests
 			Assert.True(Health.hp < 100);
 			Assert.Equal(Health.hp.ToString(), Text("HUD/Hp"));
 
-			Health.DoDamage(Health.hp);
+			Health.DoDamage(500);
+			Assert.Equal(0, Health.hp);
+			Assert.True(SinglePlayerGameManager.Instance.gameOver);
 			Assert.True(Sounded("loose"));
+			Health.DoDamage(10);
+			Assert.Equal(0, Health.hp);
 			Wait(3.5f);
 			Assert.False(SinglePlayerGameManager.Instance.roomCam.enabled);
 			Wait(1f);
 			Assert.True(SinglePlayerGameManager.Instance.roomCam.enabled);
 			Assert.True(Active("WinScreen/LooseIcon"));
 			Assert.False(Active("WinScreen/WinIcon"));
+			Assert.Equal(1, Authentication.instance.MyAccount.TotalDeathSp);
 		}
 
 		[Fact]
@@ -496,22 +501,6 @@ namespace DalvoMex.Tests
 			Wait(0.1f);
 			Assert.Equal("Ai remaining: 1", Text("AiRemaining"));
 			Assert.Equal(3, AiSpawner.Instance.zombieWaves.Count);
-		}
-
-		[Fact]
-		public void SinglePlayerDamage_AtZero_StopsAtZero_AndLosesOnce()
-		{
-			Play("Zombies", Find);
-			Health.DoDamage(30);
-			Assert.Equal("70", Text("HUD/Hp"));
-			Health.DoDamage(500);
-			Assert.Equal(0, Health.hp);
-			Assert.True(SinglePlayerGameManager.Instance.gameOver);
-			Assert.False(SinglePlayerGameManager.Instance.wonGame);
-			Health.DoDamage(10);
-			Assert.Equal(0, Health.hp);
-			Wait(4.2f);
-			Assert.Equal(1, Authentication.instance.MyAccount.TotalDeathSp);
 		}
 	}
 }

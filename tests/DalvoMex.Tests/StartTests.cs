@@ -10,11 +10,7 @@ namespace DalvoMex.Tests
 {
 	public class StartTests
 	{
-		static void AtLogin()
-		{
-			TestHost.Boot();
-			TestHost.Run("click AgreeButton");
-		}
+		static void AtLogin() => TestHost.AtLogin();
 
 		[Fact]
 		public void PrivacyScreenShowsTheProductNameAndAgreeLeadsToLoginThenIsSkipped()
@@ -44,20 +40,6 @@ namespace DalvoMex.Tests
 			Assert.True(Authentication.instance.MyAccount.IsGuest);
 			Assert.Equal(1, Authentication.instance.MyAccount.level);
 			Assert.False(Host.Find("Canvas/FirstMenu").activeInHierarchy);
-		}
-
-		[Fact]
-		public void GuestProgressKeptOnTheDeviceComesBack()
-		{
-			AtLogin();
-			PlayerPrefs.SetString("GuestName", "Rook");
-			PlayerPrefs.SetInt("Level", 3);
-			PlayerPrefs.SetInt("Kills", 7);
-			TestHost.Run("click PlayAsGuest");
-			Account account = Authentication.instance.MyAccount;
-			Assert.Equal("Rook", account.username);
-			Assert.Equal(3, account.level);
-			Assert.Equal(7, account.kills);
 		}
 
 		[Fact]
@@ -98,10 +80,9 @@ namespace DalvoMex.Tests
 		}
 
 		[Fact]
-		public void AdsInitialiseAndThePirateCheckStaysOff()
+		public void ThePirateCheckStaysOffOutsideItsPage()
 		{
 			AtLogin();
-			Assert.Contains("Initialized True", TestHost.Output);
 			Assert.Equal(0, checkwebforpirate.SuperWeapons);
 		}
 

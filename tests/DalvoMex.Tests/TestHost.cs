@@ -4,12 +4,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Play;
 using UnityEngine;
 using Xunit;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -38,6 +40,44 @@ namespace DalvoMex.Tests
 			Console.SetOut(log);
 			Host.Boot();
 			Host.Start();
+		}
+
+		/// <summary>A game at the LOGIN scene (a fresh one, or restarted on the PlayerPrefs file given), the relay running.</summary>
+		public static void AtLogin(string prefs = null)
+		{
+			PhotonRelay();
+			Boot(prefs);
+			if (Run("scene") == "Privacy")
+				Run("click AgreeButton");
+		}
+
+		/// <summary>A guest in the region's lobby.</summary>
+		public static void Lobby(string region, string prefs = null)
+		{
+			AtLogin(prefs);
+			Run("click FirstMenu/PlayAsGuest");
+			Run("click Regions/" + region);
+			WaitForLobby();
+		}
+
+		public static void WaitForLobby()
+		{
+			WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main" && LobbyInterface.instance, "the lobby", 30);
+		}
+
+		/// <summary>A room of the mode on the Canyon map (round time in minutes), made by a guest of the Europe lobby, who is its master; waits for the map.</summary>
+		public static string EnterMap(string mode, float minutes = 10)
+		{
+			EndSecondGames();
+			Lobby("Europe");
+			string room = mode + Guid.NewGuid().ToString("N").Substring(0, 8);
+			RoomOptions options = new RoomOptions { maxPlayers = 8 };
+			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", "Canyon" }, { "RoundTime", minutes }, { "Password", "" }, { "Version", 1 } };
+			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName", "Password", "Version" };
+			PhotonNetwork.CreateRoom(room, options, TypedLobby.Default);
+			WaitUntil(() => Run("scene") == "Canyon" && RoomMultiplayerMenu.instance && RoomMultiplayerMenu.instance.isActiveAndEnabled, "the map", 30);
+			Host.Frames(0.1f);
+			return room;
 		}
 
 		public static string NewPrefs()
@@ -120,6 +160,32 @@ namespace DalvoMex.Tests
 			Process p = Start(Dll("002_DalvoMex/Play", "Play"), "--script " + file, NewPrefs(), sw);
 			secondGames.Add(p);
 			return p;
+		}
+
+		/// <summary>The commands that bring another player into the region's lobby as a guest, the pistol in his loadout.</summary>
+		public static string GuestInLobby(string region)
+		{
+			return "click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/" + region + "\nwait 2\nclick LoadoutPanel/Pistol\n";
+		}
+
+		/// <summary>Another player: a guest of the region's lobby who joins the first room of the Find list, then runs the commands.</summary>
+		public static Process OtherPlayer(string region, string commands, out StringWriter output)
+		{
+			return SecondGame(GuestInLobby(region) + "click Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
+		}
+
+		/// <summary>Waits for the other player's script to end; returns what his game printed.</summary>
+		public static string Finish(Process other, StringWriter output)
+		{
+			Assert.True(other.WaitForExit(60000), "the other player did not finish");
+			other.WaitForExit();
+			lock (output) return output.ToString();
+		}
+
+		/// <summary>The other player's body as this client holds it.</summary>
+		public static PlayerNetworkController OtherBody()
+		{
+			return UnityEngine.Object.FindObjectsOfType<PlayerNetworkController>().FirstOrDefault(p => !p.photonView.isMine);
 		}
 
 		/// <summary>Ends the second games still running (a failed test's room would stay in the lobby's list).</summary>

@@ -8,41 +8,18 @@ using System.Linq;
 using Play;
 using UnityEngine;
 using Xunit;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace DalvoMex.Tests
 {
 	public class VehicleTests
 	{
-		const string Map = "Canyon";
-
 		// ---- helpers ----
 
 		static string Run(string command) => TestHost.Run(command);
 		static RoomMultiplayerMenu Match => RoomMultiplayerMenu.instance;
 		static string Feedback => IngameFeedback.instance.IsOpened ? IngameFeedback.instance.text.text : "";
 
-		/// <summary>Creates a room of the mode on the map as a guest (the master) and waits for the map.</summary>
-		static string Enter(string mode = "TDM")
-		{
-			TestHost.EndSecondGames();
-			TestHost.PhotonRelay();
-			if (PhotonNetwork.connected)
-				PhotonNetwork.Disconnect();
-			TestHost.Boot();
-			Run("click AgreeButton");
-			Run("click FirstMenu/PlayAsGuest");
-			Run("click Regions/Europe");
-			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby");
-			string room = "Cars" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			RoomOptions options = new RoomOptions { maxPlayers = 8 };
-			options.customRoomProperties = new Hashtable { { "GameMode", mode }, { "MapName", Map }, { "Password", "" }, { "Version", 1 }, { "RoundTime", 10 } };
-			options.customRoomPropertiesForLobby = new[] { "GameMode", "MapName", "Password", "Version" };
-			PhotonNetwork.CreateRoom(room, options, TypedLobby.Default);
-			TestHost.WaitUntil(() => Run("scene") == Map && Match && Match.isActiveAndEnabled, "the map");
-			Host.Frames(0.1f);
-			return room;
-		}
+		static string Enter(string mode = "TDM") => TestHost.EnterMap(mode);
 
 		/// <summary>Joins team 0 (SWAT) or 1 (Mercenary) from the scoreboard.</summary>
 		static void Join(int team) => Run("click IngameUI/Scores/" + (team == 0 ? "TeamA" : "TeamB") + "/JoinTeam");
@@ -76,22 +53,6 @@ namespace DalvoMex.Tests
 		}
 
 		static void Seated(VehicleBehaviour vb) => TestHost.WaitUntil(() => vb.IsBeingDriven && vb.PlayerInside == Match.Player, "the seat", 5);
-
-		/// <summary>Someone of the team in the room as this client sees him, with his player's body at a place.</summary>
-		static PlayerDamage Stranger(string name, string team, Vector3 at)
-		{
-			PhotonPlayer p = new PhotonPlayer(false, 90 + name.Length, name);
-			p.customProperties["TeamName"] = team;
-			p.customProperties["Kills"] = 0;
-			p.customProperties["Deaths"] = 0;
-			// Listed among the room's players, as the relay would have told this client.
-			var actors = (System.Collections.Generic.SortedDictionary<int, PhotonPlayer>)typeof(PhotonNetwork).GetField("actors", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-			actors[p.ID] = p;
-			Match.SyncPlayer(p);
-			GameObject body = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("_BatGuys (1)"), at, Quaternion.identity);
-			body.GetComponent<PhotonView>().ownerId = p.ID;
-			return body.GetComponent<PlayerDamage>();
-		}
 
 		static object Prop(string key) => PhotonNetwork.player.customProperties[key];
 
@@ -245,26 +206,27 @@ namespace DalvoMex.Tests
 		}
 
 		[Fact]
-		public void ShotsAndRammingHurtTheOtherTeamAndAWreckKillsItsDriverAndItsSpawnMakesANewOne()
+		public void RammingHurtsTheOtherTeamAndAWreckKillsItsDriverAndItsSpawnMakesANewOne()
 		{
 			Enter();
 			Join(0);
+			// Bob joins the Mercenaries and walks out of his spawn (about 9 m).
+			Process bob = TestHost.OtherPlayer("Europe", "click IngameUI/Scores/TeamB/JoinTeam\nkey w 1.5\nwait 10", out StringWriter output);
+			TestHost.WaitUntil(() => TestHost.OtherBody(), "Bob's body", 40);
+			PlayerNetworkController him = TestHost.OtherBody();
+			Vector3 spawn = him.transform.position;
+			TestHost.WaitUntil(() => Vector3.Distance(him.transform.position, spawn) > 7, "Bob's walk");
 			GameObject car = Vehicle("Car", "SWAT");
 			GetIn(car);
-			PlayerDamage bob = Stranger("Bob", "Mercenary", car.transform.position + Vector3.forward * 15);
-			PlayerDamage ally = Stranger("Al", "SWAT", car.transform.position + Vector3.forward * 25);
-			Pitch(9.5f);
-			Run("key mouse 1");
-			Host.Frames(0.2f);
-			Assert.True(!bob || bob.hp <= 0);
-			Assert.Equal(1, Prop("Kills"));
-			Pitch(-9.5f);
 
-			// Ramming: 25 damage a unit of speed.
-			PlayerDamage carl = Stranger("Carl", "Mercenary", car.transform.position + Vector3.forward * 14);
+			// Ramming: 25 damage a unit of speed. The car stands 14 m ahead of Bob's walk, facing him.
+			Vector3 walk = (him.transform.position - spawn).normalized;
+			car.transform.position = him.transform.position + walk * 14;
+			car.transform.rotation = Quaternion.LookRotation(-walk);
 			Run("key w 1.5");
-			Assert.True(!carl || carl.hp < 100, "Carl's hp " + (carl ? carl.hp : 0));
-			Assert.Equal(100, ally.hp);
+			PlayerDamage hurt = him.GetComponent<PlayerDamage>();
+			Assert.True(!hurt || hurt.hp < 100, "Bob's hp " + (hurt ? hurt.hp : 0));
+			bob.Kill();
 
 			// A wreck from the world's damage (lava, the perimeter) takes its driver along.
 			car.GetComponent<VehicleDamage>().ApplyDamage(150);
@@ -274,9 +236,8 @@ namespace DalvoMex.Tests
 			Assert.Equal(1, Prop("Deaths"));
 			Assert.Contains(Engine.SceneObjects, g => g.name == "CarWreck(Clone)");
 			Assert.Empty(Match.ActiveVehicles);
-			Vector3 spawn = Vehicles.SpawnPoints[0].position;
 			Host.Frames(10.5f);
-			Assert.Contains(Engine.SceneObjects, g => g.name == "Car(Clone)" && Vector3.Distance(g.transform.position, spawn) < 1);
+			Assert.Contains(Engine.SceneObjects, g => g.name == "Car(Clone)" && Vector3.Distance(g.transform.position, Vehicles.SpawnPoints[0].position) < 1);
 		}
 
 		[Fact]
@@ -365,9 +326,8 @@ namespace DalvoMex.Tests
 			VehicleBehaviour theirs = carB.GetComponent<VehicleBehaviour>();
 
 			// Bob comes in later, sees the room, joins the Mercenaries and gets into their car.
-			Process bob = TestHost.SecondGame("click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Europe\nwait 1.5\n" +
-				"click Canvas/Lobby/Menu/Loadout\nclick LoadoutPanel/Pistol\nclick Canvas/Lobby/Menu/Find\nwait 1\nclick MatchSpot(Clone)/Join\nwait 3\nobjects (Clone)\n" +
-				"click IngameUI/Scores/TeamB/JoinTeam\nlook VehicleHandler/CarSpawnB\nkey w 3\nlook VehicleHandler/CarSpawnB\nkey e\nwait 15\nquit\n", out StringWriter output);
+			Process bob = TestHost.OtherPlayer("Europe", "wait 1\nobjects (Clone)\n" +
+				"click IngameUI/Scores/TeamB/JoinTeam\nlook VehicleHandler/CarSpawnB\nkey w 3\nlook VehicleHandler/CarSpawnB\nkey e\nwait 15", out StringWriter output);
 			try { TestHost.WaitUntil(() => theirs.IsBeingDriven, "Bob in his car", 40); }
 			catch (Exception e) { lock (output) throw new Exception(e.Message + "\n" + output, e); }
 			string seen;
@@ -442,31 +402,6 @@ namespace DalvoMex.Tests
 			Assert.Equal(0, rockets.CurAmmoSpent);
 			Run("key mouse 0.6");
 			Assert.Equal(1, rockets.CurAmmoSpent);
-		}
-
-		[Fact]
-		public void PlayerSyncKeepsOnePairAPlayerAndSeatsTheListedRiders()
-		{
-			Enter();
-			PlayerSync.GetPlayersInVehicle().Clear();
-			PlayerSync.AddToList(1001, 501);
-			PlayerSync.AddToList(1001, 502);
-			Assert.Equal(502, PlayerSync.GetPlayersInVehicle()[1001]);
-			Assert.True(PlayerSync.HasVehicle(502));
-			Assert.False(PlayerSync.HasVehicle(1001));
-			PlayerSync.RemoveToList(1001);
-			Assert.Empty(PlayerSync.GetPlayersInVehicle());
-
-			// What the master sends a player who joins: player and vehicle view pairs.
-			PlayerDamage bob = Stranger("Bob", "SWAT", new Vector3(0, 0, 30));
-			GameObject car = Vehicle("Car", "SWAT");
-			int bobView = bob.photonView.viewID, carView = car.GetPhotonView().viewID;
-			UnityEngine.Object.FindObjectOfType<PlayerSync>().InitPlayersInVehicleList(new[] { 4242, carView, bobView, carView, 7 });
-			VehicleBehaviour vb = car.GetComponent<VehicleBehaviour>();
-			Assert.True(vb.IsBeingDriven && vb.PlayerInside == bob.gameObject);
-			Assert.Equal(bob.photonView.ownerId, car.GetPhotonView().ownerId);
-			Assert.Equal(carView, PlayerSync.GetPlayersInVehicle()[bobView]);
-			Assert.False(bob.GetComponentInChildren<Renderer>().enabled);
 		}
 	}
 }

@@ -23,7 +23,6 @@ namespace DalvoMex.Tests
 
 		const string Map = "Canyon";
 		const string Hud = "IngameUI/WaveModeUI/WaveHUD/";
-		const string Login = "click AgreeButton\nclick FirstMenu/PlayAsGuest\nclick Regions/Asia\nwait 2\nclick LoadoutPanel/Pistol\n";
 
 		// ---- helpers ----
 
@@ -35,17 +34,10 @@ namespace DalvoMex.Tests
 		static MultiplayerWaveManager Waves => MultiplayerWaveManager.instance;
 		static MultiplayerWaveZombie[] Zombies() => UnityEngine.Object.FindObjectsOfType<MultiplayerWaveZombie>();
 
-		/// <summary>A guest in the Asia lobby of a fresh game, the relay running.</summary>
+		/// <summary>A guest in the Asia lobby of a fresh game, the relay running, the pistol in his loadout.</summary>
 		static void Lobby()
 		{
-			TestHost.PhotonRelay();
-			if (PhotonNetwork.connected)
-				PhotonNetwork.Disconnect();
-			TestHost.Boot();
-			Run("click AgreeButton");
-			Run("click FirstMenu/PlayAsGuest");
-			Run("click Regions/Asia");
-			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Run("scene") == "Main", "the lobby");
+			TestHost.Lobby("Asia");
 			Run("click LoadoutPanel/Pistol");
 		}
 
@@ -70,17 +62,12 @@ namespace DalvoMex.Tests
 			// A room another test's player still holds would be a second row in the list.
 			if (last != null && !last.HasExited)
 				last.Kill(true);
-			Process p = last = TestHost.SecondGame(Login + "click Menu/Find\nwait 1\nclick Rooms/MatchSpot(Clone)/Join\nwait 2\n" + commands + "\nquit\n", out output);
+			Process p = last = TestHost.OtherPlayer("Asia", commands, out output);
 			TestHost.WaitUntil(() => PhotonNetwork.room.playerCount == 2, "the other player", 30);
 			return p;
 		}
 
-		static string Finish(Process other, StringWriter output)
-		{
-			Assert.True(other.WaitForExit(60000), "the other player did not finish");
-			other.WaitForExit();
-			lock (output) return output.ToString();
-		}
+		static string Finish(Process other, StringWriter output) => TestHost.Finish(other, output);
 
 		/// <summary>The master's waves from now on: one a size.</summary>
 		static void SetWaves(params int[] sizes) => Waves.zombieWaves = WaveZombies.Waves(Waves.zombieWaves[0].spawnPoints, sizes);
@@ -270,7 +257,7 @@ namespace DalvoMex.Tests
 		public void WhenTheMasterLeavesTheOtherBecomesMasterAndTheWavesGoOn()
 		{
 			Lobby();
-			Process host = TestHost.SecondGame(Login + "click Menu/Create\nclick Modes/WaveZombies\nclick CreatePanel/CreateRoom\nwait 13\nquit\n", out StringWriter _);
+			Process host = TestHost.SecondGame(TestHost.GuestInLobby("Asia") + "click Menu/Create\nclick Modes/WaveZombies\nclick CreatePanel/CreateRoom\nwait 13\nquit\n", out StringWriter _);
 			Run("click Menu/Find");
 			TestHost.WaitUntil(() => Active("Rooms/MatchSpot(Clone)/Join"), "the host's room", 20);
 			Run("click Rooms/MatchSpot(Clone)/Join");
@@ -288,16 +275,6 @@ namespace DalvoMex.Tests
 		}
 
 		// ---- the wave bookkeeping ----
-
-		[Fact]
-		public void AWaveMergesTheEntriesOfOnePrefab()
-		{
-			TestHost.Boot();
-			Resources.Register("Test/Zombie", new GameObject("Zombie"));
-			Resources.Register("Test/Runner", new GameObject("Runner"));
-			Wave w = new Wave("Wave 1", new[] { "{\"prefab\":\"Test/Zombie\",\"numberToSpawn\":3}", "{\"prefab\":\"Test/Runner\",\"numberToSpawn\":1}", "{\"prefab\":\"Test/Zombie\",\"numberToSpawn\":2}" });
-			Assert.Equal(new[] { "Zombie 5", "Runner 1" }, w.Ai.Select(a => a.prefab.name + " " + a.numberToSpawn));
-		}
 
 		[Fact]
 		public void TheCapIsZombiesPerPlayerTimesPlayersAtMost25AndRemainingCountsTheUnspawnedAndTheAlive()

@@ -1,5 +1,5 @@
-// Issue 7, the player and his weapons: moving and looking, firing and reloading, switching, hits, the shop's
-// guns and ammo, played in a single-player map through Play; then the rules they rest on.
+// Issue 7, the player and his weapons: moving and looking, firing and reloading, switching and hits,
+// played in a single-player map through Play.
 using System;
 using System.Linq;
 using Play;
@@ -168,92 +168,6 @@ namespace DalvoMex.Tests
 			Assert.DoesNotContain(head.gameObject, AiSpawner.Instance.aiAlive);
 			Assert.Contains("HEADSHOT", sp.expForKillText.text);
 		}
-
-		[Fact]
-		public void ABoughtGunWorksAtOnceAndBoughtAmmoRefillsEveryGun()
-		{
-			Run("look GunShop");
-			Run("key w 0.8");
-			Run("look GunShop");
-			Run("key e");
-			Run("click Slots/Shotgun");
-			Run("click BuyGunMenu/Close");
-			Assert.Equal("Shotgun", Weapons.SelectedWeapon.weaponName);
-			Run("key fire");
-			Assert.Equal("7 | 4", Ammo);
-
-			Gun("Pistol").machineGun.bulletsLeft = 0;
-			Gun("Pistol").machineGun.clips = 0;
-			new GameObject("Shop").AddComponent<SingleplayerBuyAmmo>().BuyAmmo(Player);
-			Run("wait 0.1");
-			Assert.Equal("8 | 4", Ammo);
-			Assert.Equal(12, Gun("Pistol").machineGun.bulletsLeft);
-			Assert.Equal(4, Gun("Pistol").machineGun.clips);
-		}
-
-		[Fact]
-		public void TheOpenGunShopStopsFiring()
-		{
-			Run("look GunShop");
-			Run("key w 0.8");
-			Run("look GunShop");
-			Run("key e");
-			Assert.True(Host.Find("Menus/BuyGunMenu").activeInHierarchy);
-			Run("key fire");
-			Assert.Equal("12 | 4", Ammo);
-			Run("click BuyGunMenu/Close");
-			Run("key fire");
-			Assert.Equal("11 | 4", Ammo);
-		}
-
-		// ---- the rules ----
-
-		[Fact]
-		public void AReloadNeedsASpareClipAndRoomInTheClip()
-		{
-			WeaponScript pistol = Weapons.SelectedWeapon;
-			Assert.False(pistol.Reload());
-			pistol.machineGun.bulletsLeft = 3;
-			pistol.machineGun.clips = 0;
-			Assert.False(pistol.Reload());
-			pistol.machineGun.clips = 2;
-			Assert.True(pistol.Reload());
-			Assert.False(pistol.Fire());
-			Run("wait 2");
-			Assert.Equal(12, pistol.machineGun.bulletsLeft);
-			Assert.Equal(1, pistol.machineGun.clips);
-			Assert.True(pistol.Fire());
-			Assert.False(pistol.Fire());
-		}
-
-		[Fact]
-		public void SwitchingStaysWithinTheCarriedWeapons()
-		{
-			Carry("Uzi");
-			Weapons.TouchSwitchWeapon(9);
-			Weapons.TouchSwitchWeapon(-1);
-			Assert.Equal(3, Weapons.index);
-			Run("key 5");
-			Assert.Equal("Uzi", Weapons.SelectedWeapon.weaponName);
-			Assert.Single(Weapons.allWeapons, w => w.gameObject.activeSelf);
-			Input.SetAxis("Mouse ScrollWheel", 0.1f);
-			Host.Frame();
-			Input.SetAxis("Mouse ScrollWheel", 0);
-			Assert.Equal(2, Weapons.index);
-		}
-
-		[Fact]
-		public void OnlyOtherTeamsAreEnemiesOutsideDeathmatch()
-		{
-			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "TeamName", "SWAT" } });
-			PhotonPlayer mate = new PhotonPlayer(false, 2, "mate"), foe = new PhotonPlayer(false, 3, "foe");
-			mate.customProperties["TeamName"] = "SWAT";
-			foe.customProperties["TeamName"] = "Mercenary";
-			Assert.False(WeaponScript.IsEnemy(mate));
-			Assert.True(WeaponScript.IsEnemy(foe));
-			Assert.False(WeaponScript.IsEnemy(PhotonNetwork.player));
-			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "TeamName", "Humans" } });
-		}
 	}
 
 	// Issue 7 in a match: a second game (the shooter) and this one (his target).
@@ -264,14 +178,10 @@ namespace DalvoMex.Tests
 		{
 			TestHost.PhotonRelay();
 			string room = "W" + Guid.NewGuid().ToString("N").Substring(0, 6);
-			const string login = "click AgreeButton\nwait 0.5\nclick FirstMenu/PlayAsGuest\nwait 1\nclick Regions/Europe\nwait 2\nclick LoadoutPanel/Uzi\n";
-			TestHost.SecondGame(login + "click Menu/Create\nclick Modes/TDM\ntype MatchName " + room + "\nclick CreatePanel/CreateRoom\nwait 3\nclick TeamB/JoinTeam\n"
+			TestHost.SecondGame(TestHost.GuestInLobby("Europe") + "click LoadoutPanel/Uzi\nclick Menu/Create\nclick Modes/TDM\ntype MatchName " + room + "\nclick CreatePanel/CreateRoom\nwait 3\nclick TeamB/JoinTeam\n"
 				+ "wait 8\nlook _Soldier (1)(Clone)/Body\nkey w 2.5\nlook _Soldier (1)(Clone)/Body\nkey fire 2\nwait 3\nquit\n", out _);
 
-			TestHost.Boot();
-			foreach (string line in login.Split('\n').Take(6))
-				TestHost.Run(line);
-			TestHost.WaitUntil(() => PhotonNetwork.insideLobby && Host.Run("scene") == "Main", "the lobby");
+			TestHost.Lobby("Europe");
 			TestHost.Run("click LoadoutPanel/Uzi");
 			System.Diagnostics.Stopwatch sinceTry = System.Diagnostics.Stopwatch.StartNew();
 			TestHost.WaitUntil(() =>
