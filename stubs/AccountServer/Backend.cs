@@ -2,11 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 
 namespace AccountServer
 {
@@ -27,21 +25,7 @@ namespace AccountServer
 		const int LeaderboardSize = 100;
 		const int RankingListSize = 10;
 
-		static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
-
-		readonly string file;
 		readonly Dictionary<string, Record> accounts = new Dictionary<string, Record>(StringComparer.OrdinalIgnoreCase);
-
-		public Backend(string file)
-		{
-			this.file = file;
-			if (file != null && File.Exists(file))
-			{
-				var list = JsonSerializer.Deserialize<List<Record>>(File.ReadAllText(file), Json) ?? new List<Record>();
-				foreach (var r in list)
-					if (!string.IsNullOrEmpty(r.Email)) accounts[r.Email] = r;
-			}
-		}
 
 		// Routes by the file name of the path (Login.php, getbest.php, ...); the host does not matter.
 		public string Handle(string path, Dictionary<string, string> f, out int status)
@@ -99,7 +83,6 @@ namespace AccountServer
 			byte[] salt = RandomNumberGenerator.GetBytes(16);
 			var r = new Record { Email = email, Username = username, Salt = Convert.ToBase64String(salt), Hash = Convert.ToBase64String(HashPassword(password, salt)) };
 			accounts[email] = r;
-			Save();
 			Console.WriteLine("registered " + email);
 			return "Success";
 		}
@@ -125,15 +108,11 @@ namespace AccountServer
 			return f.TryGetValue(key, out string s) && int.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
 		}
 
-		// Keeps the larger of the stored and the posted value; true when it changed.
-		static bool Max(Dictionary<string, string> f, string key, ref int stored)
+		// Keeps the larger of the stored and the posted value.
+		static void Max(Dictionary<string, string> f, string key, ref int stored)
 		{
 			if (TryInt(f, key, out int v) && v > stored)
-			{
 				stored = v;
-				return true;
-			}
-			return false;
 		}
 
 		// Reply: position;gamesPlayed;planesDestroyed;gamesWon;shotsFired;bombsDropped;timesDestroyed;carriersDestroyed;bombsHit
@@ -141,16 +120,14 @@ namespace AccountServer
 		{
 			Record r = accounts.TryGetValue(Get(f, "email"), out Record found) ? found : null;
 			if (r == null) return "0;0;0;0;0;0;0;0;0";
-			bool changed = false;
-			changed |= Max(f, "gamesPlayed", ref r.GamesPlayed);
-			changed |= Max(f, "gamesWon", ref r.GamesWon);
-			changed |= Max(f, "timesDestroyed", ref r.TimesDestroyed);
-			changed |= Max(f, "shotsFired", ref r.ShotsFired);
-			changed |= Max(f, "bombsDropped", ref r.BombsDropped);
-			changed |= Max(f, "planesDestroyed", ref r.PlanesDestroyed);
-			changed |= Max(f, "carriersDestroyed", ref r.CarriersDestroyed);
-			changed |= Max(f, "bombsHit", ref r.BombsHit);
-			if (changed) Save();
+			Max(f, "gamesPlayed", ref r.GamesPlayed);
+			Max(f, "gamesWon", ref r.GamesWon);
+			Max(f, "timesDestroyed", ref r.TimesDestroyed);
+			Max(f, "shotsFired", ref r.ShotsFired);
+			Max(f, "bombsDropped", ref r.BombsDropped);
+			Max(f, "planesDestroyed", ref r.PlanesDestroyed);
+			Max(f, "carriersDestroyed", ref r.CarriersDestroyed);
+			Max(f, "bombsHit", ref r.BombsHit);
 			return string.Join(";", new[] { Position(r), r.GamesPlayed, r.PlanesDestroyed, r.GamesWon, r.ShotsFired, r.BombsDropped, r.TimesDestroyed, r.CarriersDestroyed, r.BombsHit }
 				.Select(n => n.ToString(CultureInfo.InvariantCulture)));
 		}
@@ -174,10 +151,7 @@ namespace AccountServer
 			if (!double.TryParse(experience.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double exp) || double.IsNaN(exp) || double.IsInfinity(exp))
 				return "Error: Invalid experience.";
 			if (exp > r.Experience)
-			{
 				r.Experience = exp;
-				Save();
-			}
 			return "Success";
 		}
 
@@ -185,11 +159,9 @@ namespace AccountServer
 		{
 			Record r = accounts.TryGetValue(Get(f, "email"), out Record found) ? found : null;
 			if (r == null) return "x;0;0;0;";
-			bool changed = false;
-			changed |= Max(f, "KillZombie", ref r.KillZombie);
-			changed |= Max(f, "KillSoldier", ref r.KillSoldier);
-			changed |= Max(f, "TotalDeath", ref r.TotalDeath);
-			if (changed) Save();
+			Max(f, "KillZombie", ref r.KillZombie);
+			Max(f, "KillSoldier", ref r.KillSoldier);
+			Max(f, "TotalDeath", ref r.TotalDeath);
 			return "x;" + r.KillZombie + ";" + r.KillSoldier + ";" + r.TotalDeath + ";";
 		}
 
@@ -274,16 +246,6 @@ namespace AccountServer
 					.Append(r.GamesPlayed).Append(';').Append(r.GamesWon).Append('|');
 			}
 			return sb.ToString();
-		}
-
-		void Save()
-		{
-			if (file == null) return;
-			string dir = Path.GetDirectoryName(Path.GetFullPath(file));
-			if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
-			string tmp = file + ".tmp";
-			File.WriteAllText(tmp, JsonSerializer.Serialize(accounts.Values.ToList(), Json));
-			File.Move(tmp, file, true);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's PHP web backend: a loopback HTTP/1.1 server (also usable as the game's http_proxy) that answers the account endpoints.
+// Stand-in for the game's PHP web backend: a loopback HTTP/1.1 server, the game's http_proxy, that answers the account endpoints.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,24 +16,9 @@ namespace AccountServer
 			System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 			System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 			int port = 8088;
-			string db = Environment.GetEnvironmentVariable("ACCOUNT_DB");
-			string envPort = Environment.GetEnvironmentVariable("ACCOUNT_PORT");
-			if (!string.IsNullOrEmpty(envPort) && !int.TryParse(envPort, out port))
-			{
-				Console.Error.WriteLine("ACCOUNT_PORT is not a number: " + envPort);
-				return 2;
-			}
-			for (int i = 0; i < args.Length; i++)
-			{
-				string a = args[i];
-				if ((a == "--port" || a == "-p") && i + 1 < args.Length) { a = args[++i]; if (!int.TryParse(a, out port)) return Usage(); }
-				else if (a == "--db" && i + 1 < args.Length) db = args[++i];
-				else if (a == "--help" || a == "-h") return Usage();
-				else if (int.TryParse(a, out int p)) port = p;
-				else db = a;
-			}
+			if (args.Length > 0 && int.TryParse(args[0], out int p)) port = p;
 
-			var backend = new Backend(string.IsNullOrEmpty(db) ? null : db);
+			var backend = new Backend();
 			var listener = new TcpListener(IPAddress.Loopback, port);
 			try
 			{
@@ -44,18 +29,12 @@ namespace AccountServer
 				Console.Error.WriteLine("AccountServer: cannot listen on 127.0.0.1:" + port + ": " + e.Message);
 				return 1;
 			}
-			Console.WriteLine("AccountServer listening on 127.0.0.1:" + port + (db != null && db != "" ? " (accounts file " + db + ")" : " (accounts in memory only)"));
+			Console.WriteLine("AccountServer listening on 127.0.0.1:" + port);
 			while (true)
 			{
 				TcpClient client = listener.AcceptTcpClient();
 				Task.Run(() => Serve(client, backend));
 			}
-		}
-
-		static int Usage()
-		{
-			Console.Error.WriteLine("usage: AccountServer [--port N | N] [--db FILE | FILE]   (env ACCOUNT_PORT, ACCOUNT_DB; default port 8088)");
-			return 2;
 		}
 
 		// One connection: requests one after another while the client keeps it alive.
@@ -89,27 +68,15 @@ namespace AccountServer
 						}
 						if (line == null) return;
 
-						if (headers.TryGetValue("Expect", out string expect) && expect.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
-						{
-							byte[] cont = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-							stream.Write(cont, 0, cont.Length);
-						}
 						byte[] body = ReadBody(input, headers);
 						if (body == null)
 						{
 							Write(stream, 400, "Bad Request", "bad body", true);
 							return;
 						}
-						bool close = parts[2] == "HTTP/1.0" || (headers.TryGetValue("Connection", out string c) && c.Equals("close", StringComparison.OrdinalIgnoreCase))
-							|| (headers.TryGetValue("Proxy-Connection", out string pc) && pc.Equals("close", StringComparison.OrdinalIgnoreCase));
+						bool close = headers.TryGetValue("Connection", out string c) && c.Equals("close", StringComparison.OrdinalIgnoreCase);
 
-						if (method == "CONNECT")
-						{
-							Write(stream, 405, "Method Not Allowed", "tunnels are not supported", true);
-							return;
-						}
-
-						Uri uri = TargetUri(parts[1], headers);
+						Uri uri = TargetUri(parts[1]);
 						if (uri == null)
 						{
 							Write(stream, 400, "Bad Request", "bad target", close);
@@ -145,14 +112,12 @@ namespace AccountServer
 			}
 		}
 
-		// Absolute form (proxy) or origin form with the Host header.
-		static Uri TargetUri(string target, Dictionary<string, string> headers)
+		// Absolute form, as a proxy gets it.
+		static Uri TargetUri(string target)
 		{
-			if (target.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || target.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+			if (target.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
 				return Uri.TryCreate(target, UriKind.Absolute, out Uri abs) ? abs : null;
-			if (!target.StartsWith("/")) return null;
-			string host = headers.TryGetValue("Host", out string h) && h.Length > 0 ? h : "localhost";
-			return Uri.TryCreate("http://" + host + target, UriKind.Absolute, out Uri u) ? u : null;
+			return null;
 		}
 
 		static string ReadLine(Stream s)
@@ -171,28 +136,6 @@ namespace AccountServer
 
 		static byte[] ReadBody(Stream s, Dictionary<string, string> headers)
 		{
-			if (headers.TryGetValue("Transfer-Encoding", out string te) && te.IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0)
-			{
-				var ms = new MemoryStream();
-				while (true)
-				{
-					string sizeLine = ReadLine(s);
-					if (sizeLine == null) return null;
-					int semi = sizeLine.IndexOf(';');
-					if (semi >= 0) sizeLine = sizeLine.Substring(0, semi);
-					if (!int.TryParse(sizeLine.Trim(), System.Globalization.NumberStyles.HexNumber, null, out int size) || size < 0) return null;
-					if (size == 0)
-					{
-						string trailer;
-						while ((trailer = ReadLine(s)) != null && trailer.Length > 0) { }
-						return ms.ToArray();
-					}
-					byte[] chunk = ReadExactly(s, size);
-					if (chunk == null) return null;
-					ms.Write(chunk, 0, chunk.Length);
-					ReadLine(s);
-				}
-			}
 			if (headers.TryGetValue("Content-Length", out string cl))
 			{
 				if (!int.TryParse(cl, out int length) || length < 0 || length > 1 << 20) return null;

@@ -7,19 +7,10 @@ namespace ExitGames.Client.Photon
 	{
 		public Hashtable() { }
 
-		public Hashtable(int capacity) : base(capacity) { }
-
 		public new object this[object key]
 		{
 			get { object v; return key != null && TryGetValue(key, out v) ? v : null; }
 			set { base[key] = value; }
-		}
-
-		public object Clone()
-		{
-			Hashtable h = new Hashtable();
-			foreach (KeyValuePair<object, object> kv in this) h[kv.Key] = kv.Value;
-			return h;
 		}
 
 		public override string ToString()

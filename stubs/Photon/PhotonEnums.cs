@@ -18,49 +18,24 @@ public enum CloudRegionCode
 	us = 1,
 	asia = 2,
 	jp = 3,
-	au = 5,
-	usw = 6,
-	sa = 7,
-	cae = 8,
-	kr = 9,
-	@in = 10,
-	none = 4
+	au = 5
 }
 
 public enum ClientState
 {
-	Uninitialized,
 	PeerCreated,
-	Queued,
-	Authenticated,
 	JoinedLobby,
-	DisconnectingFromMasterserver,
-	ConnectingToGameserver,
-	ConnectedToGameserver,
 	Joining,
 	Joined,
 	Leaving,
-	DisconnectingFromGameserver,
 	ConnectingToMasterserver,
-	QueuedComingFromGameserver,
-	Disconnecting,
 	Disconnected,
-	ConnectedToMaster,
-	ConnectingToNameServer,
-	ConnectedToNameServer,
-	DisconnectingFromNameServer,
-	Authenticating
+	ConnectedToMaster
 }
 
 public enum DisconnectCause
 {
 	ExceptionOnConnect = 1023,
-	Exception = 1026,
-	DisconnectByServerTimeout = 1041,
-	DisconnectByClientTimeout = 1040,
-	InternalReceiveException = 1039,
-	InvalidRegion = 32756,
-	MaxCccuReached = 32757,
 	DisconnectByServerLogic = 1043
 }
 

@@ -14,12 +14,9 @@ public static class PhotonNetwork
 	public const string versionPUN = "1.80";
 	public static string gameVersion = "";
 	public static bool autoJoinLobby = true;
-	public static bool automaticallySyncScene;
 	public static bool autoCleanUpPlayerObjects = true;
 	public static bool isMessageQueueRunning = true;
-	public static int sendRate = 20;
 	public static int sendRateOnSerialize = 10;
-	public static PhotonLogLevel logLevel = PhotonLogLevel.ErrorsOnly;
 
 	static readonly PhotonPlayer localPlayer = new PhotonPlayer(true, -1, "");
 	static readonly SortedDictionary<int, PhotonPlayer> actors = new SortedDictionary<int, PhotonPlayer>();
@@ -54,28 +51,12 @@ public static class PhotonNetwork
 	}
 
 	public static bool connecting { get { return wire != null && state == ClientState.ConnectingToMasterserver; } }
-	public static bool connectedAndReady { get { return connected && state != ClientState.Joining && state != ClientState.Leaving; } }
 	public static ClientState connectionStateDetailed { get { return state; } }
-
-	public static ConnectionState connectionState
-	{
-		get
-		{
-			if (connecting) return ConnectionState.Connecting;
-			return connected ? ConnectionState.Connected : ConnectionState.Disconnected;
-		}
-	}
 
 	public static bool insideLobby { get { return inLobby; } }
 	public static bool inRoom { get { return currentRoom != null; } }
 	public static Room room { get { return currentRoom; } }
 	public static PhotonPlayer player { get { return localPlayer; } }
-
-	public static string playerName
-	{
-		get { return localPlayer.name; }
-		set { localPlayer.name = value; }
-	}
 
 	public static PhotonPlayer masterClient
 	{
@@ -88,7 +69,6 @@ public static class PhotonNetwork
 	}
 
 	public static bool isMasterClient { get { return currentRoom == null || masterId == localPlayer.ID; } }
-	public static bool isNonMasterClientInRoom { get { return currentRoom != null && !isMasterClient; } }
 
 	public static PhotonPlayer[] playerList
 	{
@@ -114,7 +94,6 @@ public static class PhotonNetwork
 	public static int countOfPlayers { get { return playersOnline; } }
 	public static int countOfRooms { get { return roomsOpen; } }
 	public static int countOfPlayersInRooms { get { return playersInRooms; } }
-	public static int countOfPlayersOnMaster { get { return Math.Max(0, playersOnline - playersInRooms); } }
 
 	/// <summary>Server time in seconds (client clock out of any connection).</summary>
 	public static double time
@@ -131,21 +110,9 @@ public static class PhotonNetwork
 
 	public static int GetPing() { return ping; }
 
-	public static void SetPlayerCustomProperties(Hashtable customProperties)
-	{
-		localPlayer.SetCustomProperties(customProperties ?? new Hashtable());
-	}
-
-	/// <summary>Messages leave at once here; kept for callers that flush before leaving.</summary>
-	public static void SendOutgoingCommands() { }
-
 	public static RoomInfo[] GetRoomList() { return roomList; }
 
 	// ---- connection ----
-
-	public static bool ConnectUsingSettings(string version) { return ConnectToRegion(CloudRegionCode.eu, version); }
-
-	public static bool ConnectToBestCloudServer(string version) { return ConnectToRegion(CloudRegionCode.eu, version); }
 
 	/// <summary>Connects to the cloud stand-in at env PHOTON_SERVER (host:port); players of another version or region never meet.</summary>
 	public static bool ConnectToRegion(CloudRegionCode region, string version)
@@ -215,17 +182,6 @@ public static class PhotonNetwork
 
 	// ---- rooms ----
 
-	public static bool CreateRoom(string roomName) { return CreateRoom(roomName, new RoomOptions(), TypedLobby.Default); }
-
-	public static bool CreateRoom(string roomName, bool isVisible, bool isOpen, int maxPlayers)
-	{
-		RoomOptions o = new RoomOptions();
-		o.isVisible = isVisible;
-		o.isOpen = isOpen;
-		o.maxPlayers = maxPlayers;
-		return CreateRoom(roomName, o, TypedLobby.Default);
-	}
-
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
 		return SendJoin("create", roomName, roomOptions);
@@ -234,21 +190,6 @@ public static class PhotonNetwork
 	public static bool JoinRoom(string roomName)
 	{
 		return SendJoin("join", roomName, null);
-	}
-
-	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
-	{
-		return SendJoin("joinOrCreate", roomName, roomOptions ?? new RoomOptions());
-	}
-
-	public static bool JoinRandomRoom() { return JoinRandomRoom(null, 0); }
-
-	public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, int expectedMaxPlayers)
-	{
-		JsonObject m = Msg("joinRandom");
-		m["filter"] = PhotonCodec.EncProps(expectedCustomRoomProperties);
-		m["max"] = expectedMaxPlayers;
-		return SendJoin(m);
 	}
 
 	static bool SendJoin(string op, string roomName, RoomOptions o)
@@ -325,7 +266,7 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
 	{
-		return InstantiateFor(prefabName, position, rotation, group, data, false);
+		return InstantiateFor(prefabName, position, rotation, false);
 	}
 
 	/// <summary>Room-owned object (controlled by the master client), only the master client may create one.</summary>
@@ -336,10 +277,10 @@ public static class PhotonNetwork
 			Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client is not the MasterClient");
 			return null;
 		}
-		return InstantiateFor(prefabName, position, rotation, group, data, true);
+		return InstantiateFor(prefabName, position, rotation, true);
 	}
 
-	static GameObject InstantiateFor(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data, bool scene)
+	static GameObject InstantiateFor(string prefabName, Vector3 position, Quaternion rotation, bool scene)
 	{
 		GameObject prefab = Resources.Load(prefabName) as GameObject;
 		if (prefab == null)
@@ -357,7 +298,7 @@ public static class PhotonNetwork
 		int[] ids = new int[views.Length];
 		for (int i = 0; i < ids.Length; i++)
 			ids[i] = currentRoom == null ? AllocateLocalOnlyId() : (scene ? AllocateSceneId() : AllocateViewId());
-		GameObject go = DoInstantiate(prefab, position, rotation, ids, owner, scene ? 0 : owner, group, data, localPlayer, ServerMs);
+		GameObject go = DoInstantiate(prefab, position, rotation, ids, owner, scene ? 0 : owner, localPlayer, ServerMs);
 		if (currentRoom != null)
 		{
 			JsonObject m = Msg("inst");
@@ -365,15 +306,13 @@ public static class PhotonNetwork
 			m["views"] = PhotonCodec.Ints(ids);
 			m["pos"] = PhotonCodec.Enc(position);
 			m["rot"] = PhotonCodec.Enc(rotation);
-			m["group"] = group;
-			m["data"] = data == null ? null : PhotonCodec.EncArray(data);
 			m["scene"] = scene;
 			Send(m);
 		}
 		return go;
 	}
 
-	static GameObject DoInstantiate(GameObject prefab, Vector3 position, Quaternion rotation, int[] ids, int owner, int creator, int group, object[] data, PhotonPlayer sender, int timestamp)
+	static GameObject DoInstantiate(GameObject prefab, Vector3 position, Quaternion rotation, int[] ids, int owner, int creator, PhotonPlayer sender, int timestamp)
 	{
 		PhotonView[] pviews = prefab.GetComponentsInChildren<PhotonView>(true);
 		int[][] saved = new int[pviews.Length][];
@@ -381,7 +320,6 @@ public static class PhotonNetwork
 		{
 			saved[i] = new int[] { pviews[i].viewID, pviews[i].ownerId, pviews[i].CreatorActorNr };
 			if (i < ids.Length) pviews[i].SetPrefabIds(ids[i], owner, creator);
-			pviews[i].instantiationData = data;
 		}
 		GameObject go;
 		try
@@ -395,27 +333,17 @@ public static class PhotonNetwork
 			for (int i = 0; i < pviews.Length; i++)
 			{
 				pviews[i].SetPrefabIds(saved[i][0], saved[i][1], saved[i][2]);
-				pviews[i].instantiationData = null;
 			}
 		}
 		PhotonView[] nviews = go.GetComponentsInChildren<PhotonView>(true);
 		for (int i = 0; i < nviews.Length && i < ids.Length; i++)
-		{
 			if (nviews[i].viewID != ids[i] || nviews[i].ownerId != owner) nviews[i].SetNetworkIds(ids[i], owner, creator);
-			nviews[i].group = group;
-			nviews[i].instantiationData = data;
-		}
 		NetObject n = new NetObject();
 		n.go = go;
 		n.creator = creator;
 		netObjects.Add(n);
-		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(sender, timestamp, nviews.Length > 0 ? nviews[0] : null), SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(sender, timestamp), SendMessageOptions.DontRequireReceiver);
 		return go;
-	}
-
-	public static void Destroy(PhotonView targetView)
-	{
-		if (targetView != null) Destroy(targetView.gameObject);
 	}
 
 	/// <summary>Removes the object on every client (and its buffered instantiation and RPCs); owner or master client only.</summary>
@@ -440,26 +368,11 @@ public static class PhotonNetwork
 		Object.Destroy(targetGo);
 	}
 
-	public static void DestroyPlayerObjects(PhotonPlayer targetPlayer)
-	{
-		if (targetPlayer == null) return;
-		foreach (NetObject n in netObjects.ToArray())
-			if (n.creator == targetPlayer.ID && n.go != null) Destroy(n.go);
-	}
-
 	public static void RemoveRPCs(PhotonView targetPhotonView)
 	{
 		if (currentRoom == null || targetPhotonView == null) return;
 		JsonObject m = Msg("clearRpcs");
 		m["v"] = targetPhotonView.viewID;
-		Send(m);
-	}
-
-	public static void RemoveRPCs(PhotonPlayer targetPlayer)
-	{
-		if (currentRoom == null || targetPlayer == null) return;
-		JsonObject m = Msg("clearRpcs");
-		m["a"] = targetPlayer.ID;
 		Send(m);
 	}
 
@@ -550,24 +463,6 @@ public static class PhotonNetwork
 		JsonObject m = Msg("props");
 		m["a"] = 0;
 		m["p"] = PhotonCodec.EncProps(props);
-		Send(m);
-	}
-
-	internal static void SendRoomInfo(string key, object value)
-	{
-		if (currentRoom == null) return;
-		JsonObject m = Msg("roomInfo");
-		m[key] = value is bool ? JsonValue.Create((bool)value) : JsonValue.Create((int)value);
-		Send(m);
-	}
-
-	internal static void SendLobbyKeys(string[] keys)
-	{
-		if (currentRoom == null) return;
-		JsonObject m = Msg("lobbyKeys");
-		JsonArray a = new JsonArray();
-		foreach (string k in keys) a.Add(k);
-		m["lk"] = a;
 		Send(m);
 	}
 
@@ -686,7 +581,7 @@ public static class PhotonNetwork
 			if (!v.isMine || !v.gameObject.activeInHierarchy || v.synchronization == ViewSynchronization.Off) continue;
 			if (v.Observed().Count == 0) continue;
 			PhotonStream s = new PhotonStream(true, null);
-			v.Serialize(s, new PhotonMessageInfo(localPlayer, ServerMs, v));
+			v.Serialize(s, new PhotonMessageInfo(localPlayer, ServerMs));
 			if (s.Count == 0) continue;
 			JsonObject m = Msg("ser");
 			m["v"] = v.viewID;
@@ -756,10 +651,9 @@ public static class PhotonNetwork
 				return;
 			case "createFailed":
 			case "joinFailed":
-			case "randomFailed":
 				state = inLobby ? ClientState.JoinedLobby : ClientState.ConnectedToMaster;
 				Debug.LogWarning("Photon: " + op + ": " + m["msg"]);
-				SendCallback(op == "createFailed" ? "OnPhotonCreateRoomFailed" : op == "joinFailed" ? "OnPhotonJoinRoomFailed" : "OnPhotonRandomJoinFailed",
+				SendCallback(op == "createFailed" ? "OnPhotonCreateRoomFailed" : "OnPhotonJoinRoomFailed",
 					new object[] { (short)(int)m["code"], (string)m["msg"] });
 				return;
 			case "left":
@@ -788,16 +682,6 @@ public static class PhotonNetwork
 					Hashtable h = PhotonCodec.DecProps(m["p"]);
 					PhotonPlayer.MergeProperties(currentRoom.customProperties, h);
 					SendCallback("OnPhotonCustomRoomPropertiesChanged", h);
-					return;
-				}
-			case "roomInfo":
-				currentRoom.SetOpenVisibleMax((bool)m["open"], (bool)m["visible"], (int)m["max"]);
-				return;
-			case "lobbyKeys":
-				{
-					List<string> keys = new List<string>();
-					foreach (JsonNode k in m["lk"].AsArray()) keys.Add((string)k);
-					currentRoom.lobbyKeys = keys.ToArray();
 					return;
 				}
 			case "playerProps":
@@ -830,7 +714,7 @@ public static class PhotonNetwork
 					int[] ids = PhotonCodec.Ints(m["views"]);
 					bool scene = (bool)m["scene"];
 					DoInstantiate(prefab, (Vector3)PhotonCodec.Dec(m["pos"]), (Quaternion)PhotonCodec.Dec(m["rot"]), ids, scene ? 0 : from, scene ? 0 : from,
-						(int)m["group"], PhotonCodec.DecArray(m["data"]), Sender(from), t);
+						Sender(from), t);
 					return;
 				}
 			case "destroy":
@@ -854,7 +738,7 @@ public static class PhotonNetwork
 				{
 					PhotonView v = PhotonView.Find((int)m["v"]);
 					if (v == null || v.isMine) return;
-					v.Serialize(new PhotonStream(false, PhotonCodec.DecArray(m["d"])), new PhotonMessageInfo(Sender(from), t, v));
+					v.Serialize(new PhotonStream(false, PhotonCodec.DecArray(m["d"])), new PhotonMessageInfo(Sender(from), t));
 					return;
 				}
 		}
@@ -885,8 +769,6 @@ public static class PhotonNetwork
 	static void Joined(JsonObject m)
 	{
 		JsonObject r = m["room"].AsObject();
-		List<string> keys = new List<string>();
-		foreach (JsonNode k in r["lk"].AsArray()) keys.Add((string)k);
 		actors.Clear();
 		localPlayer.SetId((int)m["actor"]);
 		foreach (JsonNode pn in m["players"].AsArray())
@@ -898,7 +780,7 @@ public static class PhotonNetwork
 			actors[id] = p;
 		}
 		masterId = (int)m["master"];
-		currentRoom = new Room((string)r["n"], (int)r["max"], (bool)r["open"], (bool)r["visible"], PhotonCodec.DecProps(r["p"]), keys.ToArray());
+		currentRoom = new Room((string)r["n"], (int)r["max"], (bool)r["open"], (bool)r["visible"], PhotonCodec.DecProps(r["p"]));
 		inLobby = false;
 		leavingRoom = false;
 		state = ClientState.Joined;

@@ -31,27 +31,9 @@ public class PhotonPlayer
 		}
 	}
 
-	public string NickName { get { return name; } set { name = value; } }
-
 	internal void SetNameFromServer(string n) { nameField = n ?? ""; }
 
-	public Hashtable allProperties
-	{
-		get
-		{
-			Hashtable h = (Hashtable)customProperties.Clone();
-			h[(byte)255] = nameField;
-			return h;
-		}
-	}
-
 	public bool isMasterClient { get { return PhotonNetwork.masterClient == this; } }
-
-	public bool IsMasterClient { get { return isMasterClient; } }
-
-	public bool IsLocal { get { return isLocal; } }
-
-	public Hashtable CustomProperties { get { return customProperties; } }
 
 	/// <summary>Merges the properties (a null value removes the key); in a room they go to every client.</summary>
 	public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)

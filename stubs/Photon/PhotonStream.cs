@@ -15,7 +15,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get { return write; } }
-	public bool isReading { get { return !write; } }
 	public int Count { get { return data.Count; } }
 
 	public void SendNext(object obj)
@@ -30,18 +29,6 @@ public class PhotonStream
 		return readIndex < data.Count ? data[readIndex++] : null;
 	}
 
-	public object PeekNext()
-	{
-		return !write && readIndex < data.Count ? data[readIndex] : null;
-	}
-
-	public void Serialize(ref int v) { if (write) SendNext(v); else v = (int)ReceiveNext(); }
-	public void Serialize(ref float v) { if (write) SendNext(v); else v = (float)ReceiveNext(); }
-	public void Serialize(ref bool v) { if (write) SendNext(v); else v = (bool)ReceiveNext(); }
-	public void Serialize(ref string v) { if (write) SendNext(v); else v = (string)ReceiveNext(); }
-	public void Serialize(ref Vector3 v) { if (write) SendNext(v); else v = (Vector3)ReceiveNext(); }
-	public void Serialize(ref Quaternion v) { if (write) SendNext(v); else v = (Quaternion)ReceiveNext(); }
-
 	public object[] ToArray() { return data.ToArray(); }
 }
 
@@ -49,13 +36,11 @@ public struct PhotonMessageInfo
 {
 	readonly int timeInt;
 	public readonly PhotonPlayer sender;
-	public readonly PhotonView photonView;
 
-	public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
+	public PhotonMessageInfo(PhotonPlayer player, int timestamp)
 	{
 		sender = player;
 		timeInt = timestamp;
-		photonView = view;
 	}
 
 	/// <summary>Server time (seconds) when the message was sent.</summary>

@@ -9,11 +9,7 @@ public class PhotonView : MonoBehaviour
 	[SerializeField] int viewIdField;
 	[SerializeField] int ownerIdField;
 	[SerializeField] int creatorIdField;
-	public int group;
-	public int prefix = -1;
-	public object[] instantiationData;
 	public ViewSynchronization synchronization = ViewSynchronization.UnreliableOnChange;
-	public OwnershipOption ownershipTransfer = OwnershipOption.Fixed;
 	/// <summary>Components whose OnPhotonSerializeView is called; when empty, every component on this object that has one.</summary>
 	public List<Component> ObservedComponents = new List<Component>();
 
@@ -36,7 +32,6 @@ public class PhotonView : MonoBehaviour
 	}
 
 	public int ownerId { get { return ownerIdField; } set { ownerIdField = value; } }
-	public int OwnerActorNr { get { return ownerIdField; } }
 	public int CreatorActorNr { get { return creatorIdField; } }
 	public bool isSceneView { get { return creatorIdField == 0; } }
 
@@ -73,8 +68,6 @@ public class PhotonView : MonoBehaviour
 	{
 		get { return PhotonNetwork.room == null ? PhotonNetwork.player : PhotonPlayer.Find(ownerIdField); }
 	}
-
-	public bool isOwnerActive { get { return ownerIdField != 0 && PhotonPlayer.Find(ownerIdField) != null; } }
 
 	void Awake()
 	{
@@ -164,20 +157,10 @@ public class PhotonView : MonoBehaviour
 		PhotonNetwork.RPC(this, methodName, targetPlayer, parameters);
 	}
 
-	public void TransferOwnership(PhotonPlayer newOwner)
-	{
-		TransferOwnership(newOwner == null ? 0 : newOwner.ID);
-	}
-
 	public void TransferOwnership(int newOwnerId)
 	{
 		ownerIdField = newOwnerId;
 		PhotonNetwork.SendOwnership(this, newOwnerId);
-	}
-
-	public void RequestOwnership()
-	{
-		if (ownershipTransfer != OwnershipOption.Fixed) TransferOwnership(PhotonNetwork.player.ID);
 	}
 
 	/// <summary>Runs the [PunRPC] method of that name on every MonoBehaviour of this object, the overload that fits the arguments.</summary>
@@ -219,7 +202,7 @@ public class PhotonView : MonoBehaviour
 		if (!withInfo) return args;
 		object[] all = new object[ps.Length];
 		Array.Copy(args, all, args.Length);
-		all[args.Length] = new PhotonMessageInfo(sender, timestamp, this);
+		all[args.Length] = new PhotonMessageInfo(sender, timestamp);
 		return all;
 	}
 
@@ -284,10 +267,5 @@ public static class PhotonViewExtensions
 	public static PhotonView GetPhotonView(this GameObject go)
 	{
 		return go == null ? null : go.GetComponent<PhotonView>();
-	}
-
-	public static PhotonView GetPhotonView(this Component c)
-	{
-		return c == null ? null : c.GetComponent<PhotonView>();
 	}
 }

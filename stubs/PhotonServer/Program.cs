@@ -18,7 +18,6 @@ namespace PhotonServer
 		public readonly object writeLock = new object();
 		public string app;
 		public string name = "";
-		public bool inLobby;
 		public GameRoom room;
 		public int actor;
 		public JsonObject props = new JsonObject();
@@ -69,8 +68,7 @@ namespace PhotonServer
 
 		static void Main(string[] args)
 		{
-			string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PHOTON_PORT");
-			int port = string.IsNullOrEmpty(portText) ? 5055 : int.Parse(portText);
+			int port = args.Length > 0 ? int.Parse(args[0]) : 5055;
 			TcpListener listener = new TcpListener(IPAddress.Loopback, port);
 			listener.Start();
 			Console.WriteLine("[photon] listening on 127.0.0.1:" + port);
@@ -158,17 +156,13 @@ namespace PhotonServer
 					}
 				case "lobby":
 					if (room != null) return;
-					peer.inLobby = true;
 					peer.Send(Msg("lobby"));
 					peer.Send(RoomList(peer.app));
 					return;
 				case "leaveLobby":
-					peer.inLobby = false;
 					return;
 				case "create":
 				case "join":
-				case "joinOrCreate":
-				case "joinRandom":
 					Join(peer, op, m);
 					return;
 				case "leave":
@@ -208,24 +202,6 @@ namespace PhotonServer
 						}
 						return;
 					}
-				case "roomInfo":
-					{
-						if (m["open"] != null) room.open = (bool)m["open"];
-						if (m["visible"] != null) room.visible = (bool)m["visible"];
-						if (m["max"] != null) room.max = (int)m["max"];
-						JsonObject r = Msg("roomInfo");
-						r["open"] = room.open;
-						r["visible"] = room.visible;
-						r["max"] = room.max;
-						ToOthers(peer, r);
-						UpdateLobby(room.app);
-						return;
-					}
-				case "lobbyKeys":
-					room.lobbyKeys = Strings(m["lk"]);
-					ToOthers(peer, m);
-					UpdateLobby(room.app);
-					return;
 				case "rpc":
 					{
 						string to = Str(m["to"], "O");
@@ -265,9 +241,8 @@ namespace PhotonServer
 					return;
 				case "clearRpcs":
 					{
-						int v = m["v"] == null ? 0 : (int)m["v"];
-						int a = m["a"] == null ? 0 : (int)m["a"];
-						room.buffer.RemoveAll(b => b.kind == "rpc" && (v != 0 ? b.views[0] == v : b.from == a));
+						int v = (int)m["v"];
+						room.buffer.RemoveAll(b => b.kind == "rpc" && b.views[0] == v);
 						return;
 					}
 			}
@@ -330,23 +305,6 @@ namespace PhotonServer
 			if (peer.room != null) Leave(peer);
 			string name = Str(m["room"], "");
 			GameRoom room = null;
-			if (op == "joinRandom")
-			{
-				int max = m["max"] == null ? 0 : (int)m["max"];
-				JsonObject filter = m["filter"] as JsonObject;
-				foreach (GameRoom r in rooms.Values)
-				{
-					if (r.app != peer.app || !r.open || !r.visible || Full(r) || (max > 0 && r.max != max)) continue;
-					bool match = true;
-					if (filter != null)
-						foreach (KeyValuePair<string, JsonNode> kv in filter)
-							if (r.props[kv.Key] == null || !JsonNode.DeepEquals(r.props[kv.Key], kv.Value)) match = false;
-					if (match) { room = r; break; }
-				}
-				if (room == null) { Fail(peer, "randomFailed", 32760, "No match found"); return; }
-				Enter(peer, room, false, m);
-				return;
-			}
 			if (op == "create" && name.Length == 0) name = Guid.NewGuid().ToString();
 			rooms.TryGetValue(Key(peer.app, name), out room);
 			if (op == "create" && room != null) { Fail(peer, "createFailed", 32766, "A game with the specified id already exist."); return; }
@@ -399,7 +357,6 @@ namespace PhotonServer
 			peer.name = Str(m["n"], peer.name);
 			peer.props = new JsonObject();
 			if (m["pp"] is JsonObject) Merge(peer.props, (JsonObject)m["pp"]);
-			peer.inLobby = false;
 			peer.room = room;
 			room.players.Add(peer);
 			if (room.players.Count == 1) room.master = peer.actor;
@@ -412,9 +369,6 @@ namespace PhotonServer
 			r["open"] = room.open;
 			r["visible"] = room.visible;
 			r["p"] = room.props.DeepClone();
-			JsonArray keys = new JsonArray();
-			foreach (string k in room.lobbyKeys) keys.Add(k);
-			r["lk"] = keys;
 			j["room"] = r;
 			j["actor"] = peer.actor;
 			j["master"] = room.master;

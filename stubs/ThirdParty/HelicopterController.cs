@@ -35,17 +35,6 @@ public class HelicopterController : MonoBehaviour
 		groundY = transform.position.y;
 	}
 
-	bool DrivenHere()
-	{
-		if (!helicopter)
-			return true;
-		if (!helicopter.IsBeingDriven || !helicopter.PlayerInside)
-			return false;
-		if (helicopter.singleplayer)
-			return true;
-		return helicopter.photonView.isMine && RoomMultiplayerMenu.instance && helicopter.PlayerInside == RoomMultiplayerMenu.instance.Player;
-	}
-
 	static bool Pressed(PressedKeyCode code)
 	{
 		switch (code)
@@ -75,7 +64,7 @@ public class HelicopterController : MonoBehaviour
 	{
 		if (!SimulatedHere())
 			return;
-		bool driven = DrivenHere();
+		bool driven = !helicopter || RCCCarControllerV2.DrivenHere(helicopter, helicopter.IsBeingDriven, helicopter.PlayerInside, helicopter.singleplayer);
 
 		float dt = Time.fixedDeltaTime;
 

@@ -62,22 +62,22 @@ public class RCCCarControllerV2 : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the client that drives the car moves it; the others follow the synced pose.
+	/// Only the client that drives the vehicle moves it; the others follow the synced pose. The one
+	/// check of the car, tank and helicopter controllers, given the vehicle's game behaviour (each
+	/// caller lets a controller without one drive itself).
 	/// </summary>
-	bool DrivenHere()
+	internal static bool DrivenHere(Photon.MonoBehaviour vehicle, bool isBeingDriven, GameObject playerInside, bool singleplayer)
 	{
-		if (!vehicle)
-			return true;
-		if (!vehicle.IsBeingDriven || !vehicle.PlayerInside)
+		if (!isBeingDriven || !playerInside)
 			return false;
-		if (vehicle.singleplayer)
+		if (singleplayer)
 			return true;
-		return vehicle.photonView.isMine && RoomMultiplayerMenu.instance && vehicle.PlayerInside == RoomMultiplayerMenu.instance.Player;
+		return vehicle.photonView.isMine && RoomMultiplayerMenu.instance && playerInside == RoomMultiplayerMenu.instance.Player;
 	}
 
 	void FixedUpdate()
 	{
-		if (!engineRunning || !DrivenHere())
+		if (!engineRunning || (vehicle && !DrivenHere(vehicle, vehicle.IsBeingDriven, vehicle.PlayerInside, vehicle.singleplayer)))
 			return;
 
 		float dt = Time.fixedDeltaTime;

@@ -28,20 +28,9 @@ public class RTCTankController : MonoBehaviour
 		vehicle = GetComponent<VehicleBehaviour>();
 	}
 
-	bool DrivenHere()
-	{
-		if (!vehicle)
-			return true;
-		if (!vehicle.IsBeingDriven || !vehicle.PlayerInside)
-			return false;
-		if (vehicle.singleplayer)
-			return true;
-		return vehicle.photonView.isMine && RoomMultiplayerMenu.instance && vehicle.PlayerInside == RoomMultiplayerMenu.instance.Player;
-	}
-
 	void FixedUpdate()
 	{
-		if (!DrivenHere())
+		if (vehicle && !RCCCarControllerV2.DrivenHere(vehicle, vehicle.IsBeingDriven, vehicle.PlayerInside, vehicle.singleplayer))
 		{
 			// Nobody drives it here: it stops where it is.
 			if (speed != 0)

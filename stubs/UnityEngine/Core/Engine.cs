@@ -45,19 +45,17 @@ namespace UnityEngine
 			try
 			{
 				object r = m.Invoke(c, args);
-				if (r is IEnumerator e && c is MonoBehaviour mb) Engine.StartCoroutine(mb, e, m.Name);
+				if (r is IEnumerator e && c is MonoBehaviour mb) Engine.StartCoroutine(mb, e);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
 			catch (Exception e) { Debug.LogException(e); }
 		}
-		internal static bool Has(Component c, string name) => Find(c.GetType(), name, 0, null) != null;
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal IEnumerator routine;
 		internal MonoBehaviour owner;
-		internal string methodName;
 		internal bool done;
 		internal int kind, stamp;          // kind: 0 next frame, 1 seconds, 2 end of frame, 3 fixed, 4 nested, 5 custom, 6 async
 		internal long fixedStamp;
@@ -67,13 +65,10 @@ namespace UnityEngine
 		internal Coroutine() { }
 	}
 
-	internal class InvokeEntry { internal MonoBehaviour owner; internal string method; internal float time, rate; }
-
 	public static class Engine
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
 		static readonly List<Component> pending = new List<Component>();
 		static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
@@ -106,7 +101,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); pending.Clear(); scenes.Clear();
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); pending.Clear(); scenes.Clear();
 			buildDepth = 0; phase = 9; fixedSteps = 0; fixedAccum = 0;
 			pendingScene = null; pendingOp = null; activeScene = ""; activeSceneIndex = -1;
 			Resources.Clear();
@@ -119,7 +114,6 @@ namespace UnityEngine
 		public static void Step(float dt)
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.unscaledTime += dt;
 			Time.realtimeSinceStartup += dt;
@@ -148,7 +142,6 @@ namespace UnityEngine
 			phase = 2;
 			RunStarts();
 			CallAll("Update");
-			RunInvokes();
 			phase = 3;
 			RunCoroutines(0, F);
 			phase = 4;
@@ -158,14 +151,13 @@ namespace UnityEngine
 			RunCoroutines(2, F);
 			phase = 6;
 			RunDestroys();
-			if (pendingScene != null && (pendingOp == null || pendingOp.allowSceneActivation))
+			if (pendingScene != null)
 			{
 				string s = pendingScene; AsyncOperation op = pendingOp;
 				pendingScene = null; pendingOp = null;
 				DoLoad(s);
-				if (op != null) { op.isDone = true; op.progress = 1f; }
+				if (op != null) op.isDone = true;
 			}
-			else if (pendingOp != null) pendingOp.progress = 0.9f;
 			Input.EndFrame();
 			phase = 9;
 		}
@@ -174,12 +166,6 @@ namespace UnityEngine
 		internal static IEnumerable<GameObject> LiveObjects()
 		{
 			foreach (GameObject g in objects.ToArray()) if (!g.destroyed && !g.isPrefab) yield return g;
-		}
-		internal static int RootIndex(Transform t)
-		{
-			int i = 0;
-			foreach (GameObject g in objects) { if (g.transform == t) return i; if (g.transform.parentT == null) i++; }
-			return -1;
 		}
 		internal static IEnumerable<Object> FindAll(Type type)
 		{
@@ -339,11 +325,11 @@ namespace UnityEngine
 			if (c.destroyed) return;
 			if (c.awoken && !c.go.isPrefab) Messages.Send(c, "OnDestroy", null, false);
 			c.destroyed = true;
-			if (c is MonoBehaviour mb) { StopCoroutines(mb, co => true); invokes.RemoveAll(i => i.owner == mb); }
+			if (c is MonoBehaviour mb) StopCoroutines(mb, co => true);
 		}
 
 		// ---- coroutines ----
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!Object.Alive(owner) || owner.go == null || !owner.go.activeInHierarchy || owner.go.isPrefab)
@@ -351,7 +337,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner?.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { routine = routine, owner = owner, methodName = name };
+			Coroutine co = new Coroutine { routine = routine, owner = owner };
 			coroutines.Add(co);
 			Advance(co);
 			return co;
@@ -386,7 +372,7 @@ namespace UnityEngine
 				case CustomYieldInstruction _: co.kind = 5; break;
 				case AsyncOperation _: co.kind = 6; break;
 				case IEnumerator e:
-					Coroutine inner = StartCoroutine(co.owner, e, null);
+					Coroutine inner = StartCoroutine(co.owner, e);
 					if (inner == null || inner.done) co.kind = 0; else { co.kind = 4; inner.waiter = co; co.wait = inner; }
 					break;
 				default: co.kind = 0; break;
@@ -426,26 +412,9 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 		}
 
-		// ---- Invoke ----
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
-			=> invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, rate = rate });
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry i in invokes.ToArray())
-			{
-				if (!Object.Alive(i.owner)) { invokes.Remove(i); continue; }
-				if (Time.time + 1e-6f < i.time || !invokes.Contains(i)) continue;
-				if (i.rate > 0) i.time += i.rate; else invokes.Remove(i);
-				MethodInfo m = Messages.Find(i.owner.GetType(), i.method, 0, null);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
-				else Messages.Call(i.owner, m, null);
-			}
-		}
-
 		// ---- scenes ----
 		internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 		internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].name : null;
-		internal static int SceneCount => scenes.Count;
 		internal static void RequestLoad(string name, AsyncOperation op)
 		{
 			if (SceneIndex(name) < 0) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings."); return; }
@@ -461,7 +430,6 @@ namespace UnityEngine
 			List<GameObject> survivors = new List<GameObject>(LiveObjects());
 			activeScene = name;
 			activeSceneIndex = index;
-			Time.levelLoadTime = Time.time;
 			Build(scenes[index].build);
 			Broadcast(survivors, "OnLevelWasLoaded", index);
 			SceneManager.RaiseLoaded(SceneManager.GetActiveScene());
@@ -473,21 +441,16 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static float fixedTime { get; internal set; }
-		internal static float levelLoadTime;
-		public static float timeSinceLevelLoad => time - levelLoadTime;
-		public static float smoothDeltaTime => deltaTime;
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		static float scale = 1f;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 		internal static void ResetClock()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0;
-			frameCount = 0; fixedDeltaTime = 0.02f; scale = 1f; levelLoadTime = 0;
+			time = deltaTime = unscaledTime = realtimeSinceStartup = fixedTime = 0;
+			frameCount = 0; fixedDeltaTime = 0.02f; scale = 1f;
 		}
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public int layer;
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -28,7 +27,6 @@ namespace UnityEngine
 		public string tag { get { return tagName; } set { tagName = value ?? "Untagged"; } }
 		public bool CompareTag(string t) => tagName == t;
 		public bool activeSelf => activeFlag;
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool activeInHierarchy => activeFlag && (transform.parentT == null || transform.parentT.go.activeInHierarchy);
 
 		public void SetActive(bool value)
@@ -39,8 +37,6 @@ namespace UnityEngine
 			Engine.ActiveChanged(this, was);
 		}
 
-		public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
-
 		// ---- components ----
 		public Component AddComponent(Type type)
 		{
@@ -48,8 +44,7 @@ namespace UnityEngine
 			foreach (object a in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				RequireComponent r = (RequireComponent)a;
-				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
@@ -66,11 +61,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { object c = GetComponent(typeof(T)); return c == null ? default(T) : (T)c; }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (Live(c) && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-			return null;
-		}
 		public Component[] GetComponents(Type type) => components.FindAll(c => Live(c) && type.IsInstanceOfType(c)).ToArray();
 		public T[] GetComponents<T>() => Cast<T>(GetComponents(typeof(T)));
 
@@ -101,12 +91,6 @@ namespace UnityEngine
 			CollectDown(typeof(T), includeInactive, l, false);
 			return Cast<T>(l);
 		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> l = new List<Component>();
-			CollectDown(type, includeInactive, l, false);
-			return l.ToArray();
-		}
 		List<Component> CollectUp(Type type, bool includeInactive, bool firstOnly)
 		{
 			List<Component> l = new List<Component>();
@@ -118,14 +102,9 @@ namespace UnityEngine
 			}
 			return l;
 		}
-		public Component GetComponentInParent(Type type) { List<Component> l = CollectUp(type, false, true); return l.Count > 0 ? l[0] : null; }
 		public T GetComponentInParent<T>(bool includeInactive = false) { List<Component> l = CollectUp(typeof(T), includeInactive, true); return l.Count > 0 ? (T)(object)l[0] : default(T); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => Cast<T>(CollectUp(typeof(T), includeInactive, false));
 
 		// ---- messages ----
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (destroyed || !activeInHierarchy) return;
@@ -134,26 +113,6 @@ namespace UnityEngine
 				if (Live(c) && Messages.Send(c, methodName, value, true)) got = true;
 			if (!got && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool got = false;
-			for (Transform t = transform; t != null; t = t.parentT)
-				if (t.go.activeInHierarchy)
-					foreach (Component c in t.go.components.ToArray())
-						if (Live(c) && Messages.Send(c, methodName, value, true)) got = true;
-			if (!got && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			List<Component> l = new List<Component>();
-			CollectDown(typeof(Component), false, l, false);
-			bool got = false;
-			foreach (Component c in l) if (Live(c) && Messages.Send(c, methodName, parameter, true)) got = true;
-			if (!got && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		// ---- finding ----
@@ -182,12 +141,6 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in Engine.LiveObjects()) if (g.tagName == tag && g.activeInHierarchy) return g;
 			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject g in Engine.LiveObjects()) if (g.tagName == tag && g.activeInHierarchy) l.Add(g);
-			return l.ToArray();
 		}
 	}
 }

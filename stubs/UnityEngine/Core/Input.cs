@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input and KeyCode, fed by the host (Input.SetKey/SetAxis/SetMouseButton).
+// Stand-in for the Unity engine: Input and KeyCode, fed by the host (Input.SetKey/SetAxis).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -29,27 +29,17 @@ namespace UnityEngine
 			else if (held.Remove(key)) up.Add(key);
 		}
 		public static void SetAxis(string name, float value) { axes[name] = value; }
-		public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
-		public static void SetMousePosition(Vector3 position) { mouse = position; }
 		internal static void EndFrame() { down.Clear(); up.Clear(); }
 		internal static void ResetState() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mouse = Vector3.zero; }
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-		public static bool GetKey(string name) => held.Contains(KeyFromName(name));
 		public static bool GetKeyDown(string name) => down.Contains(KeyFromName(name));
-		public static bool GetKeyUp(string name) => up.Contains(KeyFromName(name));
 		public static bool GetMouseButton(int b) => held.Contains(KeyCode.Mouse0 + b);
 		public static bool GetMouseButtonDown(int b) => down.Contains(KeyCode.Mouse0 + b);
-		public static bool GetMouseButtonUp(int b) => up.Contains(KeyCode.Mouse0 + b);
-		public static bool anyKey => held.Count > 0;
-		public static bool anyKeyDown => down.Count > 0;
 		public static Vector3 mousePosition => mouse;
-		public static int touchCount => 0;
-		public static string inputString => "";
 
-		public static float GetAxisRaw(string name) => GetAxis(name);
 		public static float GetAxis(string name)
 		{
 			if (axes.TryGetValue(name, out float v)) return v;
@@ -58,24 +48,6 @@ namespace UnityEngine
 			return 0f;
 		}
 		static float Pair(KeyCode a, KeyCode b) => held.Contains(a) || held.Contains(b) ? 1f : 0f;
-
-		static KeyCode[] ButtonKeys(string name)
-		{
-			switch (name)
-			{
-				case "Fire1": return new[] { KeyCode.Mouse0, KeyCode.LeftControl };
-				case "Fire2": return new[] { KeyCode.Mouse1, KeyCode.LeftAlt };
-				case "Fire3": return new[] { KeyCode.Mouse2, KeyCode.LeftShift };
-				case "Jump": return new[] { KeyCode.Space };
-				case "Submit": return new[] { KeyCode.Return, KeyCode.KeypadEnter };
-				case "Cancel": return new[] { KeyCode.Escape };
-				default: return new KeyCode[0];
-			}
-		}
-		static bool AnyIn(HashSet<KeyCode> set, string button) { foreach (KeyCode k in ButtonKeys(button)) if (set.Contains(k)) return true; return false; }
-		public static bool GetButton(string name) => AnyIn(held, name) || (axes.TryGetValue(name, out float v) && v != 0);
-		public static bool GetButtonDown(string name) => AnyIn(down, name);
-		public static bool GetButtonUp(string name) => AnyIn(up, name);
 
 		// Unity's key names: "a", "1", "[1]", "space", "left shift", "up", "escape", "return", "mouse 0" ...
 		static KeyCode KeyFromName(string n)

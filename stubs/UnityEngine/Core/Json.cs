@@ -36,10 +36,6 @@ namespace UnityEngine
 				return o;
 			}
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			using (JsonDocument doc = JsonDocument.Parse(json)) Fill(objectToOverwrite, doc.RootElement);
-		}
 		static void Fill(object o, JsonElement e)
 		{
 			foreach (FieldInfo f in Fields(o.GetType()))

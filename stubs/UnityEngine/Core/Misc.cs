@@ -65,71 +65,38 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "")
 			=> D.TryGetValue(key, out var v) && v.type == 's' ? v.value : defaultValue;
 		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteKey(string key) { if (D.Remove(key)) Save(); }
 		public static void DeleteAll() { D.Clear(); Save(); }
 	}
 
 	// ---- Debug: to stdout ----
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
 		public static void Log(object message) => Console.WriteLine(message?.ToString() ?? "Null");
-		public static void Log(object message, Object context) => Log(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Console.WriteLine("Warning: " + (message?.ToString() ?? "Null"));
 		public static void LogWarning(object message, Object context) => LogWarning(message);
-		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 		public static void LogError(object message) => Console.WriteLine("Error: " + (message?.ToString() ?? "Null"));
-		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 		public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
-		public static void LogException(Exception exception, Object context) => LogException(exception);
 		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
-		public static void Break() { }
 	}
 
 	// ---- Application ----
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
 	public static class Application
 	{
 		public static bool quitRequested;
 		static string product = "Game";
 		public static void SetProductName(string name) { product = name; }
 		public static string productName => product;
-		public static string companyName => "";
-		public static string version => "1.0";
-		public static string unityVersion => "5.6.0f3";
 		public static string absoluteURL => "";
-		public static string dataPath => Directory.GetCurrentDirectory();
-		public static string persistentDataPath => Directory.GetCurrentDirectory();
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-		public static bool isMobilePlatform => false;
-		public static bool isEditor => false;
-		public static bool isPlaying => true;
-		public static bool isWebPlayer => false;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static void OpenURL(string url) => Console.WriteLine("[OS] open URL: " + url);
 		public static void ExternalEval(string script) => Console.WriteLine("[browser] eval: " + script);
-		public static void ExternalCall(string functionName, params object[] args) => Console.WriteLine("[browser] call: " + functionName + "(" + string.Join(", ", args) + ")");
 		public static void Quit()
 		{
 			Console.WriteLine("[app] quit");
 			if (!quitRequested) { quitRequested = true; Engine.Broadcast(Engine.LiveObjects(), "OnApplicationQuit", null); }
 		}
 		public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
-		public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
-		public static AsyncOperation LoadLevelAsync(string name) => SceneManagement.SceneManager.LoadSceneAsync(name);
 		public static string loadedLevelName => Engine.activeScene;
-		public static int loadedLevel => Engine.activeSceneIndex;
-		public static int levelCount => Engine.SceneCount;
 	}
 
 	// ---- Resources: objects registered by the host; a blank placeholder for unregistered art ----
@@ -165,48 +132,29 @@ namespace UnityEngine
 			return p;
 		}
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			List<T> l = new List<T>();
-			foreach (var kv in registry) if ((path == "" || kv.Key.StartsWith(path)) && kv.Value is T t) l.Add(t);
-			return l.ToArray();
-		}
-		public static void UnloadUnusedAssets() { }
 	}
 
 	// ---- attributes ----
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public readonly float height; public SpaceAttribute() { height = 8; } public SpaceAttribute(float height) { this.height = height; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 
 	// ---- yield instructions ----
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public abstract class CustomYieldInstruction : System.Collections.IEnumerator
+	public abstract class CustomYieldInstruction
 	{
 		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
 	}
 	public class WaitForSecondsRealtime : CustomYieldInstruction
 	{
@@ -214,23 +162,8 @@ namespace UnityEngine
 		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
 		public override bool keepWaiting => Time.realtimeSinceStartup < until;
 	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
-	}
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get; internal set; }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }

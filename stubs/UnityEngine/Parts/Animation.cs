@@ -1,15 +1,14 @@
 // Stand-in for the Unity engine: legacy Animation with states by clip name (Play/CrossFade set the current clip, time advances), AnimationClip, WrapMode.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
 	// Blank clip: a name and a length (one second).
 	public class AnimationClip : Object
 	{
-		public float length { get; private set; } = 1f;
+		public float length { get; } = 1f;
 		public WrapMode wrapMode;
 	}
 
@@ -26,7 +25,7 @@ namespace UnityEngine
 		internal AnimationState Copy() => (AnimationState)MemberwiseClone();
 	}
 
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
@@ -69,12 +68,9 @@ namespace UnityEngine
 			if (s != null) s.clip = c;
 			else States().Add(new AnimationState { name = newName, clip = c });
 		}
-		public AnimationClip GetClip(string name) => Find(name)?.clip;
 
-		public bool isPlaying => States().Exists(s => s.enabled);
 		public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.enabled; }
 
-		public bool Play() => clip != null && Play(clip.name);
 		public bool Play(string name)
 		{
 			AnimationState s = this[name];
@@ -87,8 +83,6 @@ namespace UnityEngine
 		}
 		public void CrossFade(string name, float fadeLength = 0.3f) => Play(name);
 		public void Stop() { foreach (AnimationState s in States()) { s.enabled = false; s.time = 0f; } }
-		public void Stop(string name) { AnimationState s = Find(name); if (s != null) { s.enabled = false; s.time = 0f; } }
-		public IEnumerator GetEnumerator() => States().GetEnumerator();
 
 		void Start() { if (playAutomatically && clip != null) Play(clip.name); }
 

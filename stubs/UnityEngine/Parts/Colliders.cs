@@ -4,17 +4,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-
 	[Flags]
 	public enum RigidbodyConstraints
 	{
 		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
 		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
 	}
 
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1 }
 
 	[Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -88,18 +85,6 @@ namespace UnityEngine
 		public bool isKinematic;
 		public RigidbodyConstraints constraints;
 
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			if (isKinematic) return;
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-				case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
-		}
-
 		// One fixed step: velocity moves the body, minus frozen axes; no gravity solver.
 		internal void Step(float dt)
 		{
@@ -119,9 +104,6 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public Vector3 velocity { get; private set; }
-		public bool isGrounded { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
 
 		internal override void LocalBox(out Vector3 c, out Vector3 s)
 		{
@@ -132,7 +114,6 @@ namespace UnityEngine
 		public CollisionFlags Move(Vector3 motion)
 		{
 			CollisionFlags flags = CollisionFlags.None;
-			Vector3 start = transform.position;
 			if (!enabled || !gameObject.activeInHierarchy) return flags;
 			Transform root = transform.root;
 			List<Bounds> solids = new List<Bounds>();
@@ -157,9 +138,6 @@ namespace UnityEngine
 				step[axis] = d;
 				transform.position += step;
 			}
-			isGrounded = (flags & CollisionFlags.Below) != 0;
-			collisionFlags = flags;
-			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			return flags;
 		}
 

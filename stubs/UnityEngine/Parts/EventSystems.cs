@@ -23,30 +23,20 @@ namespace UnityEngine.EventSystems
 		public static EventSystem current
 		{
 			get { systems.RemoveAll(s => s == null); return systems.Count > 0 ? systems[0] : null; }
-			set { systems.Remove(value); if (value != null) systems.Insert(0, value); }
 		}
 
 		void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
 		void OnDisable() => systems.Remove(this);
 	}
 
-	public abstract class AbstractEventData
+	public class BaseEventData
 	{
-		protected bool m_Used;
-		public virtual bool used => m_Used;
-		public virtual void Use() => m_Used = true;
-		public virtual void Reset() => m_Used = false;
-	}
-
-	public class BaseEventData : AbstractEventData
-	{
-		protected readonly EventSystem m_EventSystem;
-		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0 }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 

@@ -4,10 +4,6 @@ namespace UnityEngine.AI
 	public struct NavMeshHit
 	{
 		public Vector3 position;
-		public Vector3 normal;
-		public float distance;
-		public int mask;
-		public bool hit;
 	}
 
 	public static class NavMesh
@@ -17,7 +13,7 @@ namespace UnityEngine.AI
 		// Without a baked mesh every point is on it: the point itself is returned.
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = areaMask, hit = true };
+			hit = new NavMeshHit { position = sourcePosition };
 			return true;
 		}
 	}
@@ -28,10 +24,8 @@ namespace UnityEngine.AI
 	{
 		public float speed = 3.5f;
 		public float angularSpeed = 120f;
-		public float acceleration = 8f;
 		public float stoppingDistance;
 		public float radius = 0.5f;
-		public float height = 2f;
 		public bool updatePosition = true;
 		public bool updateRotation = true;
 		public bool isStopped;
@@ -40,8 +34,6 @@ namespace UnityEngine.AI
 		public bool hasPath { get; private set; }
 		public bool pathPending => false;
 		public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
-		public Vector3 velocity { get; set; }
-		public Vector3 destination { get => hasPath ? target : transform.position; set => SetDestination(value); }
 		public Vector3 steeringTarget => hasPath ? target : transform.position;
 		public float remainingDistance => hasPath ? Vector3.Distance(transform.position, target) : 0f;
 
@@ -51,14 +43,12 @@ namespace UnityEngine.AI
 			hasPath = true;
 			return true;
 		}
-		public void Stop() { isStopped = true; velocity = Vector3.zero; }
+		public void Stop() { isStopped = true; }
 		public void Resume() => isStopped = false;
-		public bool Warp(Vector3 newPosition) { transform.position = newPosition; hasPath = false; velocity = Vector3.zero; return true; }
 
 		void Update()
 		{
 			float dt = Time.deltaTime;
-			velocity = Vector3.zero;
 			if (!hasPath || isStopped || dt <= 0) return;
 			Vector3 to = target - transform.position;
 			// Full steps while outside the stopping distance (never past the target), so the agent ends
@@ -67,7 +57,6 @@ namespace UnityEngine.AI
 			float step = Mathf.Min(speed * dt, to.magnitude);
 			if (step <= 1e-5f) return;
 			Vector3 dir = to.normalized;
-			velocity = dir * (step / dt);
 			if (updatePosition) transform.position += dir * step;
 			Vector3 flat = new Vector3(dir.x, 0, dir.z);
 			if (updateRotation && flat.sqrMagnitude > 1e-6f)

@@ -7,27 +7,21 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public Vector3 normal;
 		public float distance;
 		internal Collider m_Collider;
 		public Collider collider => m_Collider;
 		public Transform transform => m_Collider != null ? m_Collider.transform : null;
-		public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
 	}
 
 	public struct ContactPoint
 	{
 		public Vector3 point;
-		public Vector3 normal;
-		public Collider thisCollider;
-		public Collider otherCollider;
 	}
 
 	public class Collision
 	{
 		public Collider collider;
 		public Rigidbody rigidbody;
-		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts;
 		public Transform transform => collider.transform;
 		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
@@ -95,10 +89,7 @@ namespace UnityEngine
 				if (t2 < tmax) tmax = t2;
 			}
 			if (tmin > tmax || tmin < 0 || tmin > maxDistance || axis < 0) return false;
-			Vector3 n = Vector3.zero;
-			n[axis] = d[axis] > 0 ? -1 : 1;
 			hit.point = o + d * tmin;
-			hit.normal = n;
 			hit.distance = tmin;
 			hit.m_Collider = c;
 			return true;
@@ -125,17 +116,11 @@ namespace UnityEngine
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-			=> RaycastAll(ray, maxDistance, layerMask, q).Length > 0;
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
 			=> Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, q);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-			=> Raycast(new Ray(origin, direction), maxDistance, layerMask, q);
 
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
 			=> Raycast(start, end - start, out hitInfo, Vector3.Distance(start, end), layerMask, q);
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-			=> Raycast(start, end - start, Vector3.Distance(start, end), layerMask, q);
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
 		{
@@ -157,15 +142,12 @@ namespace UnityEngine
 
 		static Collision CollisionWith(Collider self, Collider other)
 		{
-			Rigidbody a = self.attachedRigidbody, b = other.attachedRigidbody;
-			Vector3 va = a != null ? a.velocity : self is CharacterController cc ? cc.velocity : Vector3.zero;
-			Vector3 vb = b != null ? b.velocity : other is CharacterController oc ? oc.velocity : Vector3.zero;
+			Rigidbody b = other.attachedRigidbody;
 			Vector3 p = other.bounds.ClosestPoint(self.bounds.center);
-			Vector3 n = (self.bounds.center - p).normalized;
 			return new Collision
 			{
-				collider = other, rigidbody = b, relativeVelocity = vb - va,
-				contacts = new[] { new ContactPoint { point = p, normal = n, thisCollider = self, otherCollider = other } }
+				collider = other, rigidbody = b,
+				contacts = new[] { new ContactPoint { point = p } }
 			};
 		}
 

@@ -5,18 +5,16 @@ namespace UnityEngine
 	{
 		public static int width => 1280;
 		public static int height => 720;
-		public static bool fullScreen;
 	}
 
-	public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-	public enum CursorMode { Auto = 0, ForceSoftware = 1 }
+	public enum CursorLockMode { None = 0, Locked = 1 }
+	public enum CursorMode { Auto = 0 }
 
 	public static class Cursor
 	{
 		public static CursorLockMode lockState = CursorLockMode.None;
 		public static bool visible = true;
-		public static Texture2D texture;
-		public static void SetCursor(Texture2D tex, Vector2 hotspot, CursorMode mode) => texture = tex;
+		public static void SetCursor(Texture2D tex, Vector2 hotspot, CursorMode mode) { }
 	}
 
 	public static class QualitySettings
@@ -30,7 +28,7 @@ namespace UnityEngine
 		public static void DecreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level - 1);
 	}
 
-	public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
+	public enum ScaleMode { StretchToFill = 0 }
 
 	public class GUISkin : Object { }
 

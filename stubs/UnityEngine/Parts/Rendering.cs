@@ -17,13 +17,8 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100f;
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-			new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+			new Sprite { name = texture != null ? texture.name : "" };
 	}
 
 	// Properties are kept by name; color is "_Color", mainTexture is "_MainTex".
@@ -32,7 +27,6 @@ namespace UnityEngine
 		internal int ownerId;
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-		Dictionary<string, float> floats = new Dictionary<string, float>();
 
 		public Material() { }
 		public Material(Material source)
@@ -40,7 +34,6 @@ namespace UnityEngine
 			name = source.name;
 			colors = new Dictionary<string, Color>(source.colors);
 			textures = new Dictionary<string, Texture>(source.textures);
-			floats = new Dictionary<string, float>(source.floats);
 		}
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
@@ -49,8 +42,6 @@ namespace UnityEngine
 		public Color GetColor(string n) => colors.TryGetValue(n, out Color c) ? c : Color.white;
 		public void SetTexture(string n, Texture t) => textures[n] = t;
 		public Texture GetTexture(string n) => textures.TryGetValue(n, out Texture t) ? t : null;
-		public void SetFloat(string n, float v) => floats[n] = v;
-		public float GetFloat(string n) => floats.TryGetValue(n, out float v) ? v : 0f;
 	}
 
 	public class Renderer : Component
@@ -79,7 +70,6 @@ namespace UnityEngine
 				}
 				return m;
 			}
-			set => sharedMaterial = value;
 		}
 	}
 

@@ -19,8 +19,6 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		float m_FillAmount = 1f;
-		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 	}
 
 	public class Canvas : Behaviour

@@ -31,20 +31,15 @@ namespace UnityEngine
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
 
-		public string url { get; }
 		public bool isDone => done;
-		public float progress => done ? 1f : 0f;
 		public override bool keepWaiting => !done;
 		public string error => done ? m_Error : null;
-		public byte[] bytes => done ? m_Bytes : new byte[0];
 		public string text => done ? new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF') : "";
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			HttpRequestMessage req;
 			try
 			{
