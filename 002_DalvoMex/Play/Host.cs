@@ -110,7 +110,7 @@ namespace Play
 		// ---- commands ----
 
 		public const string Help =
-			"show | click PATH | type PATH TEXT | hover [PATH] | key KEY [SECONDS] | mouse DX DY | look PATH | wait SECONDS | scene | objects [TEXT] | quit";
+			"show | click PATH | type PATH TEXT | hover [PATH] | key KEY[+KEY...] [SECONDS] | mouse DX DY [WHEEL] | look PATH | wait SECONDS | scene | objects [TEXT] | quit";
 
 		/// <summary>
 		/// Carries out one command line and returns its output (empty when it has none). A command that acts
@@ -346,17 +346,19 @@ namespace Play
 			}
 		}
 
-		// key KEY [SECONDS]: holds a key for the time given (one frame without), then releases it.
+		// key KEY[+KEY...] [SECONDS]: holds the keys for the time given (one frame without), then releases them.
 		static string Key(string rest)
 		{
 			string[] a = Split(rest);
 			if (a.Length == 0)
-				throw new CommandError("key KEY [SECONDS]");
-			KeyCode key = ParseKey(a[0]);
+				throw new CommandError("key KEY[+KEY...] [SECONDS]");
+			KeyCode[] keys = a[0].Split('+').Select(ParseKey).ToArray();
 			float seconds = a.Length > 1 ? ParseFloat(a[1]) : 0;
-			Input.SetKey(key, true);
+			foreach (KeyCode key in keys)
+				Input.SetKey(key, true);
 			Frames(seconds);
-			Input.SetKey(key, false);
+			foreach (KeyCode key in keys)
+				Input.SetKey(key, false);
 			Frame();
 			return "";
 		}
@@ -386,23 +388,25 @@ namespace Play
 			throw new CommandError("unknown key '" + name + "'");
 		}
 
-		// mouse DX DY: the mouse axes for one frame.
+		// mouse DX DY [WHEEL]: the mouse axes (and the scroll wheel) for one frame.
 		static string Mouse(string rest)
 		{
 			string[] a = Split(rest);
 			if (a.Length < 2)
-				throw new CommandError("mouse DX DY");
-			MouseFrame(ParseFloat(a[0]), ParseFloat(a[1]));
+				throw new CommandError("mouse DX DY [WHEEL]");
+			MouseFrame(ParseFloat(a[0]), ParseFloat(a[1]), a.Length > 2 ? ParseFloat(a[2]) : 0);
 			return "";
 		}
 
-		static void MouseFrame(float dx, float dy)
+		static void MouseFrame(float dx, float dy, float wheel = 0)
 		{
 			Input.SetAxis("Mouse X", dx);
 			Input.SetAxis("Mouse Y", dy);
+			Input.SetAxis("Mouse ScrollWheel", wheel);
 			Frame();
 			Input.SetAxis("Mouse X", 0);
 			Input.SetAxis("Mouse Y", 0);
+			Input.SetAxis("Mouse ScrollWheel", 0);
 		}
 
 		// look PATH: moves the mouse so the local player's view (FPSMouseLook) turns toward the object;

@@ -513,5 +513,25 @@ namespace DalvoMex.Tests
 			Wait(4.2f);
 			Assert.Equal(1, Authentication.instance.MyAccount.TotalDeathSp);
 		}
+
+		[Fact]
+		public void ImZombie_TheCarRemovedInAwakeGetsNoUpdate()
+		{
+			Unlock("ImZombie", Find + ";");
+			Play("ImZombie", Find);
+			Assert.False(GameObject.Find("SpCar"));
+			Assert.DoesNotContain("VehicleBehaviour.Update", TestHost.Output);
+		}
+
+		[Fact]
+		public void Physics_ABodyCoversItsVelocityTimesTheTime()
+		{
+			Play("Zombies", Find);
+			Rigidbody car = Host.Find("SpCar").GetComponent<Rigidbody>();
+			car.velocity = new Vector3(0, 0, 10);
+			float z = car.transform.position.z;
+			Run("wait 1");
+			Assert.InRange(car.transform.position.z - z, 9.5f, 10.5f);
+		}
 	}
 }

@@ -158,7 +158,7 @@ namespace DalvoMex.Tests
 			Assert.True(car.transform.position.z > start.z + 10, "the car drove " + (car.transform.position - start));
 			float yaw = car.transform.eulerAngles.y;
 			Run("key w 0.5");
-			Run("key d 1");
+			Run("key a 1");
 			Assert.NotEqual(yaw, car.transform.eulerAngles.y);
 			Camera view = Camera.main;
 			float look = view.transform.eulerAngles.y;
@@ -262,7 +262,7 @@ namespace DalvoMex.Tests
 
 			// Ramming: 25 damage a unit of speed.
 			PlayerDamage carl = Stranger("Carl", "Mercenary", car.transform.position + Vector3.forward * 14);
-			Run("key w 1.5");
+			Run("key w 2");
 			Assert.True(!carl || carl.hp < 100, "Carl's hp " + (carl ? carl.hp : 0));
 			Assert.Equal(100, ally.hp);
 

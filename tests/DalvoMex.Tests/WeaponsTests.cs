@@ -254,6 +254,18 @@ namespace DalvoMex.Tests
 			Assert.False(WeaponScript.IsEnemy(PhotonNetwork.player));
 			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "TeamName", "Humans" } });
 		}
+
+		[Fact]
+		public void ShiftWRunsAndTheMousesWheelSwitchesTheGun()
+		{
+			float start = Player.transform.position.z;
+			Run("key shift+w 0.5");
+			Assert.InRange(Player.transform.position.z - start, 4.5f, 5.5f);
+			Carry("Uzi");
+			Run("key 1");
+			Run("mouse 0 0 1");
+			Assert.Equal("Uzi", Weapons.SelectedWeapon.weaponName);
+		}
 	}
 
 	// Issue 7 in a match: a second game (the shooter) and this one (his target).

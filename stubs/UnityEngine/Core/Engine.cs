@@ -131,7 +131,7 @@ namespace UnityEngine
 			if (Time.deltaTime > 0)
 			{
 				fixedAccum += Time.deltaTime;
-				int n = Math.Max(1, Math.Min(10, (int)(fixedAccum / Time.fixedDeltaTime + 1e-4f)));
+				int n = Math.Min(10, (int)(fixedAccum / Time.fixedDeltaTime + 1e-4f));
 				fixedAccum = Math.Max(0, fixedAccum - n * Time.fixedDeltaTime);
 				float frameDt = Time.deltaTime;
 				for (int i = 0; i < n; i++)
@@ -463,6 +463,7 @@ namespace UnityEngine
 			activeSceneIndex = index;
 			Time.levelLoadTime = Time.time;
 			Build(scenes[index].build);
+			RunDestroys(); // objects destroyed in Awake go before the scene's first Start
 			Broadcast(survivors, "OnLevelWasLoaded", index);
 			SceneManager.RaiseLoaded(SceneManager.GetActiveScene());
 		}
