@@ -119,7 +119,7 @@ namespace DalvoMex.Tests
 			Assert.True(car.transform.position.z > start.z + 10, "the car drove " + (car.transform.position - start));
 			float yaw = car.transform.eulerAngles.y;
 			Run("key w 0.5");
-			Run("key d 1");
+			Run("key a 1");
 			Assert.NotEqual(yaw, car.transform.eulerAngles.y);
 			Camera view = Camera.main;
 			float look = view.transform.eulerAngles.y;
@@ -223,7 +223,7 @@ namespace DalvoMex.Tests
 			Vector3 walk = (him.transform.position - spawn).normalized;
 			car.transform.position = him.transform.position + walk * 14;
 			car.transform.rotation = Quaternion.LookRotation(-walk);
-			Run("key w 1.5");
+			Run("key w 2");
 			PlayerDamage hurt = him.GetComponent<PlayerDamage>();
 			Assert.True(!hurt || hurt.hp < 100, "Bob's hp " + (hurt ? hurt.hp : 0));
 			bob.Kill();

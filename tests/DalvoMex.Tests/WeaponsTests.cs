@@ -56,7 +56,7 @@ namespace DalvoMex.Tests
 		// ---- the jobs ----
 
 		[Fact]
-		public void KeysMoveThePlayerTheMouseTurnsTheViewAndTheHeadBobs()
+		public void KeysMoveAndRunThePlayerTheMouseTurnsTheViewAndTheHeadBobs()
 		{
 			Transform player = Player.transform, cam = Camera.main.transform;
 			float start = player.position.z, eye = cam.localPosition.y;
@@ -64,6 +64,9 @@ namespace DalvoMex.Tests
 			float walked = player.position.z - start;
 			Assert.InRange(walked, 2.5f, 3.5f);
 			Assert.NotEqual(eye, cam.localPosition.y);
+			start = player.position.z;
+			Run("key shift+w 0.5");
+			Assert.InRange(player.position.z - start, 4.5f, 5.5f);
 
 			Run("key c");
 			Assert.True(Player.GetComponent<FPScontroller>().crouch);
@@ -128,9 +131,7 @@ namespace DalvoMex.Tests
 			Assert.Same(on, mark(0));
 			Assert.Same(off, mark(1));
 
-			Input.SetAxis("Mouse ScrollWheel", 0.1f);
-			Host.Frame();
-			Input.SetAxis("Mouse ScrollWheel", 0);
+			Run("mouse 0 0 1");
 			Run("wait 0.1");
 			Assert.Equal("Uzi", Weapons.SelectedWeapon.weaponName);
 			Assert.Equal("25 | 4", Ammo);
