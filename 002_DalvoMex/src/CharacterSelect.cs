@@ -23,7 +23,7 @@ public class CharacterSelect : MonoBehaviour
     {
 	    // Seeds a default choice for each slot the current game mode uses, so the icons and spawn
 	    // logic always find a name to compare against.
-	    if (( string)PhotonNetwork.room.customProperties["GameMode"] == "DM" || (string)PhotonNetwork.room.customProperties["GameMode"] == "TDM")
+	    if (GameMode() == "DM" || GameMode() == "TDM")
         {
             if(PlayerPrefs.HasKey("Team1_SelectedCharacter") == false)
                 PlayerPrefs.SetString("Team1_SelectedCharacter", "_Soldier (1)");
@@ -32,7 +32,7 @@ public class CharacterSelect : MonoBehaviour
             if (PlayerPrefs.HasKey("Humans_SelectedCharacter") == false)
                 PlayerPrefs.SetString("Humans_SelectedCharacter", "_Soldier (1)");
         }
-        else if ((string)PhotonNetwork.room.customProperties["GameMode"] == "Zombies")
+        else if (GameMode() == "Zombies")
         {
             // The zombie slot is overwritten on every load, so only "_Zombies (1)" is ever kept
             // for it here.
@@ -42,9 +42,17 @@ public class CharacterSelect : MonoBehaviour
             if (isDefault == true && PlayerPrefs.HasKey("Humans_SelectedCharacter") == false)
                 PlayerPrefs.SetString("Humans_SelectedCharacter", characterPrefab.name);
         }
-        else if ((string)PhotonNetwork.room.customProperties["GameMode"] == "WaveZombies")
+        else if (GameMode() == "WaveZombies")
             if (isDefault == true && PlayerPrefs.HasKey("Humans_SelectedCharacter") == false)
                 PlayerPrefs.SetString("Humans_SelectedCharacter", characterPrefab.name);
+    }
+
+    // The room's mode; in the lobby, where there is no room, the mode chosen there.
+    static string GameMode()
+    {
+        if (PhotonNetwork.room == null)
+            return ConnectMenu.instance.gameMode;
+        return (string)PhotonNetwork.room.customProperties["GameMode"];
     }
 
     void FixedUpdate ()
@@ -61,19 +69,19 @@ public class CharacterSelect : MonoBehaviour
             Lock.SetActive(false);
         }
         // In DM the "Humans" key holds the pick, not a team key.
-        if ((string)PhotonNetwork.room.customProperties["GameMode"] == "DM" && PlayerPrefs.GetString("Humans_SelectedCharacter") == characterPrefab.name)
+        if (GameMode() == "DM" && PlayerPrefs.GetString("Humans_SelectedCharacter") == characterPrefab.name)
         {
             Ico.sprite = selected;
         }
-        else if ((string)PhotonNetwork.room.customProperties["GameMode"] == "TDM" && (PlayerPrefs.GetString("Team1_SelectedCharacter") == characterPrefab.name || PlayerPrefs.GetString("Team2_SelectedCharacter") == characterPrefab.name))
+        else if (GameMode() == "TDM" && (PlayerPrefs.GetString("Team1_SelectedCharacter") == characterPrefab.name || PlayerPrefs.GetString("Team2_SelectedCharacter") == characterPrefab.name))
         {
             Ico.sprite = selected;
         }
-        else if ((string)PhotonNetwork.room.customProperties["GameMode"] == "Zombies" && (PlayerPrefs.GetString("Zombies_SelectedCharacter") == characterPrefab.name || PlayerPrefs.GetString("Humans_SelectedCharacter") == characterPrefab.name))
+        else if (GameMode() == "Zombies" && (PlayerPrefs.GetString("Zombies_SelectedCharacter") == characterPrefab.name || PlayerPrefs.GetString("Humans_SelectedCharacter") == characterPrefab.name))
         {
             Ico.sprite = selected;
         }
-        else if ((string)PhotonNetwork.room.customProperties["GameMode"] == "WaveZombies" && PlayerPrefs.GetString("Humans_SelectedCharacter") == characterPrefab.name)
+        else if (GameMode() == "WaveZombies" && PlayerPrefs.GetString("Humans_SelectedCharacter") == characterPrefab.name)
             Ico.sprite = selected;
         else
         {

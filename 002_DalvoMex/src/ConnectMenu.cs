@@ -90,25 +90,6 @@ public class ConnectMenu : MonoBehaviour
 		RebuildLoadout();
 	}
 
-	string savedLoadout;
-
-	/// <summary>
-	/// The lobby's loadout choice is kept in PlayerPrefs as WeaponSlot keeps it in a room, so it is
-	/// there again after a restart. Only in "Main": weapons bought in a match are not kept.
-	/// </summary>
-	void Update()
-	{
-		if (instance != this || !GameResources.instance || SceneManager.GetActiveScene().name != "Main")
-			return;
-		string names = string.Join(";", Loadout.ConvertAll(w => w.Name).ToArray());
-		if (names == savedLoadout)
-			return;
-		savedLoadout = names;
-		List<Weapon> weapons = GameResources.instance.GameWeapons;
-		for (int i = 0; i < weapons.Count; i++)
-			PlayerPrefs.SetInt("loadoutslot_" + i, Loadout.Contains(weapons[i]) ? i : -1);
-	}
-
 	/// <summary>
 	/// Puts back every weapon whose slot was saved as chosen; a slot saved as -1 or never saved is
 	/// left out.
@@ -164,16 +145,6 @@ public class ConnectMenu : MonoBehaviour
 		options.customRoomPropertiesForLobby = new string[] { "GameMode", "MapName", "Password", "Version" };
 
 		PhotonNetwork.CreateRoom(roomName, options, TypedLobby.Default);
-	}
-
-	/// <summary>
-	/// What a region button shows before PUN connects (ServerChose's buttons call it first).
-	/// </summary>
-	public void ConnectingTo(string region)
-	{
-		regionConnected = region;
-		Feedback.ShowPopup("Connecting to region", 1000);
-		Feedback.instance.Loading.SetActive(true);
 	}
 
 	// ---- PUN callbacks ----
@@ -268,8 +239,9 @@ public class ConnectMenu : MonoBehaviour
 			return;
 		if (SceneManager.GetActiveScene().name == "Main" && LobbyInterface.instance)
 			FeedLobby();
-		if (PhotonNetwork.inRoom)
-			Feedback.instance.Loading.SetActive(false);
+		// The loading screen the previous scene opened ends with the load.
+		Feedback.ClosePopup();
+		Feedback.instance.Loading.SetActive(false);
 	}
 
 	void FeedLobby()

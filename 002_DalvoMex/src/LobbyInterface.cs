@@ -222,6 +222,7 @@ public class LobbyInterface : MonoBehaviour {
                 TeamBbuton.SetActive(false);
 				TeamZombiesButton.SetActive(false);
 
+                Create.SetActive(true);
                 if (PlayerPrefs.HasKey("LastSelectedGameMode"))
                 {
                     foreach (SetGameModeButton modeButton in Create.transform.GetComponentsInChildren<SetGameModeButton>())
@@ -246,7 +247,6 @@ public class LobbyInterface : MonoBehaviour {
                     }
                 }
 
-                Create.SetActive(true);
                 Find.SetActive(false);
                 Players.SetActive(false);
                 Settings.SetActive(false);

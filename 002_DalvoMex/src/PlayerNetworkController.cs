@@ -235,18 +235,27 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		PlayerSync.AddToList(photonView.viewID, vehicleViewId);
 		vehicleTransitionTimer = 0;
 		seat = view.transform;
-		// Ignore Raycast: aim and interaction rays pass through the driven vehicle (exit sets 0).
-		foreach (Transform t in view.GetComponentsInChildren<Transform>(true))
-		{
-			t.gameObject.layer = 2;
-		}
 		ShowBody(false);
 
 		if (!photonView.isMine)
 		{
-			if (car) { car.PlayerInside = gameObject; car.IsBeingDriven = true; }
-			if (heli) { heli.PlayerInside = gameObject; heli.IsBeingDriven = true; }
+			if (car)
+			{
+				car.PlayerInside = gameObject;
+				car.IsBeingDriven = true;
+			}
+			if (heli)
+			{
+				heli.PlayerInside = gameObject;
+				heli.IsBeingDriven = true;
+			}
 			return;
+		}
+
+		// Ignore Raycast on the driver's client: his aim and interaction rays pass through the vehicle (exit sets 0).
+		foreach (Transform t in view.GetComponentsInChildren<Transform>(true))
+		{
+			t.gameObject.layer = 2;
 		}
 
 		VehicleDetector detector = GetComponentInChildren<VehicleDetector>(true);

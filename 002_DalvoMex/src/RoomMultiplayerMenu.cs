@@ -532,7 +532,9 @@ public class RoomMultiplayerMenu : MonoBehaviour
 		}
 		else if (gameMode == "WaveZombies")
 		{
-			// He watches the others until the next wave brings him back; the last one ends the game.
+			// He watches the others until the next wave brings him back (its spawn sets his team
+			// again); the last one ends the game.
+			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "TeamName", null } }, null, false);
 			if (!SurvivorsLeft())
 				GameOver();
 			else if (roomCamera)
@@ -672,6 +674,8 @@ public class RoomMultiplayerMenu : MonoBehaviour
 		MultiplayerWaveManager waves = MultiplayerWaveManager.instance;
 		if (waves)
 		{
+			// The manager writes this label every frame; it stops here, so the last count is written now.
+			waves.survivorsAliveText.text = "Survivors alive: " + WaveHumanSpectatorManager.instance.players.Count;
 			waves.enabled = false;
 			waves.GetComponent<AudioSource>().Stop();
 		}

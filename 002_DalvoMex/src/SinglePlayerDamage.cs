@@ -26,7 +26,7 @@ public class SinglePlayerDamage : MonoBehaviour
 
 	public void DoDamage(int damage)
 	{
-		if (hp <= 0)
+		if (hp <= 0 || (SinglePlayerGameManager.Instance && SinglePlayerGameManager.Instance.gameOver))
 			return;
 
 		hp -= damage;

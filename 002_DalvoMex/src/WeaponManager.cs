@@ -112,7 +112,7 @@ public class WeaponManager : MonoBehaviour
 	/// </summary>
 	public void TouchSwitchWeapon(int n)
 	{
-		if (n < 0 || n >= allWeapons.Count || !allWeapons[n] || Busy())
+		if (n < 0 || n >= allWeapons.Count || !allWeapons[n] || Busy() || (SelectedWeapon && !SelectedWeapon.canFire))
 			return;
 		Select(n);
 		// In a match the grid is marked only when it is built (single player marks it each step).

@@ -223,7 +223,7 @@ public class WeaponScript : MonoBehaviour
 	{
 		SinglePlayerGameManager sp = Singleton<SinglePlayerGameManager>.Instance;
 		if (sp && sp.ReloadingSprite)
-			sp.ReloadingSprite.gameObject.SetActive(on);
+			sp.ReloadingSprite.enabled = on;
 	}
 
 	IEnumerator Busy(float seconds)

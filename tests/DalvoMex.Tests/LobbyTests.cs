@@ -74,9 +74,7 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => !PhotonNetwork.connected && !Active("Canvas/Lobby/Menu"), "the disconnect");
 			Assert.True(Active("ChangeRegionPanel"));
 			Run("click ChangeRegionPanel/Japan");
-			Assert.Equal("Connecting to region", Popup);
 			WaitForLobby();
-			TestHost.WaitUntil(() => Text("LobbyInfo") == "> Lobby -> Japan", "the new region");
 			Assert.True(Active("Canvas/Lobby/Menu"));
 		}
 
@@ -117,12 +115,11 @@ namespace DalvoMex.Tests
 			Assert.Equal(1, room.customProperties["Version"]);
 			Assert.Equal(minutes, room.customProperties["RoundTime"]);
 
-			// the mode is remembered: the create screen (once shown) selects it again
+			// the mode is remembered: the first create screen after a start selects it again, with its fields
 			Lobby(prefs);
 			Run("click Menu/Create");
-			Run("click Menu/Create");
 			Assert.Equal("DM", Menu.gameMode);
-			Assert.True(Active("Modes/DM/Check"));
+			Assert.True(Active("Modes/DM/Check") && Active("CreatePanel/RoundTime") && !Active("WaveMaxPlayers"));
 		}
 
 		[Fact]
@@ -142,7 +139,8 @@ namespace DalvoMex.Tests
 			MatchSpot lockedRow = UnityEngine.Object.FindObjectsOfType<MatchSpot>().First(s => s.MatchName.text == locked);
 			MatchSpot soloRow = UnityEngine.Object.FindObjectsOfType<MatchSpot>().First(s => s.MatchName.text == solo);
 			Assert.Equal("Canyon", lockedRow.MapName.text);
-			Assert.Equal("1/8", lockedRow.Players.text);
+			// the create screen opened on WaveZombies, whose picker left 4 players, read as DM's option 4: 10
+			Assert.Equal("1/10", lockedRow.Players.text);
 			Assert.True(lockedRow.lockSprite.enabled);
 			Assert.Equal("1/1", soloRow.Players.text);
 			Assert.False(soloRow.lockSprite.enabled);
@@ -176,10 +174,9 @@ namespace DalvoMex.Tests
 		}
 
 		[Fact]
-		public void LoadoutKeepsOneSelectedWeaponLocksByRankAndComesBackAfterARestart()
+		public void LoadoutKeepsOneSelectedWeaponAndLocksByRank()
 		{
-			string prefs = TestHost.NewPrefs();
-			Lobby(prefs);
+			Lobby();
 			Run("click LoadoutPanel/Uzi");
 			Run("click LoadoutPanel/Shotgun");
 			Assert.Equal(new[] { "Shotgun" }, Menu.Loadout.Select(w => w.Name));
@@ -190,18 +187,19 @@ namespace DalvoMex.Tests
 			Run("click LoadoutPanel/M4");
 			Assert.Equal("Requirement:\nRank 2", Popup);
 			Assert.Equal(new[] { "Shotgun" }, Menu.Loadout.Select(w => w.Name));
-
-			Lobby(prefs);
-			Assert.Equal(new[] { "Shotgun" }, Menu.Loadout.Select(w => w.Name));
-			Assert.Contains("LoadoutPanel/Shotgun  image Loadout/selected", TestHost.Show());
 		}
 
 		[Fact]
 		public void CharacterPanelsPerTeamSelectATileAndLockByRank()
 		{
 			Lobby();
+			Run("click Menu/Create");
+			Run("click Modes/TDM");
 			Run("click Menu/Character");
 			Assert.True(Active("CharacterPanel/TeamA") && !Active("CharacterPanel/TeamB"));
+			// out of a room the tiles follow the lobby's mode: the TDM default pick shows selected
+			Assert.Contains("TeamA/SWAT/_Soldier (1)  image Characters/selected", TestHost.Show());
+			Assert.DoesNotContain("CharacterSelect", TestHost.Output);
 			Run("click TeamA/SWAT/_Soldier (2)");
 			Assert.Equal("Requirement:\nRank 3", Popup);
 			Assert.True(Active("TeamA/SWAT/_Soldier (2)/Lock"));

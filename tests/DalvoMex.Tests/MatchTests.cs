@@ -61,7 +61,7 @@ namespace DalvoMex.Tests
 		// ---- the jobs ----
 
 		[Fact]
-		public void InGameMenusPauseSettingsCharacterChangeTeamAndDisconnect()
+		public void InGameMenusPauseSettingsCharacterWeaponsChangeTeamAndDisconnect()
 		{
 			Enter("TDM");
 			Assert.True(Active(Board + "TeamA/JoinTeam"));
@@ -87,6 +87,13 @@ namespace DalvoMex.Tests
 			Run("click IngameUI/Menu/MyCharacter");
 			Assert.True(Active("IngameUI/Character/TeamA/Grid/_Soldier (1)") && !Active("IngameUI/Character/TeamB"));
 			Run("click IngameUI/Character/Resume");
+
+			Run("key Escape");
+			Run("click IngameUI/Menu/MyWeapons");
+			Run("click MyWeapons/Uzi");
+			Assert.Equal("Your changes will take effect after you respawn.", Feedback.instance.FeedbackText.text);
+			Assert.Contains(ConnectMenu.instance.Loadout, w => w.Name == "Uzi");
+			Run("click IngameUI/MyWeapons/Resume");
 
 			Run("key Escape");
 			Run("click IngameUI/Menu/ChangeTeam");

@@ -143,6 +143,7 @@ namespace DalvoMex.Tests
 			Run("click Maps/Play");
 			Assert.Equal("LOADING", Feedback.instance.FeedbackText.text);
 			Assert.Equal("MotelSP", Run("scene"));
+			Assert.Equal("", Popup());
 			Assert.Contains("HUD/KillMode/KillsToFinish  \"Kill ", Show());
 		}
 
@@ -171,6 +172,11 @@ namespace DalvoMex.Tests
 			Wait(0.2f);
 			Assert.True(SinglePlayerGameManager.Instance.wonGame);
 			Assert.True(Active("WinScreen/WinIcon"));
+			// bites after the mission is complete take nothing and lose nothing
+			int hp = Health.hp;
+			Health.DoDamage(hp);
+			Assert.Equal(hp, Health.hp);
+			Assert.True(SinglePlayerGameManager.Instance.wonGame && Active("WinScreen/WinIcon"));
 		}
 
 		[Fact]
@@ -292,7 +298,7 @@ namespace DalvoMex.Tests
 		}
 
 		[Fact]
-		public void Shops_SellHealthAndWeapons_ForUpgradePoints()
+		public void Shops_SellHealthAndTheGunsNotCarried_AndHoldTheGunsWhileOpen()
 		{
 			Play("Zombies", Find);
 			GameObject shop = GameObject.FindGameObjectWithTag("BuyHealthAndAmmoObject");
@@ -320,16 +326,26 @@ namespace DalvoMex.Tests
 			Assert.Equal("Press E to buy a weapon", Text("HUD/Interaction"));
 			Run("key E");
 			Assert.True(Active("Menus/BuyGunMenu"));
-			WeaponSlot slot = Host.Find("BuyGunMenu/Slots").GetComponentsInChildren<WeaponSlot>().First(s => !s.IsSelected);
+			WeaponSlot[] slots = Host.Find("BuyGunMenu/Slots").GetComponentsInChildren<WeaponSlot>();
+			Assert.DoesNotContain(slots, s => GameResources.instance.GameWeapons[s.WeaponId].AddOnStart);
+			WeaponSlot slot = slots.First(s => !s.IsSelected);
 			Run("click " + Host.PathOf(slot.gameObject));
 			Assert.Equal(5000 - slot.weaponPrice, SinglePlayerGameManager.Instance.upgradePoints);
 			Assert.StartsWith("You brought a ", Popup());
+			// the bought gun is taken up; while the shop is open no gun switches in or fires
+			string bought = WeaponManager.i.SelectedWeapon.weaponName, ammo = Text("HUD/AmmoText");
+			Run("key 1");
+			Run("key fire");
+			Assert.Equal(bought, WeaponManager.i.SelectedWeapon.weaponName);
+			Assert.Equal(ammo, Text("HUD/AmmoText"));
 			SinglePlayerGameManager.Instance.upgradePoints = 0;
 			WeaponSlot other = Host.Find("BuyGunMenu/Slots").GetComponentsInChildren<WeaponSlot>().First(s => !s.IsSelected);
 			Run("click " + Host.PathOf(other.gameObject));
 			Assert.StartsWith("You need $" + other.weaponPrice + " to buy a ", Popup());
 			Run("key Tab");
 			Assert.False(Active("Menus/BuyGunMenu"));
+			Run("key fire");
+			Assert.NotEqual(ammo, Text("HUD/AmmoText"));
 		}
 
 		[Fact]

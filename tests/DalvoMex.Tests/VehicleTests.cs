@@ -347,6 +347,26 @@ namespace DalvoMex.Tests
 			bob.Kill();
 		}
 
+		[Fact]
+		public void AVehicleTheOtherPlayerDrivesIsHitByInfantryGunsHere()
+		{
+			Enter();
+			Join(0);
+			GameObject carB = Vehicle("Car", "Mercenary");
+			VehicleBehaviour theirs = carB.GetComponent<VehicleBehaviour>();
+			// Bob joins the Mercenaries and gets into their car.
+			Process bob = TestHost.OtherPlayer("Europe", "click IngameUI/Scores/TeamB/JoinTeam\nlook VehicleHandler/CarSpawnB\nkey w 3\n" +
+				"look VehicleHandler/CarSpawnB\nkey e\nwait 10", out StringWriter output);
+			TestHost.WaitUntil(() => theirs.IsBeingDriven, "Bob in his car", 40);
+
+			WalkUpTo(carB);
+			VehicleDamage damage = carB.GetComponent<VehicleDamage>();
+			float health = damage.Health;
+			Run("key fire");
+			Assert.True(damage.Health < health);
+			bob.Kill();
+		}
+
 		static string Line(string output, string start) =>
 			output.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(start));
 

@@ -223,14 +223,17 @@ namespace DalvoMex.Tests
 			Run("click HumanSpectatorHUD/Switch");
 			Assert.True(survivor.transform.GetChild(0).gameObject.activeSelf);
 			Assert.Equal("Survivors alive: 1", Text(Hud + "SurvivorsAlive"));
+			TestHost.WaitUntil(() => Text(Hud + "Spectators") == "Spectators alive: 1", "the spectator's count");
 
 			// The other dies last: he watches the zombies; it is game over on both.
 			KillOther(survivor);
 			TestHost.WaitUntil(() => Match.gameOver, "the game over");
 			Assert.Equal("All survivors are dead.", Text("IngameUI/GameOverUIWave/Result"));
+			Assert.Equal("Survivors alive: 0", Text(Hud + "SurvivorsAlive"));
 			string seen = Finish(other, output);
 			Assert.Contains("IngameUI/ZombieSpectatorHUD/Title  \"Spectating the zombies\"", seen);
 			Assert.Contains("All survivors are dead.", seen);
+			Assert.Contains("SurvivorsAlive  \"Survivors alive: 0\"", seen);
 		}
 
 		[Fact]

@@ -93,8 +93,11 @@ namespace DalvoMex.Tests
 			Assert.Equal("0 | 4", Ammo);
 			Assert.True(pistol.noBullets);
 			Run("key r");
+			Image reloading = Host.Find("HUD/Reloading").GetComponent<Image>();
+			Assert.True(reloading.enabled);
 			Run("wait 2");
 			Assert.Equal("12 | 3", Ammo);
+			Assert.True(!reloading.enabled && reloading.gameObject.activeSelf);
 
 			WeaponScript shotgun = Carry("Shotgun");
 			AI ai = Enemy(2, 0.3f);

@@ -87,32 +87,12 @@ namespace Play
 			Add<VersionChecker>(Obj("VersionChecker"), v => { v.popup = popup; v.currentVersion = 1; });
 		}
 
-		// Loadout: one slot per gun (GameWeapons 2+), locked below the weapon's level.
+		// Loadout: one slot per gun.
 		static GameObject LoadoutPanel(GameObject lobby)
 		{
 			GameObject panel = Panel("LoadoutPanel", lobby);
 			Label("Title", panel, "Loadout");
-			var weapons = GameResources.instance ? GameResources.instance.GameWeapons : PlayerPrefab.Weapons();
-			for (int i = 2; i < weapons.Count; i++)
-			{
-				int id = i;
-				GameObject slot = Obj(weapons[i].Name, panel);
-				Add<Image>(slot);
-				Image ico = Picture("Icon", slot, null);
-				GameObject lockIcon = Picture("Lock", slot, Sprite("UI/lock")).gameObject;
-				lockIcon.SetActive(false);
-				Add<LevelRequirement>(slot, l => l.Level = weapons[id].LevelRequired);
-				Add<WeaponSlot>(slot, w =>
-				{
-					w.WeaponId = id;
-					w.weaponPrice = 100 * id;
-					w.selected = Sprite("Loadout/selected");
-					w.unselected = Sprite("Loadout/unselected");
-					w.locked = Sprite("Loadout/locked");
-					w.Ico = ico;
-					w.Lock = lockIcon;
-				});
-			}
+			LoadoutSlots(panel);
 			return panel;
 		}
 
@@ -285,17 +265,17 @@ namespace Play
 			GameObject panel = Panel("ChangeRegionPanel", lobby, false);
 			Label("Title", panel, "Choose a region");
 			ServerChose sc = Add<ServerChose>(panel, s => { s.lob = menu; s.serverdialog = panel; });
-			Region(panel, "USA", "USA", sc.us);
-			Region(panel, "Europe", "Europe", sc.eu);
-			Region(panel, "Australia", "Australia", sc.au);
-			Region(panel, "Asia", "Asia", sc.asia);
-			Region(panel, "Japan", "Japan", sc.jp);
+			Region(panel, "USA", sc.us);
+			Region(panel, "Europe", sc.eu);
+			Region(panel, "Australia", sc.au);
+			Region(panel, "Asia", sc.asia);
+			Region(panel, "Japan", sc.jp);
 			return panel;
 		}
 
-		static void Region(GameObject panel, string name, string region, UnityEngine.Events.UnityAction connect)
+		static void Region(GameObject panel, string name, UnityEngine.Events.UnityAction connect)
 		{
-			Button(name, panel, region, () => { ConnectMenu.instance.ConnectingTo(region); connect(); });
+			Button(name, panel, name, connect);
 		}
 	}
 }

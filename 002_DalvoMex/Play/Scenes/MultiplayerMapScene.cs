@@ -151,6 +151,7 @@ namespace Play
 			Join(chooseZombies, "JoinZombies", "Join Zombies", 1);
 			GameObject chooseWeapons = Panel("InitalCharacterChooserWeapons", canvas, false);
 			GameObject myWeapons = Panel("MyWeapons", canvas, false);
+			LoadoutSlots(myWeapons);
 			MenuButton("Resume", myWeapons, "Resume", ButtonAction.IngameResume, "ingame");
 
 			InGameWinScreen win = WinScreen(canvas, zombieMode, out Text winText);

@@ -104,12 +104,6 @@ namespace Play
 		// Objects every scene of the game holds that do not outlive it (LOGIN places the first ones).
 		public static void Helpers()
 		{
-			// The loading screen the previous scene opened ends with the load.
-			if (Feedback.instance)
-			{
-				Feedback.ClosePopup();
-				Feedback.instance.Loading.SetActive(false);
-			}
 			if (!MenuButtonHandler.instance)
 				Add<MenuButtonHandler>(Obj("MenuButtonHandler"));
 			if (!Audio.instance)
