@@ -51,6 +51,17 @@ namespace DalvoMex.Tests
 				Run("click AgreeButton");
 		}
 
+		/// <summary>From the LOGIN scene's first menu into the single-player map MotelSP, with the menu's remembered choices.</summary>
+		public static void SingleplayerMotel()
+		{
+			Run("click FirstMenu/Singleplayer");
+			Run("click ChooseMap");
+			Run("click Slots/MotelSP");
+			Run("click Maps/Play");
+			Run("wait 0.2");
+			Assert.Equal("MotelSP", Run("scene"));
+		}
+
 		/// <summary>A guest in the region's lobby.</summary>
 		public static void Lobby(string region, string prefs = null)
 		{

@@ -280,12 +280,7 @@ namespace DalvoMex.Tests
 			PlayerPrefs.SetString("ZombiesSpTimeUnlockedMaps", "MotelSP;");
 			PlayerPrefs.SetString("LastSpEnemy", "Zombies");
 			PlayerPrefs.SetString("LastSpMode", "SpTime");
-			Run("click FirstMenu/Singleplayer");
-			Run("click ChooseMap");
-			Run("click Slots/MotelSP");
-			Run("click Maps/Play");
-			Run("wait 0.2");
-			Assert.Equal("MotelSP", Run("scene"));
+			TestHost.SingleplayerMotel();
 
 			GameObject car = Host.Find("SpCar");
 			VehicleBehaviour vb = car.GetComponent<VehicleBehaviour>();

@@ -16,12 +16,7 @@ namespace DalvoMex.Tests
 		{
 			TestHost.Boot();
 			Run("click AgreeButton");
-			Run("click FirstMenu/Singleplayer");
-			Run("click ChooseMap");
-			Run("click Slots/MotelSP");
-			Run("click Maps/Play");
-			Run("wait 0.2");
-			Assert.Equal("MotelSP", Run("scene"));
+			TestHost.SingleplayerMotel();
 		}
 
 		// ---- helpers ----
