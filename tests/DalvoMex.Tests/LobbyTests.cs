@@ -21,11 +21,7 @@ namespace DalvoMex.Tests
 		static string Popup => Feedback.instance.FeedbackObj.activeInHierarchy ? Feedback.instance.FeedbackText.text : "";
 		static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 6);
 
-		static void AtLogin(string prefs = null) => TestHost.AtLogin(prefs);
-
 		static void Lobby(string prefs = null) => TestHost.Lobby("USA", prefs);
-
-		static void WaitForLobby() => TestHost.WaitForLobby();
 
 		/// <summary>Another player: a guest who makes a room in the USA lobby with the create commands given, then stays a while.</summary>
 		static Process Creator(string create)
@@ -50,12 +46,12 @@ namespace DalvoMex.Tests
 		[Fact]
 		public void RegionMakesAGuestAndShowsTheLobbyThenChangeRegionReconnects()
 		{
-			AtLogin();
+			TestHost.AtLogin();
 			UIHandler.instance.UserInfoAndRegionSelect.SetActive(true);
 			Run("click Regions/USA");
 			Assert.Equal("Connecting to region", Popup);
 			Assert.True(Authentication.instance.MyAccount.IsGuest);
-			WaitForLobby();
+			TestHost.WaitForLobby();
 
 			string guest = Authentication.instance.MyAccount.username;
 			Assert.StartsWith("Guest", guest);
@@ -74,7 +70,7 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => !PhotonNetwork.connected && !Active("Canvas/Lobby/Menu"), "the disconnect");
 			Assert.True(Active("ChangeRegionPanel"));
 			Run("click ChangeRegionPanel/Japan");
-			WaitForLobby();
+			TestHost.WaitForLobby();
 			Assert.True(Active("Canvas/Lobby/Menu"));
 		}
 
@@ -255,7 +251,7 @@ namespace DalvoMex.Tests
 			Assert.False(Active("PlayersPanel"));
 
 			TestHost.AccountServer();
-			AtLogin();
+			TestHost.AtLogin();
 			string email = Unique("lobby") + "@example.com";
 			Run("click FirstMenu/CreateAccount");
 			Run("type RegisterUsername " + email);
@@ -264,7 +260,7 @@ namespace DalvoMex.Tests
 			Run("click RegisterButton");
 			TestHost.WaitUntil(() => Active("Regions/USA"), "the login");
 			Run("click Regions/USA");
-			WaitForLobby();
+			TestHost.WaitForLobby();
 
 			Run("click Menu/Players");
 			Transform rows = LobbyInterface.instance.killDeathLeaderboardContent;

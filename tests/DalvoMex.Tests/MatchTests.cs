@@ -30,10 +30,6 @@ namespace DalvoMex.Tests
 
 		static Process Other(string commands, out StringWriter output) => TestHost.OtherPlayer("Europe", commands, out output);
 
-		static string Finish(Process other, StringWriter output) => TestHost.Finish(other, output);
-
-		static PlayerNetworkController OtherBody() => TestHost.OtherBody();
-
 		static void Join(int team) => Run("click " + Board + (team == 0 ? "TeamA" : "TeamB") + "/JoinTeam");
 
 		static string Rows(string column) =>
@@ -190,7 +186,7 @@ namespace DalvoMex.Tests
 			Assert.Equal(-15f, Match.Player.transform.position.x);
 			Process other = Other("click IngameUI/Scores/TeamA/JoinTeam\nshow\nclick IngameUI/Scores/TeamB/JoinTeam\nwait 1\nkey Tab\nshow\nwait 2", out StringWriter output);
 
-			TestHost.WaitUntil(() => Match.team2Count == 1 && OtherBody(), "the other player on team B", 40);
+			TestHost.WaitUntil(() => Match.team2Count == 1 && TestHost.OtherBody(), "the other player on team B", 40);
 			string him = PhotonNetwork.otherPlayers[0].name;
 			Assert.Equal("SWAT: 1", Text(Board + "TeamA/Name"));
 			Assert.Equal("Mercenary: 1", Text(Board + "TeamB/Name"));
@@ -199,9 +195,9 @@ namespace DalvoMex.Tests
 			Assert.EndsWith("ms", Match.playerData[him].scorePlayerSlot.Ping.text);
 			Assert.Equal("icons/1", Match.playerData[him].scorePlayerSlot.RankSprite.sprite.name);
 			Assert.Equal("Mercenary", PhotonNetwork.otherPlayers[0].customProperties["TeamName"]);
-			TestHost.WaitUntil(() => OtherBody().transform.position.x > 14, "his body at his spawn");
+			TestHost.WaitUntil(() => TestHost.OtherBody().transform.position.x > 14, "his body at his spawn");
 
-			string seen = Finish(other, output);
+			string seen = TestHost.Finish(other, output);
 			Assert.Contains("Team SWAT has more players, join the other team!", seen);
 			Assert.Contains("Scores/TeamA/Content/ScorePlayerSlot(Clone)/Name  \"" + me + "\"", seen);
 			Assert.Contains("Scores/TeamB/Content/ScorePlayerSlot(Clone)/Name  \"" + him + "\"", seen);
@@ -214,13 +210,13 @@ namespace DalvoMex.Tests
 			Enter("TDM");
 			Join(0);
 			Process other = Other("click IngameUI/Scores/TeamB/JoinTeam\nwait 5\nshow\nclick IngameUI/Scores/TeamB/JoinTeam\nwait 3", out StringWriter output);
-			TestHost.WaitUntil(() => OtherBody(), "the other player's body", 40);
+			TestHost.WaitUntil(() => TestHost.OtherBody(), "the other player's body", 40);
 			string him = PhotonNetwork.otherPlayers[0].name;
 
 			// A shot of ours (the weapons' part) as it lands on his body here, one point short of our next rank.
 			int kills = Me.kills, level = Me.level;
 			Me.experience = GameResources.instance.baseExp * level - 1;
-			OtherBody().GetComponent<PlayerDamage>().TotalDamage(1000, PhotonNetwork.player);
+			TestHost.OtherBody().GetComponent<PlayerDamage>().TotalDamage(1000, PhotonNetwork.player);
 			Host.Frames(0.1f);
 			Assert.Equal(1, Prop("Kills"));
 			Assert.Equal(kills + 1, Me.kills);
@@ -229,10 +225,10 @@ namespace DalvoMex.Tests
 			Assert.True(Active("IngameUI/HUD/RankUp"));
 			Assert.Equal("icons/" + (level + 1), Match.playerData[PhotonNetwork.player.name].scorePlayerSlot.RankSprite.sprite.name);
 			Assert.Contains(Engine.SceneObjects, g => g.name == "Ragdoll(Clone)");
-			TestHost.WaitUntil(() => Rows("TeamB") == him + " 0/1" && !OtherBody(), "his death here");
-			TestHost.WaitUntil(() => OtherBody(), "him back", 15);
+			TestHost.WaitUntil(() => Rows("TeamB") == him + " 0/1" && !TestHost.OtherBody(), "his death here");
+			TestHost.WaitUntil(() => TestHost.OtherBody(), "him back", 15);
 
-			string seen = Finish(other, output);
+			string seen = TestHost.Finish(other, output);
 			Assert.Contains("Scores/TeamB/Content/ScorePlayerSlot(Clone)/Deaths  \"1\"", seen);
 			Assert.Contains("Scores/TeamA/Content/ScorePlayerSlot(Clone)/Kills  \"1\"", seen);
 			Assert.Contains("TimeAndScoresTDM/TeamAScore  \"1\"", seen);
@@ -249,7 +245,7 @@ namespace DalvoMex.Tests
 			Run("click IngameUI/Menu/Disconnect");
 			Host.Frames(1.5f);
 
-			string seen = Finish(other, output);
+			string seen = TestHost.Finish(other, output);
 			Assert.Contains("Scores/TeamA/Name  \"SWAT: 0\"", seen);
 			Assert.DoesNotContain("Scores/TeamA/Content", seen.Substring(seen.LastIndexOf("> show")));
 		}
@@ -259,22 +255,22 @@ namespace DalvoMex.Tests
 		{
 			Enter("DM");
 			Process other = Other("wait 5", out StringWriter output);
-			TestHost.WaitUntil(() => OtherBody(), "the other player's body", 40);
+			TestHost.WaitUntil(() => TestHost.OtherBody(), "the other player's body", 40);
 			string him = PhotonNetwork.otherPlayers[0].name;
 
 			// We step so that he stands in front of our view, then behind it.
 			Vector3 view = Camera.main.transform.forward;
 			view.y = 0;
-			Match.Player.transform.position = OtherBody().transform.position - view.normalized * 6;
+			Match.Player.transform.position = TestHost.OtherBody().transform.position - view.normalized * 6;
 			Host.Frames(0.1f);
 			Nameplate plate = NameplatesHandler.instance.NamePlates.Single();
 			Assert.True(plate.plateUI.gameObject.activeSelf);
 			Assert.Equal(him, plate.plateUI.GetComponent<Text>().text);
 
-			Match.Player.transform.position = OtherBody().transform.position + view.normalized * 6;
+			Match.Player.transform.position = TestHost.OtherBody().transform.position + view.normalized * 6;
 			Host.Frames(0.1f);
 			Assert.False(plate.plateUI.gameObject.activeSelf);
-			Finish(other, output);
+			TestHost.Finish(other, output);
 		}
 
 		// ---- the rules ----

@@ -10,8 +10,6 @@ namespace DalvoMex.Tests
 {
 	public class StartTests
 	{
-		static void AtLogin() => TestHost.AtLogin();
-
 		[Fact]
 		public void PrivacyScreenShowsTheProductNameAndAgreeLeadsToLoginThenIsSkipped()
 		{
@@ -31,7 +29,7 @@ namespace DalvoMex.Tests
 		[Fact]
 		public void PlayAsGuestShowsTheWelcomePanelAtLevelOne()
 		{
-			AtLogin();
+			TestHost.AtLogin();
 			TestHost.Run("click PlayAsGuest");
 			TestHost.Run("wait 0.2");
 			string screen = TestHost.Show();
@@ -45,7 +43,7 @@ namespace DalvoMex.Tests
 		[Fact]
 		public void FirstMenuSwitchesToTheLoginRegisterAndRecoverScreens()
 		{
-			AtLogin();
+			TestHost.AtLogin();
 			TestHost.Run("click Canvas/FirstMenu/Login");
 			Assert.True(Host.Find("Canvas/LoginInterface/Main").activeInHierarchy);
 			Assert.Contains(LoginScene.LoginHelp.Split('\n')[0], TestHost.Show());
@@ -64,7 +62,7 @@ namespace DalvoMex.Tests
 		[Fact]
 		public void MainMenuButtonsTurnRedUnderTheMouseAndOpenTheirPage()
 		{
-			AtLogin();
+			TestHost.AtLogin();
 			Renderer facebook = TestHost.Find<Renderer>("MainMenu/Facebook");
 			TestHost.Run("hover MainMenu/Facebook");
 			Assert.Equal(Color.red, facebook.material.color);
@@ -82,7 +80,7 @@ namespace DalvoMex.Tests
 		[Fact]
 		public void ThePirateCheckStaysOffOutsideItsPage()
 		{
-			AtLogin();
+			TestHost.AtLogin();
 			Assert.Equal(0, checkwebforpirate.SuperWeapons);
 		}
 

@@ -67,8 +67,6 @@ namespace DalvoMex.Tests
 			return p;
 		}
 
-		static string Finish(Process other, StringWriter output) => TestHost.Finish(other, output);
-
 		/// <summary>The master's waves from now on: one a size.</summary>
 		static void SetWaves(params int[] sizes) => Waves.zombieWaves = WaveZombies.Waves(Waves.zombieWaves[0].spawnPoints, sizes);
 
@@ -124,7 +122,7 @@ namespace DalvoMex.Tests
 			Assert.Equal("Humans", PhotonNetwork.player.customProperties["TeamName"]);
 			TestHost.WaitUntil(() => OtherBody(), "the other survivor");
 			Assert.False(Active("InitalCharacterChooserZombies/TeamHumans") || Active(Hud + "Countdown"));
-			Assert.Contains("Survivors alive: 2", Finish(other, output));
+			Assert.Contains("Survivors alive: 2", TestHost.Finish(other, output));
 		}
 
 		[Fact]
@@ -170,7 +168,7 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => Active(Hud + "Countdown") && OtherBody(), "the next wave");
 			Assert.Equal("Wave#: 2/2", Text(Hud + "CurrentWave"));
 			Assert.Equal("Kills: 1", Text(Hud + "Kills"));
-			Assert.Contains("Survivors alive: 2", Finish(other, output));
+			Assert.Contains("Survivors alive: 2", TestHost.Finish(other, output));
 		}
 
 		[Fact]
@@ -230,7 +228,7 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => Match.gameOver, "the game over");
 			Assert.Equal("All survivors are dead.", Text("IngameUI/GameOverUIWave/Result"));
 			Assert.Equal("Survivors alive: 0", Text(Hud + "SurvivorsAlive"));
-			string seen = Finish(other, output);
+			string seen = TestHost.Finish(other, output);
 			Assert.Contains("IngameUI/ZombieSpectatorHUD/Title  \"Spectating the zombies\"", seen);
 			Assert.Contains("All survivors are dead.", seen);
 			Assert.Contains("SurvivorsAlive  \"Survivors alive: 0\"", seen);

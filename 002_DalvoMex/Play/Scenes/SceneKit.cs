@@ -144,45 +144,40 @@ namespace Play
 		// A slot of the gun shop: buys weapon id for its price (none for what every player carries).
 		public static void GunSlot(GameObject parent, Weapon weapon, int id, int price)
 		{
-			if (weapon.AddOnStart)
-				return;
-			GameObject slot = Obj(weapon.Name, parent);
-			Add<Image>(slot);
-			Image icon = Picture("Icon", slot, weapon.Icon);
-			Text priceText = Label("Price", slot, "");
-			GameObject lockIcon = Obj("Lock", slot, false);
-			Add<Image>(lockIcon);
-			Add<LevelRequirement>(slot, l => l.Level = weapon.LevelRequired);
-			Add<WeaponSlot>(slot, w => { w.WeaponId = id; w.weaponPrice = price; w.weaponPriceText = priceText; w.Ico = icon; w.Lock = lockIcon; w.selected = Sprite("UI/slotSelected"); w.unselected = Sprite("UI/slot"); w.locked = Sprite("UI/slotLocked"); });
+			if (!weapon.AddOnStart)
+				Slot(parent, weapon, id, price, "UI/slotSelected", "UI/slot", "UI/slotLocked");
 		}
 
-		// The loadout's slots (the lobby's and the match's "My weapons"): one per gun (GameWeapons 2+), locked below
-		// the weapon's level; the price shows where guns are bought.
+		// The loadout's slots (the lobby's and the match's "My weapons"): one per gun (GameWeapons 2+).
 		public static void LoadoutSlots(GameObject panel)
 		{
 			var weapons = GameResources.instance ? GameResources.instance.GameWeapons : PlayerPrefab.Weapons();
 			for (int i = 2; i < weapons.Count; i++)
+				Slot(panel, weapons[i], i, 100 * i, "Loadout/selected", "Loadout/unselected", "Loadout/locked");
+		}
+
+		// A WeaponSlot for weapon id: its icon, its price (shown where guns are bought), a lock below the weapon's
+		// level, and the slot's three looks.
+		static void Slot(GameObject parent, Weapon weapon, int id, int price, string selected, string unselected, string locked)
+		{
+			GameObject slot = Obj(weapon.Name, parent);
+			Add<Image>(slot);
+			Image icon = Picture("Icon", slot, weapon.Icon);
+			Text priceText = Label("Price", slot, "");
+			GameObject lockIcon = Picture("Lock", slot, Sprite("UI/lock")).gameObject;
+			lockIcon.SetActive(false);
+			Add<LevelRequirement>(slot, l => l.Level = weapon.LevelRequired);
+			Add<WeaponSlot>(slot, w =>
 			{
-				int id = i;
-				GameObject slot = Obj(weapons[i].Name, panel);
-				Add<Image>(slot);
-				Image ico = Picture("Icon", slot, null);
-				Text priceText = Label("Price", slot, "");
-				GameObject lockIcon = Picture("Lock", slot, Sprite("UI/lock")).gameObject;
-				lockIcon.SetActive(false);
-				Add<LevelRequirement>(slot, l => l.Level = weapons[id].LevelRequired);
-				Add<WeaponSlot>(slot, w =>
-				{
-					w.WeaponId = id;
-					w.weaponPrice = 100 * id;
-					w.weaponPriceText = priceText;
-					w.selected = Sprite("Loadout/selected");
-					w.unselected = Sprite("Loadout/unselected");
-					w.locked = Sprite("Loadout/locked");
-					w.Ico = ico;
-					w.Lock = lockIcon;
-				});
-			}
+				w.WeaponId = id;
+				w.weaponPrice = price;
+				w.weaponPriceText = priceText;
+				w.Ico = icon;
+				w.Lock = lockIcon;
+				w.selected = Sprite(selected);
+				w.unselected = Sprite(unselected);
+				w.locked = Sprite(locked);
+			});
 		}
 
 		// ---- prefabs ----
