@@ -61,6 +61,7 @@ public class AI : MonoBehaviour {
 	public AttackClip[] attackClips;
 
 	WalkClip walkClip;
+	AttackClip attackClip;
 
 	float defaultSpeed;
 
@@ -322,8 +323,8 @@ public class AI : MonoBehaviour {
 			CrossFade("Attack");
 			StartCoroutine(Fire());
 		}else{
-			// CrossFade must come first, because GetClip("Attack") sets secondsToDoAttack, which
-			// Escape and the wait below read.
+			// CrossFade must come first, because GetClip("Attack") picks the attack clip and sets
+			// secondsToDoAttack, which ToggleAttack, Escape and the wait below read.
 			CrossFade("Attack");
 			
 
@@ -381,7 +382,7 @@ public class AI : MonoBehaviour {
 
 	IEnumerator ToggleAttack(){
 		// Melee frees up 0.1 s after the attack clip ends, whether or not the hit landed.
-		yield return new WaitForSeconds(GetClip("Attack").animationClip.length + 0.1f);
+		yield return new WaitForSeconds(attackClip.animationClip.length + 0.1f);
 		isAttacking = false;
 	}
 	
@@ -397,9 +398,9 @@ public class AI : MonoBehaviour {
 
 	Clip GetClip(string id){
 		if(id == "Attack"){
-			AttackClip clip = attackClips[Random.Range(0, attackClips.Length)];
-			secondsToDoAttack = clip.secondsToDoAttack;
-			return clip;
+			attackClip = attackClips[Random.Range(0, attackClips.Length)];
+			secondsToDoAttack = attackClip.secondsToDoAttack;
+			return attackClip;
 		}else if(id == "Walk"){
 			// The walk clip and its speed are chosen once per enemy.
 			if(walkClip == null){
@@ -419,9 +420,10 @@ public class AI : MonoBehaviour {
 	}
 
 	void CrossFade(string clipName){
-		animation[GetClip(clipName).animationClip.name].wrapMode = GetClip(clipName).wrapMode;
-		animation[GetClip(clipName).animationClip.name].speed = GetClip(clipName).speed;
-		animation.CrossFade(GetClip(clipName).animationClip.name);
+		Clip clip = GetClip(clipName);
+		animation[clip.animationClip.name].wrapMode = clip.wrapMode;
+		animation[clip.animationClip.name].speed = clip.speed;
+		animation.CrossFade(clip.animationClip.name);
 	}
 
 	public void ApplyDamage(int dmg){

@@ -101,7 +101,8 @@ public static class AccountUtility
 		return account.level >= requiredLevel;
 	}
 
-	static int ReadInt(string[] values, int index)
+	// The integer at index, 0 when the reply is shorter or holds no number there.
+	public static int ReadInt(string[] values, int index)
 	{
 		int value;
 

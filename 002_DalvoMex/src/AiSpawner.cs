@@ -307,7 +307,7 @@ public class AiSpawner : Singleton<AiSpawner>
                 }
                 // The last wave number is currentWave plus the waves still queued, minus one. Wave
                 // 2 with 4 queued shows "2/5".
-                currentWaveText.text = "Wave#: " + currentWave + "/" + (currentWave + zombieWaves.Count - 1);
+                currentWaveText.text = "Wave#: " + currentWave + "/" + (currentWave + (enemyType == "Humans" || enemyType == "ImZombie" ? humanWaves.Count : zombieWaves.Count) - 1);
 
                 waveUI.SetActive(true);
                 // Counts every unit still to spawn in the wave at index 0.
@@ -375,7 +375,7 @@ public class AiSpawner : Singleton<AiSpawner>
         }
         killsText.text = "Kills: " + kills;
 
-        if (state != AiSpawnerStates.SpTime)
+        if (state != AiSpawnerStates.SpTime && SinglePlayerGameManager.Instance)
         {
             // Elapsed clock for untimed modes: 125 seconds shows "02:05", and minutes wrap after
             // 59.
@@ -415,12 +415,10 @@ public class AiSpawner : Singleton<AiSpawner>
                 case AiSpawnerStates.SpTime:
 
                     // While time scale is 0, this branch runs instead of the end check and the
-                    // display update.
+                    // display update, and moves refTime on with the real time so the clock stands.
                     if (Time.timeScale == 0)
                     {
-                        double t1 = (matchTimeInSeconds - (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - refTime)));
-                        refTime = (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - (matchTimeInSeconds - t1)));
-
+                        refTime += Time.unscaledDeltaTime;
                     }
                     else if (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - refTime) >= matchTimeInSeconds)
                     {
@@ -482,13 +480,14 @@ public class AiSpawner : Singleton<AiSpawner>
             {
                 timeBetweenWavesCountdownText.gameObject.SetActive(true);
                 timeBetweenWavesCountdownText.text = "The next wave begins in " + (timeBetweenWaves - (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - lastTimeWaveEnded))) + " seconds.";
+                firedOnce = false;
                 return;
             }
 
-            // The popup and wave music start only in frames where the rounded gap equals
-            // timeBetweenWaves exactly. firedOnce keeps the start sound to one play in that
-            // second, and it is cleared once the gap is passed.
-            if (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - lastTimeWaveEnded) == timeBetweenWaves)
+            // The popup and wave music start in the first frame where the rounded gap equals
+            // timeBetweenWaves exactly. firedOnce keeps them and the start sound to one play in
+            // that second, and it is cleared in the countdown and once the gap is passed.
+            if (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - lastTimeWaveEnded) == timeBetweenWaves && !firedOnce)
             {
                 timeBetweenWavesCountdownText.gameObject.SetActive(false);
 
@@ -554,7 +553,7 @@ public class AiSpawner : Singleton<AiSpawner>
                             // Restarts the gap timer before the next wave.
                             lastTimeWaveEnded = System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds);
                             currentWave++;
-                            Audio.instance.PlaySound(startWaveSound, 1.0f, transform.position);
+                            Audio.instance.PlaySound(endWaveSound, 1.0f, transform.position);
                             RoomMultiplayerMenu.instance.gameObject.GetComponent<AudioSource>().Stop();
                         }
                     }
@@ -573,7 +572,7 @@ public class AiSpawner : Singleton<AiSpawner>
                                 }
                             }
 
-                            int spIndex = Random.Range(0, zombieWaves[0].spawnPoints.Count - 1);
+                            int spIndex = Random.Range(0, zombieWaves[0].spawnPoints.Count);
                             // The seed is the current millisecond, so draws within the same
                             // millisecond pick the same entry.
                             int zIndex = new System.Random(System.DateTime.Now.Millisecond).Next(0, zombieWaves[0].Ai.Count);
@@ -636,8 +635,8 @@ public class AiSpawner : Singleton<AiSpawner>
                                 }
                             }
                             {
-                                int spIndex = Random.Range(0, humanWaves[0].spawnPoints.Count - 1);
-                                int zIndex = Random.Range(0, humanWaves[0].Ai.Count - 1);
+                                int spIndex = Random.Range(0, humanWaves[0].spawnPoints.Count);
+                                int zIndex = Random.Range(0, humanWaves[0].Ai.Count);
 
                                 GameObject ze = Instantiate(humanWaves[0].Ai[zIndex].prefab, humanWaves[0].spawnPoints[spIndex].position, Quaternion.identity);
                                 aiAlive.Add(ze);
@@ -706,7 +705,7 @@ public class AiSpawner : Singleton<AiSpawner>
         if (aiAlive.Count != maxAi)
         {
 
-            Transform spawnPoint = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Count - 1)].transform;
+            Transform spawnPoint = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Count)].transform;
             bool spawnPointOccupied = false;
             foreach (var aiObject in aiAlive)
             {
@@ -727,7 +726,7 @@ public class AiSpawner : Singleton<AiSpawner>
             {
                 // Created far below the level and moved into place after the delay.
                 GameObject z = Instantiate(
-                    zombieAiPool[UnityEngine.Random.Range(0, zombieAiPool.Count - 1)],
+                    zombieAiPool[UnityEngine.Random.Range(0, zombieAiPool.Count)],
                     new Vector3(0, -1000, 0),
                     Quaternion.identity);
                 z.SetActive(false);
@@ -749,7 +748,7 @@ public class AiSpawner : Singleton<AiSpawner>
         if (aiAlive.Count != maxAi)
         {
 
-            Transform spawnPoint = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Count - 1)].transform;
+            Transform spawnPoint = spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Count)].transform;
             bool spawnPointOccupied = false;
             foreach (var aiObject in aiAlive)
             {
@@ -770,7 +769,7 @@ public class AiSpawner : Singleton<AiSpawner>
             {
 
                 GameObject h = Instantiate(
-                   humanAiPool[UnityEngine.Random.Range(0, humanAiPool.Count - 1)],
+                   humanAiPool[UnityEngine.Random.Range(0, humanAiPool.Count)],
                    spawnPoint.transform.position,
                    Quaternion.identity);
                 h.SetActive(false);

@@ -252,7 +252,7 @@ public class AmmoDisplay : MonoBehaviour
                 }
 
             }
-            else
+            else if (weaponManager.allWeapons.Count >= 2)
             {
                 // Grenade counts are hidden from zombie players and in the Zombies game mode,
                 // checked through the connect menu, the save data outside a room, and the Photon

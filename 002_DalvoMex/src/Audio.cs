@@ -48,7 +48,7 @@ using UnityEngine;
 		obj.transform.position = position;
 		obj.AddComponent<AudioSource>();
 		obj.GetComponent<AudioSource>().clip = clip;
-		obj.GetComponent<AudioSource>().volume = volume;
+		obj.GetComponent<AudioSource>().volume = ignoreMaxAudio ? volume : Mathf.Clamp(volume, 0, MaxAudioVolume);
 		obj.GetComponent<AudioSource>().Play();
 		obj.AddComponent <DestroyAfterPlay>();
 	}

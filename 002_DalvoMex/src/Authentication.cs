@@ -391,21 +391,6 @@ public class Authentication : MonoBehaviour
 			yield break;
 		}
 
-		if (PlayerPrefs.HasKey("username"))
-		{
-			if (PlayerPrefs.GetString("LastLoggedInName") != username)
-			{
-				PlayerPrefs.SetInt("Level", 1);
-				PlayerPrefs.SetInt("Experience", 0);
-				PlayerPrefs.SetInt("Kills", 0);
-				PlayerPrefs.SetInt("Deaths", 0);
-				PlayerPrefs.SetInt("OldKills", 0);
-				PlayerPrefs.SetInt("OldDeaths", 0);
-				PlayerPrefs.SetInt("OldGamesPlayed", 0);
-                PlayerPrefs.SetInt("OldGamesWon", 0);
-			}
-		}
-
 		WWWForm form = new WWWForm();
 		
 		form.AddField("email", username);
@@ -427,6 +412,21 @@ public class Authentication : MonoBehaviour
 		
 		if (text.Contains("Username is valid;Password is valid;"))
 		{
+			if (PlayerPrefs.HasKey("username"))
+			{
+				if (PlayerPrefs.GetString("LastLoggedInName") != username)
+				{
+					PlayerPrefs.SetInt("Level", 1);
+					PlayerPrefs.SetInt("Experience", 0);
+					PlayerPrefs.SetInt("Kills", 0);
+					PlayerPrefs.SetInt("Deaths", 0);
+					PlayerPrefs.SetInt("OldKills", 0);
+					PlayerPrefs.SetInt("OldDeaths", 0);
+					PlayerPrefs.SetInt("OldGamesPlayed", 0);
+	                PlayerPrefs.SetInt("OldGamesWon", 0);
+				}
+			}
+
 			//EXP
 			LoginInterface.instance.Feedback.color = Color.white;
 			LoginInterface.instance.Feedback.text = "Success!";
@@ -494,7 +494,7 @@ public class Authentication : MonoBehaviour
 			yield return www3;
 
 			var reData = www3.text.Split(";".ToCharArray());
-			var thisExp = int.Parse(reData[1]);
+			var thisExp = AccountUtility.ReadInt(reData, 1);
 
 			if (!justRegistered)
 			{
@@ -551,9 +551,9 @@ public class Authentication : MonoBehaviour
 			yield return www4;
 
 			var reData2 = www4.text.Split(";".ToCharArray());
-			var zombieKill = int.Parse(reData2[1]);
-			var soldierKill = int.Parse(reData2[2]);
-			var deathCount = int.Parse(reData2[3]);
+			var zombieKill = AccountUtility.ReadInt(reData2, 1);
+			var soldierKill = AccountUtility.ReadInt(reData2, 2);
+			var deathCount = AccountUtility.ReadInt(reData2, 3);
 
 
 			if (zombieKill > MyAccount.KillZombieSp)
@@ -566,7 +566,7 @@ public class Authentication : MonoBehaviour
 				MyAccount.KillSoldierSp = soldierKill;
 			}
 
-			if (deathCount > PlayerPrefs.GetInt("Deaths"))
+			if (deathCount > MyAccount.TotalDeathSp)
 			{
 				MyAccount.TotalDeathSp = deathCount;
 			}
@@ -745,10 +745,10 @@ public class Authentication : MonoBehaviour
 		
 		var data = www.text.Split(";".ToCharArray());
 		
-		var deathDif = int.Parse (data[6]) - MyAccount.deaths;
-		var winDif = int.Parse(data[3]) - MyAccount.gamesWon;
-		var gamesDif = int.Parse(data[1]) - MyAccount.gamesPlayed;
-		var kdDif = int.Parse (data[2]) - MyAccount.kills;
+		var deathDif = AccountUtility.ReadInt(data, 6) - MyAccount.deaths;
+		var winDif = AccountUtility.ReadInt(data, 3) - MyAccount.gamesWon;
+		var gamesDif = AccountUtility.ReadInt(data, 1) - MyAccount.gamesPlayed;
+		var kdDif = AccountUtility.ReadInt(data, 2) - MyAccount.kills;
 
 		WWWForm form2 = new WWWForm();
 		

@@ -39,6 +39,7 @@ public class Feedback : MonoBehaviour {
 		instance.FeedbackText.text = msg;
 		instance.timer = 0;
 		instance.hideAt = duration;
+		instance.LastEventListener = null;
 	}
 	public static void ShowPopup(string msg,float duration, MonoBehaviour origin){
 

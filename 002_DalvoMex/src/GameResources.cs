@@ -12,7 +12,7 @@ public class GameResources : MonoBehaviour {
 
 	public bool _CursorLocked;
 	private float KillingSpreeTimer;
-	private int killingSpreeMultiplier;
+	private int killingSpreeMultiplier = 1;
 
 	public AudioClip levelUpClip;
 	public AudioClip[] KillSpreeClips;

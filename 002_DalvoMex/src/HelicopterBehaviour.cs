@@ -432,11 +432,12 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
     public AudioClip ReloadClip;
     /// <summary>
     /// Plays the reload sound, loud for the local driver and quiet otherwise. It shows the
-    /// reloading sprite for the cooldown time, then resets the spent count of whatever weapon is
-    /// current at that moment.
+    /// reloading sprite for the cooldown time, then resets the spent count of the weapon that
+    /// started the reload.
     /// </summary>
     IEnumerator ReloadTransition(float time)
     {
+        VehicleWeaponSet weapon = CurWeapon;
         // In multiplayer this reads PlayerInside, so it must still be set when the reload starts.
         if (!singleplayer && PlayerInside.GetComponent<PhotonView>().isMine)
         {
@@ -452,7 +453,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
         else
             SinglePlayerGameManager.Instance.ReloadingSprite.enabled = true;
         yield return new WaitForSeconds(time);
-        CurWeapon.CurAmmoSpent = 0;
+        weapon.CurAmmoSpent = 0;
         
         if (!singleplayer)
             IngameInterface.instance.ReloadingSprite.enabled = false;
@@ -565,6 +566,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
         AmmoDisplay.instance.mode = AmmoDisplayMode.Vehicle;
         // EnterTimer is reset here so the E-key exit delay in Local counts from this moment.
         EnterTimer = 0f;
+        timeWithoutPlayerInside = 0f;
         GameResources.instance.CursorLocked = true;
         GetComponent<AudioSource>().Play();
         GetComponent<AudioSource>().pitch = .0f;

@@ -92,10 +92,10 @@ public class InGameWinScreen : MonoBehaviour
         mainDeafeatTextObj.SetActive(true);
         teamAVictoryTextObj.SetActive(true);
         teamBDeafeatTextObj.SetActive(true);
-        killsIfOnTeamAText.SetActive(true);
-        killsIfOnTeamAText.GetComponent<UnityEngine.UI.Text>().text = "Kills: " + PhotonNetwork.player.customProperties["Kills"];
-        deathsIfOnTeamAText.SetActive(true);
-        deathsIfOnTeamAText.GetComponent<UnityEngine.UI.Text>().text = "Deaths " + PhotonNetwork.player.customProperties["Deaths"];
+        killsIfOnTeamBText.SetActive(true);
+        killsIfOnTeamBText.GetComponent<UnityEngine.UI.Text>().text = "Kills: " + PhotonNetwork.player.customProperties["Kills"];
+        deathsIfOnTeamBText.SetActive(true);
+        deathsIfOnTeamBText.GetComponent<UnityEngine.UI.Text>().text = "Deaths " + PhotonNetwork.player.customProperties["Deaths"];
         totalTeamAKills.SetActive(true);
         totalTeamAKills.GetComponent<UnityEngine.UI.Text>().text = "Total team Kills: " + RoomMultiplayerMenu.instance.team1Score;
         totalTeamBKills.SetActive(true);

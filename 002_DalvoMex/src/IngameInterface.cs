@@ -582,8 +582,8 @@ public class IngameInterface : MonoBehaviour
                             }
                             else
                             {
-                                // On a tie the text still says "Won!" for both teams. Only the win
-                                // screen setup differs by team.
+                                // On a tie both teams read "Draw!". Only the win screen setup
+                                // differs by team.
                                 if (PhotonNetwork.player.customProperties["TeamName"].ToString() == RoomMultiplayerMenu.instance.team_1.teamName)
                                 {
                                     WinScreen.ConfigureDrawAndCurrentPlayerOnTeamOne();
@@ -592,14 +592,14 @@ public class IngameInterface : MonoBehaviour
                                 {
                                     WinScreen.ConfigureDrawAndCurrentPlayerOnTeamTwo();
                                 }
-                                WinText.text = "Map " + SceneManager.GetActiveScene().name + " Won!";
+                                WinText.text = "Map " + SceneManager.GetActiveScene().name + " Draw!";
                             }
                         }
                         else if ((string)PhotonNetwork.room.customProperties["GameMode"] == "Zombies")
                         {
-                            // Team one's players are counted as zombies and team two's as humans.
-                            // Zombies win if team one has anyone left. Only that count decides the
-                            // result, and humans are counted but never used.
+                            // In Zombies rooms team one is the humans and team two the zombies, so
+                            // "zombies" counts team one's players: team one wins if anyone of it is
+                            // left. Only that count decides the result; team two's is never used.
                             int zombies = 0;
                             int humans = 0;
                             foreach (PhotonPlayer p in PhotonNetwork.playerList)

@@ -86,6 +86,7 @@ public class LobbyInterface : MonoBehaviour {
         if(PlayerPrefs.GetInt("PromptLogin") == 1 && Authentication.instance.MyAccount.IsGuest && !ConnectMenu.instance.promptLoginOnce)
         {
             ConnectMenu.instance.promptLoginOnce = true;
+            LoginPrompt.SetActive(true);
         }
     }
 
@@ -370,6 +371,7 @@ public class LobbyInterface : MonoBehaviour {
                 Character.SetActive(true);
                 TeamAbuton.SetActive(true);
                 TeamBbuton.SetActive(false);
+                TeamZombiesButton.SetActive(false);
                 Create.SetActive(false);
                 Find.SetActive(false);
                 Players.SetActive(false);

@@ -19,6 +19,7 @@ public class MenuButtonHandler : MonoBehaviour {
 
     public void SetButton(MenuButton origin)
     {
+        ActiveButtons.RemoveAll(b => b.button == null);
         MenuButtonProperty sameKindButton = ActiveButtons.Find(b => b.kind == origin.kind);
 
         if (sameKindButton != null && sameKindButton.button != null)

@@ -117,14 +117,19 @@ public class MultiplayerWaveManager : MonoBehaviour
     [PunRPC]
     void WaveStarted(int i)
     {
-        if (zombieWaves.Count > currentWave - 1)
+        // On the master, finished waves have been removed, so the current wave is at index 0.
+        int wave = PhotonNetwork.isMasterClient ? 0 : currentWave - 1;
+        if (zombieWaves.Count > wave)
         {
-            GetComponent<AudioSource>().clip = zombieWaves[currentWave - 1].sound;
+            GetComponent<AudioSource>().clip = zombieWaves[wave].sound;
             GetComponent<AudioSource>().Play();
         }
     }
     void Update()
     {
+        // Nothing runs before the wave start time arrives (init), nor in other game modes.
+        if (lastTimeWaveEnded == 0)
+            return;
         survivorsAliveText.text = "Survivors alive: " + WaveHumanSpectatorManager.instance.players.Count;
         spectatorsText.text = "Spectators alive: " + (PhotonNetwork.room.playerCount - RoomMultiplayerMenu.instance.playerData.Count);
         killsText.text = "Kills: " + PhotonNetwork.player.customProperties["Kills"];
@@ -132,6 +137,7 @@ public class MultiplayerWaveManager : MonoBehaviour
         // shows while fewer than 10 seconds have passed.
         if (Math.Round(PhotonNetwork.time - lastTimeWaveEnded) < timeBetweenWaves)
         {
+            firedOnce = false;
             timeBetweenWavesCountdownText.gameObject.SetActive(true);
             timeBetweenWavesCountdownText.text = "The next wave begins in " + (timeBetweenWaves - Math.Round(PhotonNetwork.time - lastTimeWaveEnded)) + " seconds.";
             if (PhotonNetwork.isMasterClient)
@@ -144,10 +150,10 @@ public class MultiplayerWaveManager : MonoBehaviour
         }
         else
         {
-            // Rounding makes this branch hold for every frame in about one second. firedOnce keeps
-            // the start sound to a single play in that window. It is reset once the elapsed time
-            // goes past the mark.
-            if (Math.Round(PhotonNetwork.time - lastTimeWaveEnded) == timeBetweenWaves)
+            // Rounding makes this hold for every frame in about one second. firedOnce keeps the
+            // wave start (RPCs, popup, start sound) to the first frame of that window. It is reset
+            // in the countdown and once the elapsed time goes past the mark.
+            if (Math.Round(PhotonNetwork.time - lastTimeWaveEnded) == timeBetweenWaves && !firedOnce)
             {
                 if (currentWave == 1 && PhotonNetwork.isMasterClient)
                     gameObject.GetPhotonView().RPC("Respawn", PhotonTargets.All);
@@ -215,7 +221,7 @@ public class MultiplayerWaveManager : MonoBehaviour
                             // that follows brings dead survivors back for the next wave.
                             gameObject.GetPhotonView().RPC("SetCurrentWave", PhotonTargets.AllBuffered, currentWave + 1, Math.Round(PhotonNetwork.time));
                             gameObject.GetPhotonView().RPC("Respawn", PhotonTargets.AllViaServer);
-                            Audio.instance.PlaySound(startWaveSound, 1, transform.position);
+                            Audio.instance.PlaySound(endWaveSound, 1, transform.position);
                         }
                     }
                     else if (zombieWaves[0].Ai.Count != 0)

@@ -22,10 +22,11 @@ public class NameplatesHandler : MonoBehaviour {
 
             if (nameplate == null)
             {
-                if (PhotonNetwork.playerList[x].name == GameResources.instance.PlayerActors[x].photonView.owner.name && PhotonNetwork.playerList[x] != PhotonNetwork.player)
+                PhotonPlayer owner = System.Array.Find(PhotonNetwork.playerList, p => p.name == GameResources.instance.PlayerActors[x].photonView.owner.name);
+                if (owner != null && owner != PhotonNetwork.player)
                 {
                     Nameplate newNameplate = new Nameplate();
-                    newNameplate.player = PhotonNetwork.playerList[x];
+                    newNameplate.player = owner;
                     newNameplate.controller = GameResources.instance.PlayerActors[x];
                     GameObject plateUi = Instantiate(NameplatePrefab, Vector3.zero, Quaternion.identity) as GameObject;
                     newNameplate.plateUI = plateUi.GetComponent<NameplateBehaviour>();
@@ -50,7 +51,7 @@ public class NameplatesHandler : MonoBehaviour {
             }
         }
 
-        for (int i = 0; i < NamePlates.Count; i++)
+        for (int i = NamePlates.Count - 1; i >= 0; i--)
         {
             bool exist = false;
 

@@ -36,8 +36,7 @@ public class PlayerSync : Photon.MonoBehaviour
 
     public static bool HasVehicle(int playerViewId)
     {
-        // Checks the values, which hold vehicle IDs, not the player keys.
-        return playersInVehicle.ContainsValue(playerViewId);
+        return playersInVehicle.ContainsKey(playerViewId);
     }
 
     void OnPhotonPlayerConnected(PhotonPlayer newPlayer)

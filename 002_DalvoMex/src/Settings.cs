@@ -34,11 +34,8 @@ public class Settings : MonoBehaviour
             Sensitivity = Mathf.Clamp(PlayerPrefs.GetFloat("sensitivity"), 0.1f, 10);
             OriginalSensitivity = Sensitivity;
 
-            // The login scene has no sensitivity slider, so only the values are loaded there.
-            if (SceneManager.GetActiveScene().name == "LOGIN")
-                return;
-
-
+            // The login scene has no sensitivity slider (no interface instance), so only the values
+            // are loaded there.
             if (IsInGame)
             {
                 if (IngameInterface.instance != null)
@@ -56,9 +53,6 @@ public class Settings : MonoBehaviour
             Sensitivity = 3f;
             OriginalSensitivity = 3f;
 
-            if (SceneManager.GetActiveScene().name == "LOGIN")
-                return;
-
             if (!IsInGame)
             {
                 if (LobbyInterface.instance != null)
@@ -73,7 +67,7 @@ public class Settings : MonoBehaviour
 
         // This part runs in every scene, including login, so quality is applied before any menu
         // appears.
-        if (PlayerPrefs.GetInt("quality") != 0)
+        if (PlayerPrefs.HasKey("quality"))
         {
             QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("quality"));
             ApplyFeedback();

@@ -190,10 +190,11 @@ public class SinglePlayerGameManager : Singleton<SinglePlayerGameManager>
                 {
                 }
                 // Unlocked maps are kept as one ";"-separated list per enemy type and mode, and
-                // each map that has a next one appends it here.
+                // each map that has a next one appends it here once.
                 if (!string.IsNullOrEmpty(nextMap))
                 {
-					PlayerPrefs.SetString(ConnectMenu.instance.enemyType + ConnectMenu.instance.gameMode + "UnlockedMaps", PlayerPrefs.GetString(ConnectMenu.instance.enemyType + ConnectMenu.instance.gameMode + "UnlockedMaps") + nextMap + ";");
+					if (!new List<string>(PlayerPrefs.GetString(ConnectMenu.instance.enemyType + ConnectMenu.instance.gameMode + "UnlockedMaps").Split(";".ToCharArray())).Contains(nextMap))
+						PlayerPrefs.SetString(ConnectMenu.instance.enemyType + ConnectMenu.instance.gameMode + "UnlockedMaps", PlayerPrefs.GetString(ConnectMenu.instance.enemyType + ConnectMenu.instance.gameMode + "UnlockedMaps") + nextMap + ";");
 				}
                 else
 				{
@@ -299,9 +300,10 @@ public class SinglePlayerGameManager : Singleton<SinglePlayerGameManager>
             winScreen.SetActive(true);
             tabmenusp.Instance.gameObject.SetActive(false);
 
-            // Stays 0 when the mode keeps no best time, as in SpTime, which hides the best-time
-            // text.
+            // Stays 0 when the mission was failed or the mode keeps no best time, as in SpTime,
+            // which hides the best-time text.
             int recordTime = 0;
+            if (wonGame)
             switch (ConnectMenu.instance.gameMode)
             {
                 case "SpFind Object":

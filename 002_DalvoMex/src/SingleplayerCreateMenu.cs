@@ -81,17 +81,16 @@ public class SingleplayerCreateMenu : Singleton<SingleplayerCreateMenu>
             }
         }
 
-        // On the first run for this enemy only "SpFind Object" and "Zombies" are added to the
-        // lists, even though the stored defaults hold more.
+        // On the first run for this enemy the stored defaults are seeded and the lists take them.
         if (!PlayerPrefs.HasKey(ConnectMenu.instance.enemyType + "UnlockedGameModes"))
         {
             PlayerPrefs.SetString(ConnectMenu.instance.enemyType + "UnlockedGameModes", defaultUnlockedMode);
-            unlockedGameModes.Add("SpFind Object");
+            unlockedGameModes.AddRange(defaultUnlockedMode.Split(";".ToCharArray()));
             if (!PlayerPrefs.HasKey("UnlockedEnemys"))
             {
                 PlayerPrefs.SetString("UnlockedEnemys", defaultUnlockedEnemy);
-                unlockedEnemys.Add("Zombies");
             }
+            unlockedEnemys.AddRange(PlayerPrefs.GetString("UnlockedEnemys").Split(";".ToCharArray()));
         }
         else
         {

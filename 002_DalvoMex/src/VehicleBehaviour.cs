@@ -416,6 +416,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
     }
     IEnumerator ReloadTransition(float time)
     {
+        VehicleWeaponSet weapon = CurWeapon;
         CanShoot = false;
 
         if (!singleplayer && PlayerInside == RoomMultiplayerMenu.instance.Player)
@@ -437,7 +438,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
         // below 0.05 gives a negative wait, which ends on the next frame.
         yield return new WaitForSeconds(time - 0.05f);
 
-        CurWeapon.CurAmmoSpent = 0;
+        weapon.CurAmmoSpent = 0;
         if (!singleplayer)
             IngameInterface.instance.ReloadingSprite.enabled = false;
         else

@@ -120,7 +120,8 @@ public class VehicleDamage : Photon.MonoBehaviour {
         {
             if (vBehaviour != null)
             {
-                
+                if(vBehaviour.origin!=null)
+                    vBehaviour.origin.NotifyVehicleDestroyed();
 
                 if (vBehaviour.PlayerInside != null)
                 {

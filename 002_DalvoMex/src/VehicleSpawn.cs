@@ -12,6 +12,7 @@ public class VehicleSpawn : MonoBehaviour {
     public void Spawn(int team)
     {
         LastSavedTeam = team;
+        Destroyed = false;
 
         GameObject _veh = PhotonNetwork.InstantiateSceneObject(VehicleToSpawn.name, transform.position, transform.rotation, 0,null);
         VehicleBehaviour vBehaviour = _veh.GetComponent<VehicleBehaviour>();
@@ -63,7 +64,7 @@ public class VehicleSpawn : MonoBehaviour {
 
         if (timer >= TimeToRespawnAfterDestroy)
         {
-            if (f)
+            if (f && Destroyed)
                 Spawn(LastSavedTeam);
 
             timer = 0;

@@ -83,7 +83,7 @@ public class WaveHumanSpectatorManager : MonoBehaviour
     bool switching;
     /// <summary>
     /// Moves to the next survivor, wrapping to index 0. Destroyed entries are dropped and the move
-    /// is retried.
+    /// is retried; with none left it stays (Update then ends the game).
     /// </summary>
     public void Switch()
     {
@@ -104,7 +104,7 @@ public class WaveHumanSpectatorManager : MonoBehaviour
                 Switch();
             }
         }
-        else
+        else if (players.Count != 0)
         {
             if (players[0])
             {
@@ -132,6 +132,7 @@ public class WaveHumanSpectatorManager : MonoBehaviour
             GameResources.instance.CursorLocked = false;
             RoomMultiplayerMenu.instance.roomCamera.SetActive(true);
             RoomMultiplayerMenu.instance.GameOver();
+            return;
         }
         if (!switching)
         {

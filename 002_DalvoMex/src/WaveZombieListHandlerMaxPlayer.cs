@@ -27,12 +27,15 @@ public class WaveZombieListHandlerMaxPlayer : MonoBehaviour
             index = startIndex;
             text.text = numbers[index].ToString();
         }
-        ConnectMenu.instance.maxPlayers = numbers[index];
+        if (numbers.Length != 0)
+            ConnectMenu.instance.maxPlayers = numbers[index];
     }
 
     void OnEnable()
     {
         // Reapplies the shown value when the panel reopens.
+        if (numbers.Length == 0)
+            return;
         text.text = numbers[index].ToString();
         ConnectMenu.instance.maxPlayers = numbers[index];
     }

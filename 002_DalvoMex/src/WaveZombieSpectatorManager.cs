@@ -77,7 +77,7 @@ public class WaveZombieSpectatorManager : MonoBehaviour {
 	public void Switch ()
 	{
 		switching = true;
-		// After the last entry the view wraps to index 0.
+		// After the last entry the view wraps to index 0; with no entry left it stays.
 		if (curPlayer + 1 < players.Count) {
 			if (players [curPlayer + 1]) {
 				curCam.SetActive (false);
@@ -89,7 +89,7 @@ public class WaveZombieSpectatorManager : MonoBehaviour {
 				Switch();
 			}
 		}
-		else 
+		else if (players.Count != 0)
 		if (players [0]) {
 			curCam.SetActive (false);
 			curPlayer = 0;

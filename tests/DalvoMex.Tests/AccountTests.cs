@@ -83,6 +83,14 @@ namespace DalvoMex.Tests
 			TestHost.WaitUntil(() => Active("Canvas/UserInfoAndRegionSelect") && Text(Welcome + "Statistics") != "", "the welcome panel");
 		}
 
+		/// <summary>Requests the game starts from now on find no backend (the proxy's port is closed), until the returned action.</summary>
+		static Action BackendDown()
+		{
+			string proxy = Environment.GetEnvironmentVariable("http_proxy");
+			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1");
+			return () => Environment.SetEnvironmentVariable("http_proxy", proxy);
+		}
+
 		static string Statistics(int kills, int deaths, int won, int lost, int rank) =>
 			"Rank: #" + rank + "\nKills: " + kills + "\nDeaths: " + deaths + "\nGames won: " + won + "\nGames lost: " + lost;
 
@@ -142,7 +150,8 @@ namespace DalvoMex.Tests
 		{
 			string email = MakeAccount("secret");
 			string prefs = TestHost.NewPrefs();
-			Start(prefs);
+			// The device holds another account's progress, which a refused login leaves alone.
+			Start(prefs, () => { PlayerPrefs.SetString("username", "old@example.com"); PlayerPrefs.SetString("LastLoggedInName", "old@example.com"); PlayerPrefs.SetInt("Level", 5); });
 			Run("click FirstMenu/Login");
 			LogIn("", "secret");
 			Assert.Equal("Invalid Username.", Feedback);
@@ -151,6 +160,7 @@ namespace DalvoMex.Tests
 			LogIn(email, "wrong");
 			Assert.Equal("Authenticating...", Feedback);
 			TestHost.WaitUntil(() => Feedback == "Incorrect Credentials", "the refusal");
+			Assert.Equal(5, PlayerPrefs.GetInt("Level"));
 
 			LogIn(email, "secret");
 			WaitForWelcome();
@@ -164,6 +174,14 @@ namespace DalvoMex.Tests
 			Run("click FirstMenu/Login");
 			Assert.Equal(email, TestHost.Find<InputField>(Login + "Main/Username").text);
 			Assert.Equal("secret", TestHost.Find<InputField>(Login + "Main/Password").text);
+
+			// The backend goes away while the user data is gathered: the login still ends at the welcome panel.
+			Run("click " + Login + "Main/LoginButton");
+			TestHost.WaitUntil(() => Feedback == "Gathering User Data", "the user data");
+			Action backendBack = BackendDown();
+			try { TestHost.WaitUntil(() => Active("Canvas/UserInfoAndRegionSelect"), "the welcome panel"); }
+			finally { backendBack(); }
+			Assert.Equal(Name(email), Text(Welcome + "Username"));
 		}
 
 		[Fact]
@@ -187,8 +205,11 @@ namespace DalvoMex.Tests
 			WaitForWelcome();
 
 			// What the match end does: the counters raised, then PushProgress.
+			// The server's statistics cannot be read this time: the progress is pushed all the same.
 			Me.kills = 4; Me.deaths = 2; Me.gamesPlayed = 3; Me.gamesWon = 1; Me.level = 2; Me.experience = 30;
+			Action backendBack = BackendDown();
 			Authentication.instance.PushProgress();
+			backendBack();
 			TestHost.WaitUntil(() => Post("GetExp.php", "email", email) == "x;130", "the experience on the server");
 			Assert.Equal(new[] { "3", "4", "1", "2" }, new[] { 1, 2, 3, 6 }.Select(i => Stats(email)[i]));
 

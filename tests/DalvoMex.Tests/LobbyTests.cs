@@ -212,6 +212,8 @@ namespace DalvoMex.Tests
 			Assert.Equal("_BatGuys (1)", PlayerPrefs.GetString("Humans_SelectedCharacter"));
 			Run("click TeamZombies/Zombies/_Zombies (1)");
 			Assert.Equal("_Zombies (1)", PlayerPrefs.GetString("Zombies_SelectedCharacter"));
+			Run("click Menu/Character");
+			Assert.True(Active("CharacterPanel/TeamA") && !Active("CharacterPanel/TeamZombies"));
 		}
 
 		[Fact]
@@ -240,6 +242,17 @@ namespace DalvoMex.Tests
 			Run("click Menu/Settings");
 			Assert.Equal("Very High", Text("QualityLevel"));
 			Assert.Equal(6f, LobbyInterface.instance.Sensitivity.value);
+
+			// The lowest level is kept too, and applied from the login scene on.
+			for (int i = 0; i < 4; i++)
+				Run("click PreviousQuality");
+			Assert.Equal("Very Low", Text("QualityLevel"));
+			QualitySettings.SetQualityLevel(3); // a new game process starts at the engine's default level
+			TestHost.AtLogin(prefs);
+			Assert.Equal(0, QualitySettings.GetQualityLevel());
+			Lobby(prefs);
+			Run("click Menu/Settings");
+			Assert.Equal("Very Low", Text("QualityLevel"));
 		}
 
 		[Fact]

@@ -276,6 +276,18 @@ namespace DalvoMex.Tests
 		// ---- the rules ----
 
 		[Fact]
+		public void APlayersBodyGetsItsNameplateWhileAPlayerBeforeHimHasNoBody()
+		{
+			// We have not joined a team yet; the other player has.
+			Enter("TDM");
+			Process other = Other("click IngameUI/Scores/TeamB/JoinTeam\nwait 5", out StringWriter output);
+			TestHost.WaitUntil(() => TestHost.OtherBody(), "the other player's body", 40);
+			Host.Frames(0.1f);
+			Assert.Equal(PhotonNetwork.otherPlayers[0].name, NameplatesHandler.instance.NamePlates.Single().player.name);
+			TestHost.Finish(other, output);
+		}
+
+		[Fact]
 		public void JoiningTheBiggerTeamIsRefused()
 		{
 			Enter("TDM");
@@ -311,6 +323,7 @@ namespace DalvoMex.Tests
 			PhotonNetwork.room.SetCustomProperties(new Hashtable { { "Team1Score", 3 } });
 			EndRoundNow();
 			Assert.True(Active("IngameUI/WinScreen/Main/Defeat") && Active("IngameUI/WinScreen/TeamA/Victory"));
+			Assert.True(Active("IngameUI/WinScreen/TeamB/MyKills") && !Active("IngameUI/WinScreen/TeamA/MyKills"));
 			Assert.Equal("Map " + Map + " Lost!", Text("IngameUI/WinScreen/WinText"));
 			Assert.Equal(played + 1, Me.gamesPlayed);
 		}

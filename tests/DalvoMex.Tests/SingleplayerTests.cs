@@ -283,6 +283,8 @@ namespace DalvoMex.Tests
 			Assert.True(SinglePlayerGameManager.Instance.roomCam.enabled);
 			Assert.True(Active("WinScreen/LooseIcon"));
 			Assert.False(Active("WinScreen/WinIcon"));
+			// A failed mission keeps no best time.
+			Assert.False(Active("WinScreen/BestTime") || PlayerPrefs.HasKey(Find + " best time"));
 			Assert.Equal(1, Authentication.instance.MyAccount.TotalDeathSp);
 		}
 
@@ -480,6 +482,24 @@ namespace DalvoMex.Tests
 			SinglePlayerGameManager.Instance.EndGame(true);
 			Wait(0.1f);
 			Assert.InRange(PlayerPrefs.GetInt("SpWave best time"), 35, 36); // the game's clock is the wall clock
+		}
+
+		[Fact]
+		public void Spawns_UseEverySpawnPoint()
+		{
+			Unlock("Zombies", AllModes);
+			Play("Zombies", Kill, valueName: "ZombiesToKill", value: "100");
+			Transform[] points = RoomMultiplayerMenu.instance.team_1.spawnPoints.ToArray();
+			var used = new System.Collections.Generic.HashSet<Transform>();
+			// Ten rounds of four enemies: each one comes in at the point nearest to it.
+			for (int i = 0; i < 10; i++)
+			{
+				Wait(2.2f);
+				foreach (AI ai in UnityEngine.Object.FindObjectsOfType<AI>())
+					used.Add(points.OrderBy(p => Vector3.Distance(p.position, ai.transform.position)).First());
+				KillAll();
+			}
+			Assert.Equal(points.Length, used.Count);
 		}
 
 		[Fact]

@@ -170,14 +170,14 @@ namespace DalvoMex.Tests
 			Assert.Equal((30 - vb.CurWeapon.CurAmmoSpent) + " | 30", Match.ammoText.text);
 			Run("key mouse 3");
 			Assert.True(IngameInterface.instance.ReloadingSprite.enabled);
-			Host.Frames(3f);
-			Assert.False(IngameInterface.instance.ReloadingSprite.enabled);
-			Assert.Equal("30 | 30", Match.ammoText.text);
-
+			// The rockets are taken up while the machine gun reloads; the reload refills the machine gun.
 			Run("key 2");
 			Assert.Equal("Rockets", vb.CurWeapon.Name);
+			Host.Frames(3f);
+			Assert.False(IngameInterface.instance.ReloadingSprite.enabled);
 			Run("key n");
 			Assert.Equal("MachineGun", vb.CurWeapon.Name);
+			Assert.Equal("30 | 30", Match.ammoText.text);
 			Run("key m");
 			Assert.Equal("Rockets", vb.CurWeapon.Name);
 		}
@@ -227,6 +227,9 @@ namespace DalvoMex.Tests
 			PlayerDamage hurt = him.GetComponent<PlayerDamage>();
 			Assert.True(!hurt || hurt.hp < 100, "Bob's hp " + (hurt ? hurt.hp : 0));
 			bob.Kill();
+			// A car driven away from its spawn is not made again there.
+			Host.Frames(10.5f);
+			Assert.Single(Engine.SceneObjects, g => g.name == "Car(Clone)" && Team(g) == "SWAT");
 
 			// A wreck from the world's damage (lava, the perimeter) takes its driver along.
 			car.GetComponent<VehicleDamage>().ApplyDamage(150);
@@ -266,6 +269,22 @@ namespace DalvoMex.Tests
 			Host.Frames(10.2f);
 			Assert.False(car);
 			Assert.Contains(Engine.SceneObjects, g => g.name == "CarWreck(Clone)");
+
+			// A helicopter counts its empty time afresh after each ride: 6 s, a ride, 6 s more leave it standing.
+			Join(0);
+			GameObject heli = Vehicle("Helicopter", "SWAT");
+			HelicopterBehaviour hb = heli.GetComponent<HelicopterBehaviour>();
+			for (int ride = 0; ride < 2; ride++)
+			{
+				WalkUpTo(heli);
+				Run("key w 1");
+				Run("key e");
+				TestHost.WaitUntil(() => hb.IsBeingDriven, "the helicopter's seat", 5);
+				Host.Frames(1f);
+				Run("key e");
+				Host.Frames(6f);
+			}
+			Assert.True(heli);
 		}
 
 		[Fact]

@@ -116,6 +116,7 @@ namespace UnityEngine
 			Time.frameCount++;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.unscaledTime += dt;
+			Time.unscaledDeltaTime = dt;
 			Time.realtimeSinceStartup += dt;
 			Time.time += Time.deltaTime;
 			int F = Time.frameCount * 10;
@@ -442,6 +443,7 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
+		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static float fixedTime { get; internal set; }
 		public static int frameCount { get; internal set; }
@@ -450,7 +452,7 @@ namespace UnityEngine
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 		internal static void ResetClock()
 		{
-			time = deltaTime = unscaledTime = realtimeSinceStartup = fixedTime = 0;
+			time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0;
 			frameCount = 0; fixedDeltaTime = 0.02f; scale = 1f;
 		}
 	}
