@@ -168,7 +168,7 @@ namespace DalvoMex.Tests
 			string file = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".play");
 			File.WriteAllText(file, script);
 			StringWriter sw = output = new StringWriter();
-			Process p = Start(Dll("002_DalvoMex/Play", "Play"), "--script " + file, NewPrefs(), sw);
+			Process p = Start(Dll("DalvoMex/Play", "Play"), "--script " + file, NewPrefs(), sw);
 			secondGames.Add(p);
 			return p;
 		}

@@ -260,7 +260,7 @@ namespace Play
 			Button("MelnotoGamesPlaystore", links, "Melnoto Games", link.OpenMelnotoGamesPlaystore);
 		}
 
-		// The 3D link buttons of MainMenu (001_part): hover colours them, a click opens the page (or quits).
+		// The 3D link buttons of MainMenu: hover colours them, a click opens the page (or quits).
 		static void MainMenuButtons()
 		{
 			GameObject root = Obj("MainMenu");
