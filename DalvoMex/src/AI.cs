@@ -41,7 +41,7 @@ public class AI : MonoBehaviour {
 
 	public List<GameObject> floaters = new List<GameObject>();
 
-	private bool once;
+	private bool aggroSoundPlayed;
 	private bool reactedOnce;
 
 	public int bulletsPerSpree = 3;
@@ -206,17 +206,17 @@ public class AI : MonoBehaviour {
 	public void OnStartAttack(){
 		navMeshAgent.SetDestination(objectToAttack.transform.position);
 		if(patrol){
-			bool vibe = false;
+			bool soundNearby = false;
 			// The aggro sound is skipped if the same clip is already playing within 10 units, so
 			// groups don't stack it.
 			foreach(AudioSource src in FindObjectsOfType<AudioSource>()){
 				if(src.clip == aggroSound){
 					if((src.gameObject.transform.position - transform.position).magnitude < 10){
-						vibe = true;
+						soundNearby = true;
 					}
 				}
 			}
-			if(!vibe){
+			if(!soundNearby){
 				Audio.instance.PlaySound(aggroSound, soundVolume, transform.position);
 			}
 		}
@@ -252,18 +252,18 @@ public class AI : MonoBehaviour {
 		if(objectToAttack.transform.position != navMeshAgent.transform.position){
 			if(!patrol){
 				// In non-patrol modes the aggro sound waits until the path is 10 units or less. It
-				// plays at most once, since once is never reset.
-				if(navMeshAgent.remainingDistance <= 10 && !once){
-					once = true;
-					bool vibe = false;
+				// plays at most once, since aggroSoundPlayed is never reset.
+				if(navMeshAgent.remainingDistance <= 10 && !aggroSoundPlayed){
+					aggroSoundPlayed = true;
+					bool soundNearby = false;
 					foreach(AudioSource src in FindObjectsOfType<AudioSource>()){
 						if(src.clip == aggroSound){
 							if((src.gameObject.transform.position - transform.position).magnitude < 10){
-								vibe = true;
+								soundNearby = true;
 							}
 						}
 					}
-					if(!vibe){
+					if(!soundNearby){
 						Audio.instance.PlaySound(aggroSound, soundVolume, transform.position);
 					}
 				}
@@ -443,10 +443,10 @@ public class AI : MonoBehaviour {
 			StartCoroutine(FuckingDieMotherfucker());
 			// Wall-clock seconds since DateTime.MinValue, compared against timeLastKill. This is
 			// not game time.
-			double active = DateTime.Now.Subtract(DateTime.MinValue).TotalSeconds;
+			double now = DateTime.Now.Subtract(DateTime.MinValue).TotalSeconds;
 			// A gap over 50 s resets the streak to 1. The text is turned off and on again so it
 			// shows afresh.
-			if((active - Singleton<SinglePlayerGameManager>.Instance.timeLastKill) > 50){
+			if((now - Singleton<SinglePlayerGameManager>.Instance.timeLastKill) > 50){
 				Singleton<SinglePlayerGameManager>.Instance.killstreak = 1;
 				Singleton<SinglePlayerGameManager>.Instance.killingSpreeText.gameObject.SetActive(false);
 				Audio.instance.PlaySound(GameResources.instance.KillSpreeClips[0], 1f, Vector3.zero);
@@ -537,7 +537,7 @@ public class AI : MonoBehaviour {
 		}
 		yield return new WaitForEndOfFrame();
 		Destroy(gameObject);
-		GameObject go = (GameObject)Instantiate(ragdoll, transform.position, transform.rotation);
+		GameObject go = Instantiate(ragdoll, transform.position, transform.rotation);
 		if(GetComponent<randomTexture>()){
 			go.GetComponent<randomTexture>().applyNewTexture(currentTexture);
 		}

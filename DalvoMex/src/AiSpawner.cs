@@ -144,16 +144,14 @@ public class AiSpawner : Singleton<AiSpawner>
         {
             case "SpFind Object":
 
-                string msp1 = "";
+                string findMaxAiText = "";
                 // A missing key yields null, and int.TryParse then fails and writes 0. A missing
                 // or non-numeric option therefore sets the field to 0 rather than keeping its old
                 // value.
-                options.TryGetValue("MaxAi", out msp1);
-                int.TryParse(msp1, out maxAi);
+                options.TryGetValue("MaxAi", out findMaxAiText);
+                int.TryParse(findMaxAiText, out maxAi);
 
-                string msp2 = "";
-                options.TryGetValue("EnemyType", out msp2);
-                enemyType = msp2;
+                options.TryGetValue("EnemyType", out enemyType);
 
                 _state = AiSpawnerStates.SpFindObject;
 
@@ -167,17 +165,15 @@ public class AiSpawner : Singleton<AiSpawner>
 
             case "SpKill a number of zombies":
 
-                string msp3 = "";
-                options.TryGetValue("MaxAi", out msp3);
-                int.TryParse(msp3, out maxAi);
+                string killMaxAiText = "";
+                options.TryGetValue("MaxAi", out killMaxAiText);
+                int.TryParse(killMaxAiText, out maxAi);
 
-                string msp4 = "";
-                options.TryGetValue("EnemyType", out msp4);
-                enemyType = msp4;
+                options.TryGetValue("EnemyType", out enemyType);
 
-                string msp5 = "";
-                options.TryGetValue("AiToKill", out msp5);
-                int.TryParse(msp5, out aiToKill);
+                string aiToKillText = "";
+                options.TryGetValue("AiToKill", out aiToKillText);
+                int.TryParse(aiToKillText, out aiToKill);
 
                 // With a save, aiSpawned starts at the kills already made: aiToKill 20 and
                 // killRemain 5 give aiSpawned 15, and the text reads "Kill 5".
@@ -200,19 +196,17 @@ public class AiSpawner : Singleton<AiSpawner>
                 break;
 
             case "SpTime":
-                string msp6 = "";
-                options.TryGetValue("MaxAi", out msp6);
-                int.TryParse(msp6, out maxAi);
+                string timeMaxAiText = "";
+                options.TryGetValue("MaxAi", out timeMaxAiText);
+                int.TryParse(timeMaxAiText, out maxAi);
 
-                string msp7 = "";
-                options.TryGetValue("EnemyType", out msp7);
-                enemyType = msp7;
+                options.TryGetValue("EnemyType", out enemyType);
 
 
-                string msp8 = "";
-                options.TryGetValue("Match time", out msp8);
+                string matchTimeText = "";
+                options.TryGetValue("Match time", out matchTimeText);
                 // This overwrites the default of 120, so a missing "Match time" leaves 0.
-                int.TryParse(msp8, out matchTimeInSeconds);
+                int.TryParse(matchTimeText, out matchTimeInSeconds);
 
                 if (Save.Instance)
                 {
@@ -236,13 +230,11 @@ public class AiSpawner : Singleton<AiSpawner>
             case "SpWave":
 
 
-                string msp9 = "";
-                options.TryGetValue("MaxAi", out msp9);
-                int.TryParse(msp9, out maxAi);
+                string waveMaxAiText = "";
+                options.TryGetValue("MaxAi", out waveMaxAiText);
+                int.TryParse(waveMaxAiText, out maxAi);
 
-                string msp10 = "";
-                options.TryGetValue("EnemyType", out msp10);
-                enemyType = msp10;
+                options.TryGetValue("EnemyType", out enemyType);
 
                 lastTimeWaveEnded = refTime;
 
@@ -273,8 +265,7 @@ public class AiSpawner : Singleton<AiSpawner>
                 {
 
 
-                    int currentWaveNr = Save.Instance.currentWave;
-                    currentWave = currentWaveNr;
+                    currentWave = Save.Instance.currentWave;
 
                     // Saved waves replace the configured ones. Each rebuilt wave takes the spawn
                     // points of the wave at the same index, so the save must not list more waves
@@ -379,10 +370,10 @@ public class AiSpawner : Singleton<AiSpawner>
         {
             // Elapsed clock for untimed modes: 125 seconds shows "02:05", and minutes wrap after
             // 59.
-            double elapsedTime4 = System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds) - refTime;
-            double seconds2 = System.Math.Floor(elapsedTime4 % 60);
-            double minutes2 = System.Math.Floor(elapsedTime4 / 60 % 60);
-            SinglePlayerGameManager.Instance.timeText.GetComponent<Text>().text = string.Format("{0:00}:{1:00}", minutes2, seconds2);
+            double elapsedTime = System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds) - refTime;
+            double seconds = System.Math.Floor(elapsedTime % 60);
+            double minutes = System.Math.Floor(elapsedTime / 60 % 60);
+            SinglePlayerGameManager.Instance.timeText.GetComponent<Text>().text = string.Format("{0:00}:{1:00}", minutes, seconds);
         }
 
 
@@ -428,10 +419,10 @@ public class AiSpawner : Singleton<AiSpawner>
                     else
                     {
                         // Remaining time: a 120-second match with 45 seconds gone shows "01:15".
-                        double elapsedTime2 = (matchTimeInSeconds - (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - refTime)));
-                        double seconds1 = System.Math.Floor(elapsedTime2 % 60);
-                        double minutes1 = System.Math.Floor(elapsedTime2 / 60 % 60);
-                        SinglePlayerGameManager.Instance.timeText.GetComponent<Text>().text = string.Format("{0:00}:{1:00}", minutes1, seconds1);
+                        double remainingTime = (matchTimeInSeconds - (System.Math.Round(System.DateTime.Now.Subtract(System.DateTime.MinValue).TotalSeconds - refTime)));
+                        double seconds = System.Math.Floor(remainingTime % 60);
+                        double minutes = System.Math.Floor(remainingTime / 60 % 60);
+                        SinglePlayerGameManager.Instance.timeText.GetComponent<Text>().text = string.Format("{0:00}:{1:00}", minutes, seconds);
                     }
 
 
@@ -575,16 +566,16 @@ public class AiSpawner : Singleton<AiSpawner>
                             int spIndex = Random.Range(0, zombieWaves[0].spawnPoints.Count);
                             // The seed is the current millisecond, so draws within the same
                             // millisecond pick the same entry.
-                            int zIndex = new System.Random(System.DateTime.Now.Millisecond).Next(0, zombieWaves[0].Ai.Count);
+                            int aiIndex = new System.Random(System.DateTime.Now.Millisecond).Next(0, zombieWaves[0].Ai.Count);
 
-                            GameObject ze = Instantiate(zombieWaves[0].Ai[zIndex].prefab, zombieWaves[0].spawnPoints[spIndex].position, Quaternion.identity);
-                            aiAlive.Add(ze);
+                            GameObject enemy = Instantiate(zombieWaves[0].Ai[aiIndex].prefab, zombieWaves[0].spawnPoints[spIndex].position, Quaternion.identity);
+                            aiAlive.Add(enemy);
                             aiSpawned++;
-                            zombieWaves[0].Ai[zIndex].numberToSpawn--;
+                            zombieWaves[0].Ai[aiIndex].numberToSpawn--;
                             zombieWaves[0].spawnPoints.RemoveAt(spIndex);
-                            if (zombieWaves[0].Ai[zIndex].numberToSpawn == 0)
+                            if (zombieWaves[0].Ai[aiIndex].numberToSpawn == 0)
                             {
-                                zombieWaves[0].Ai.RemoveAt(zIndex);
+                                zombieWaves[0].Ai.RemoveAt(aiIndex);
                             }
 
                         }
@@ -636,16 +627,16 @@ public class AiSpawner : Singleton<AiSpawner>
                             }
                             {
                                 int spIndex = Random.Range(0, humanWaves[0].spawnPoints.Count);
-                                int zIndex = Random.Range(0, humanWaves[0].Ai.Count);
+                                int aiIndex = Random.Range(0, humanWaves[0].Ai.Count);
 
-                                GameObject ze = Instantiate(humanWaves[0].Ai[zIndex].prefab, humanWaves[0].spawnPoints[spIndex].position, Quaternion.identity);
-                                aiAlive.Add(ze);
+                                GameObject enemy = Instantiate(humanWaves[0].Ai[aiIndex].prefab, humanWaves[0].spawnPoints[spIndex].position, Quaternion.identity);
+                                aiAlive.Add(enemy);
                                 aiSpawned++;
-                                humanWaves[0].Ai[zIndex].numberToSpawn--;
+                                humanWaves[0].Ai[aiIndex].numberToSpawn--;
                                 humanWaves[0].spawnPoints.RemoveAt(spIndex);
-                                if (humanWaves[0].Ai[zIndex].numberToSpawn == 0)
+                                if (humanWaves[0].Ai[aiIndex].numberToSpawn == 0)
                                 {
-                                    humanWaves[0].Ai.RemoveAt(zIndex);
+                                    humanWaves[0].Ai.RemoveAt(aiIndex);
                                 }
 
                             }

@@ -43,7 +43,7 @@ public class AmmoDisplay : MonoBehaviour
 
     public Sprite weaponNotSelectedSprite;
 
-    bool once;
+    bool grenadesRefilled;
 
     void Start()
     {
@@ -77,13 +77,12 @@ public class AmmoDisplay : MonoBehaviour
             {
                 Destroy(weaponsAvailableGrid.transform.GetChild(i).gameObject);
             }
-            List<WeaponScript> allWeapons = weaponManager.allWeapons;
-            foreach (WeaponScript w in allWeapons)
+            foreach (WeaponScript w in weaponManager.allWeapons)
             {
                 if (w == weaponManager.allWeapons[0] || w == weaponManager.allWeapons[1]) {
                     continue;
                 }
-                GameObject weaponSlot = Instantiate(weaponSlotPrefab, weaponsAvailableGrid.transform) as GameObject;
+                GameObject weaponSlot = Instantiate(weaponSlotPrefab, weaponsAvailableGrid.transform);
                 foreach (Weapon weapon in GameResources.instance.GameWeapons)
                 {
                     if (w.weaponName == weapon.Name)
@@ -114,7 +113,7 @@ public class AmmoDisplay : MonoBehaviour
             {
                 foreach (VehicleWeaponSet weapon in heli.Weapons)
                 {
-                    GameObject weaponSlot = Instantiate(weaponSlotPrefab, weaponsAvailableGrid.transform) as GameObject;
+                    GameObject weaponSlot = Instantiate(weaponSlotPrefab, weaponsAvailableGrid.transform);
                     if (weapon == heli.CurWeapon)
                     {
                         weaponSlot.transform.GetChild(1).gameObject.GetComponent<Image>().sprite = weaponSelectedSprite;
@@ -130,7 +129,7 @@ public class AmmoDisplay : MonoBehaviour
             {
                 foreach (VehicleWeaponSet weapon in veh.Weapons)
                 {
-                    GameObject weaponSlot = Instantiate(weaponSlotPrefab, weaponsAvailableGrid.transform) as GameObject;
+                    GameObject weaponSlot = Instantiate(weaponSlotPrefab, weaponsAvailableGrid.transform);
 
                     if (weapon == veh.CurWeapon)
                     {
@@ -241,14 +240,14 @@ public class AmmoDisplay : MonoBehaviour
                     break;
             }
             // Raises the grenade count from 1 to 3 at most once per component, only in multiplayer
-            // and not when playing as a zombie; the once flag stops it from refilling again after
+            // and not when playing as a zombie; the grenadesRefilled flag stops it from refilling again after
             // the count drops back to 1.
-            if (weaponManager.allWeapons.Count >= 2 && !once && weaponManager.allWeapons[1].grenadeLauncher.ammoCount == 1 && RoomMultiplayerMenu.instance.isActiveAndEnabled)
+            if (weaponManager.allWeapons.Count >= 2 && !grenadesRefilled && weaponManager.allWeapons[1].grenadeLauncher.ammoCount == 1 && RoomMultiplayerMenu.instance.isActiveAndEnabled)
             {
                 if (ConnectMenu.instance.enemyType != "ImZombie")
                 {
                     weaponManager.allWeapons[1].grenadeLauncher.ammoCount = 3;
-                    once = true;
+                    grenadesRefilled = true;
                 }
 
             }

@@ -194,12 +194,12 @@ public class Authentication : MonoBehaviour
 				{
 					Account account = new Account();
 					
-					var nameAndWLR = splitData[i].Split(";".ToCharArray());
+					var nameAndSpStats = splitData[i].Split(";".ToCharArray());
 					
-					account.username = nameAndWLR[0].Split("@".ToCharArray())[0];
-					account.KillZombieSp = int.Parse(nameAndWLR[1]);
-					account.KillSoldierSp = int.Parse(nameAndWLR[2]);
-					account.TotalDeathSp = int.Parse(nameAndWLR[3]);
+					account.username = nameAndSpStats[0].Split("@".ToCharArray())[0];
+					account.KillZombieSp = int.Parse(nameAndSpStats[1]);
+					account.KillSoldierSp = int.Parse(nameAndSpStats[2]);
+					account.TotalDeathSp = int.Parse(nameAndSpStats[3]);
 					
 					account.level = 0;
 					
@@ -227,12 +227,12 @@ public class Authentication : MonoBehaviour
 				{
 					Account account = new Account();
 					
-					var nameAndWLR = splitData[i].Split(";".ToCharArray());
+					var nameAndSpStats = splitData[i].Split(";".ToCharArray());
 					
-					account.username = nameAndWLR[0].Split("@".ToCharArray())[0];
-					account.KillZombieSp = int.Parse(nameAndWLR[1]);
-					account.KillSoldierSp = int.Parse(nameAndWLR[2]);
-					account.TotalDeathSp = int.Parse(nameAndWLR[3]);
+					account.username = nameAndSpStats[0].Split("@".ToCharArray())[0];
+					account.KillZombieSp = int.Parse(nameAndSpStats[1]);
+					account.KillSoldierSp = int.Parse(nameAndSpStats[2]);
+					account.TotalDeathSp = int.Parse(nameAndSpStats[3]);
 					
 					account.level = 0;
 					
@@ -260,12 +260,12 @@ public class Authentication : MonoBehaviour
 				{
 					Account account = new Account();
 					
-					var nameAndWLR = splitData[i].Split(";".ToCharArray());
+					var nameAndSpStats = splitData[i].Split(";".ToCharArray());
 					
-					account.username = nameAndWLR[0].Split("@".ToCharArray())[0];
-					account.KillZombieSp = int.Parse(nameAndWLR[1]);
-					account.KillSoldierSp = int.Parse(nameAndWLR[2]);
-					account.TotalDeathSp = int.Parse(nameAndWLR[3]);
+					account.username = nameAndSpStats[0].Split("@".ToCharArray())[0];
+					account.KillZombieSp = int.Parse(nameAndSpStats[1]);
+					account.KillSoldierSp = int.Parse(nameAndSpStats[2]);
+					account.TotalDeathSp = int.Parse(nameAndSpStats[3]);
 					
 					account.level = 0;
 					
@@ -463,56 +463,56 @@ public class Authentication : MonoBehaviour
 			
 			MyAccount.username = username;
 			
-			WWWForm f2 = new WWWForm();
+			WWWForm statsForm = new WWWForm();
 			
-			f2.AddField("email", username);
-			f2.AddField("gamesPlayed", 0);
-			f2.AddField("gamesWon", 0);
-			f2.AddField("timesDestroyed", 0);
-			f2.AddField("shotsFired", 0);
-			f2.AddField("bombsDropped", 0);
-			f2.AddField("planesDestroyed", 0);
-			f2.AddField("carriersDestroyed", 0);
-			f2.AddField("bombsHit", 0);
+			statsForm.AddField("email", username);
+			statsForm.AddField("gamesPlayed", 0);
+			statsForm.AddField("gamesWon", 0);
+			statsForm.AddField("timesDestroyed", 0);
+			statsForm.AddField("shotsFired", 0);
+			statsForm.AddField("bombsDropped", 0);
+			statsForm.AddField("planesDestroyed", 0);
+			statsForm.AddField("carriersDestroyed", 0);
+			statsForm.AddField("bombsHit", 0);
 
-			WWW www2 = new WWW("http://www.ralvevik.com/database/allgames/PostStatistics.php", f2);
+			WWW statsRequest = new WWW("http://www.ralvevik.com/database/allgames/PostStatistics.php", statsForm);
 			
-			yield return www2;
+			yield return statsRequest;
 			
-			AccountUtility.ParseAccountData(MyAccount, www2.text);
+			AccountUtility.ParseAccountData(MyAccount, statsRequest.text);
 
 			PlayerPrefs.SetString("username", MyAccount.username);
 			PlayerPrefs.SetString("GuestName", username.Split("@".ToCharArray())[0]);
 			PlayerPrefs.SetString("password", password);
 
-			WWWForm f3 = new WWWForm();
+			WWWForm expForm = new WWWForm();
 
-			f3.AddField("email", MyAccount.username);
+			expForm.AddField("email", MyAccount.username);
 			
-			WWW www3 = new WWW("http://www.ralvevik.com/database/allgames/GetExp.php", f3);
+			WWW expRequest = new WWW("http://www.ralvevik.com/database/allgames/GetExp.php", expForm);
 
-			yield return www3;
+			yield return expRequest;
 
-			var reData = www3.text.Split(";".ToCharArray());
-			var thisExp = AccountUtility.ReadInt(reData, 1);
+			var expValues = expRequest.text.Split(";".ToCharArray());
+			var serverExp = AccountUtility.ReadInt(expValues, 1);
 
 			if (!justRegistered)
 			{
-				float dbExp = 0; // this is the total value of exp gathered before, needs to convert to new system.
+				float localExp = 0; // this is the total value of exp gathered before, needs to convert to new system.
 				
 				for (int i = 1; i < MyAccount.level; i++)
 				{
-					dbExp += GameResources.instance.baseExp * i;
+					localExp += GameResources.instance.baseExp * i;
 				}
 				
-				dbExp += Authentication.instance.MyAccount.experience;
+				localExp += Authentication.instance.MyAccount.experience;
 				
 				var level = 1;
 				var exp = 0f;
 
-				if (thisExp > dbExp) // Check which exp is higher
+				if (serverExp > localExp) // Check which exp is higher
 				{
-					exp = thisExp;
+					exp = serverExp;
 
 					while (GameResources.instance.baseExp * level <= exp)
 					{
@@ -525,7 +525,7 @@ public class Authentication : MonoBehaviour
 				}
 				else
 				{
-					exp = dbExp;
+					exp = localExp;
 					
 					while (GameResources.instance.baseExp * level <= exp)
 					{
@@ -542,18 +542,18 @@ public class Authentication : MonoBehaviour
 				MyAccount.level = 1;
 			}
 
-			WWWForm f4 = new WWWForm();
+			WWWForm spStatsForm = new WWWForm();
 			
-			f4.AddField("email", MyAccount.username);
+			spStatsForm.AddField("email", MyAccount.username);
 			
-			WWW www4 = new WWW("http://www.ralvevik.com/database/allgames/SetSpStats.php", f4);
+			WWW spStatsRequest = new WWW("http://www.ralvevik.com/database/allgames/SetSpStats.php", spStatsForm);
 			
-			yield return www4;
+			yield return spStatsRequest;
 
-			var reData2 = www4.text.Split(";".ToCharArray());
-			var zombieKill = AccountUtility.ReadInt(reData2, 1);
-			var soldierKill = AccountUtility.ReadInt(reData2, 2);
-			var deathCount = AccountUtility.ReadInt(reData2, 3);
+			var spStatsValues = spStatsRequest.text.Split(";".ToCharArray());
+			var zombieKill = AccountUtility.ReadInt(spStatsValues, 1);
+			var soldierKill = AccountUtility.ReadInt(spStatsValues, 2);
+			var deathCount = AccountUtility.ReadInt(spStatsValues, 3);
 
 
 			if (zombieKill > MyAccount.KillZombieSp)
@@ -633,18 +633,18 @@ public class Authentication : MonoBehaviour
 					LoginInterface.instance.profileSingleplayerPanel.SetActive(false);
 					LoginInterface.instance.leaderboardSpPanel.SetActive(true);
 
-					WWWForm f5 = new WWWForm();
+					WWWForm scoreForm = new WWWForm();
 					
-					f5.AddField("email", Authentication.instance.MyAccount.username);
-					f5.AddField("KillZombie", Authentication.instance.MyAccount.KillZombieSp);
-					f5.AddField("KillSoldier", Authentication.instance.MyAccount.KillSoldierSp);
-					f5.AddField("TotalDeath", Authentication.instance.MyAccount.TotalDeathSp);
+					scoreForm.AddField("email", Authentication.instance.MyAccount.username);
+					scoreForm.AddField("KillZombie", Authentication.instance.MyAccount.KillZombieSp);
+					scoreForm.AddField("KillSoldier", Authentication.instance.MyAccount.KillSoldierSp);
+					scoreForm.AddField("TotalDeath", Authentication.instance.MyAccount.TotalDeathSp);
 					
-					WWW www5 = new WWW("http://www.ralvevik.com/database/allgames/SetSpStats.php", f5);
+					WWW scoreRequest = new WWW("http://www.ralvevik.com/database/allgames/SetSpStats.php", scoreForm);
 					
-					yield return www5;
+					yield return scoreRequest;
 					
-					Debug.Log(www5.text);
+					Debug.Log(scoreRequest.text);
 					
 					GetLeaderboard("Sp");
 					
@@ -652,16 +652,16 @@ public class Authentication : MonoBehaviour
 				}
 				else if (isSubmittingScore)
 				{
-					WWWForm f6 = new WWWForm();
+					WWWForm scoreForm = new WWWForm();
 					
-					f6.AddField("email", Authentication.instance.MyAccount.username);
-					f6.AddField("KillZombie", Authentication.instance.MyAccount.KillZombieSp);
-					f6.AddField("KillSoldier", Authentication.instance.MyAccount.KillSoldierSp);
-					f6.AddField("TotalDeath", Authentication.instance.MyAccount.TotalDeathSp);
+					scoreForm.AddField("email", Authentication.instance.MyAccount.username);
+					scoreForm.AddField("KillZombie", Authentication.instance.MyAccount.KillZombieSp);
+					scoreForm.AddField("KillSoldier", Authentication.instance.MyAccount.KillSoldierSp);
+					scoreForm.AddField("TotalDeath", Authentication.instance.MyAccount.TotalDeathSp);
 					
-					WWW www6 = new WWW("http://www.ralvevik.com/database/allgames/SetSpStats.php", f6);
+					WWW scoreRequest = new WWW("http://www.ralvevik.com/database/allgames/SetSpStats.php", scoreForm);
 					
-					yield return www6;
+					yield return scoreRequest;
 
 					LoginInterface.instance.gameObject.SetActive(false);
 					LoginInterface.instance.profileSingleplayerPanel.SetActive(true);
@@ -750,26 +750,26 @@ public class Authentication : MonoBehaviour
 		var gamesDif = AccountUtility.ReadInt(data, 1) - MyAccount.gamesPlayed;
 		var kdDif = AccountUtility.ReadInt(data, 2) - MyAccount.kills;
 
-		WWWForm form2 = new WWWForm();
+		WWWForm statsForm = new WWWForm();
 		
-		form2.AddField("email", MyAccount.username);
-		form2.AddField("gamesPlayed", MyAccount.gamesPlayed);
+		statsForm.AddField("email", MyAccount.username);
+		statsForm.AddField("gamesPlayed", MyAccount.gamesPlayed);
 		PlayerPrefs.SetInt("OldGamesPlayed", MyAccount.gamesPlayed);
-		form2.AddField("gamesWon", MyAccount.gamesWon);
+		statsForm.AddField("gamesWon", MyAccount.gamesWon);
 		PlayerPrefs.SetInt("OldGamesWon", MyAccount.gamesWon);
-		form2.AddField("timesDestroyed", MyAccount.deaths);
+		statsForm.AddField("timesDestroyed", MyAccount.deaths);
 		PlayerPrefs.SetInt("OldDeaths", MyAccount.deaths);
-		form2.AddField("shotsFired", 0);
-		form2.AddField("bombsDropped", 0);
-		form2.AddField("planesDestroyed", MyAccount.kills);
+		statsForm.AddField("shotsFired", 0);
+		statsForm.AddField("bombsDropped", 0);
+		statsForm.AddField("planesDestroyed", MyAccount.kills);
 		PlayerPrefs.SetInt("OldKills", MyAccount.kills);
-		form2.AddField("carriersDestroyed", 0);
-		form2.AddField("bombsHit", 0);
+		statsForm.AddField("carriersDestroyed", 0);
+		statsForm.AddField("bombsHit", 0);
 		
-		WWW www2 = new WWW("http://www.ralvevik.com/database/allgames/PostStatistics.php", form2);
+		WWW statsRequest = new WWW("http://www.ralvevik.com/database/allgames/PostStatistics.php", statsForm);
 		
-		WWWForm form3 = new WWWForm();
-		form3.AddField("email", MyAccount.username);
+		WWWForm expForm = new WWWForm();
+		expForm.AddField("email", MyAccount.username);
 		
 		float dbExp = 0; // this is the total value of exp gathered before, needs to convert to new system.
 		
@@ -779,14 +779,14 @@ public class Authentication : MonoBehaviour
 		}
 		
 		dbExp += Authentication.instance.MyAccount.experience;
-		form3.AddField("experience", dbExp.ToString());
+		expForm.AddField("experience", dbExp.ToString());
 		PlayerPrefs.SetInt("OldExp", (int)Authentication.instance.MyAccount.experience);
 
-		WWW www3 = new WWW("http://www.ralvevik.com/database/allgames/IncrementExperiencePoints.php", form3);
+		WWW expRequest = new WWW("http://www.ralvevik.com/database/allgames/IncrementExperiencePoints.php", expForm);
 
-		yield return www3;
+		yield return expRequest;
 		
-		yield return www2;
+		yield return statsRequest;
 		
 		PlayerPrefs.SetInt("Level", MyAccount.level);
 		PlayerPrefs.SetInt("Experience", (int)MyAccount.experience);
