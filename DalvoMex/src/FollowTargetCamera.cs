@@ -12,18 +12,18 @@ public class FollowTargetCamera : MonoBehaviour
 
 	void FixedUpdate () {
 
-		Vector3 v = Vector3.forward;
+		Vector3 flatForward = Vector3.forward;
 		Vector3 dir = Target.rotation * Vector3.forward;
 		// Flattened so the camera only yaws; if the target points straight up or down, it falls
 		// back to world forward.
 		dir.y = 0;
 		if (dir.magnitude > 0.0)
 		{
-			v = dir / dir.magnitude;
+			flatForward = dir / dir.magnitude;
 		}
 
 		// Fraction of the gap per step: 5 × 0.02 s closes 10%.
 		transform.position = Vector3.Lerp(transform.position, Target.position, PositionFolowForce * Time.deltaTime);
-		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(v), RotationFolowForce * Time.deltaTime);
+		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(flatForward), RotationFolowForce * Time.deltaTime);
 	}
 }

@@ -32,10 +32,10 @@ public class GameResources : MonoBehaviour {
 		DontDestroyOnLoad (gameObject);
 
 		for (int i = 1; i <= 50; i++) {
-			GameRank ran = new GameRank ();
-			ran.level = i;
-			ran.rankIco = Resources.Load<Sprite>("icons/"+i);
-			Ranks.Add (ran);
+			GameRank rank = new GameRank ();
+			rank.level = i;
+			rank.rankIco = Resources.Load<Sprite>("icons/"+i);
+			Ranks.Add (rank);
 		}
 	}
 
@@ -135,9 +135,9 @@ public class GameResources : MonoBehaviour {
 	public Sprite GetRankSpriteByLevel( int level){
 
 		try{
-			Sprite a =  Ranks.Find(x => x.level == level).rankIco;
-			if(a != null){
-				return a;
+			Sprite icon =  Ranks.Find(x => x.level == level).rankIco;
+			if(icon != null){
+				return icon;
 			}else{
 				// is not found , return anyway
 				return Ranks[0].rankIco;

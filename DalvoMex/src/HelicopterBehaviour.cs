@@ -143,7 +143,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
     bool IsShooting = false;
 
     int CurrentWeapon = 0;
-    Vector3 lastMousePos;
+    Vector3 lastHitPoint;
     public Renderer ModelRenderer;
     /// <summary>
     /// Runs on the simulating side each frame. While driven it handles exit, weapon switching,
@@ -245,11 +245,11 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                         IsShooting = true;
 
                         RaycastHit hit;
-                        // The shot starts slightly above the camera. lastMousePos keeps its old
+                        // The shot starts slightly above the camera. lastHitPoint keeps its old
                         // value when the ray hits nothing, so projectiles then aim at the previous
                         // hit point.
                         if (Physics.Raycast(Camera.main.transform.position + Camera.main.transform.up * 0.15f, Camera.main.transform.forward * 100f, out hit, Mathf.Infinity))
-                            lastMousePos = hit.point;
+                            lastHitPoint = hit.point;
 
                         // timer builds up only while the trigger is held and the weapon is off
                         // cooldown. One volley fires each time it reaches FireRate, with one
@@ -261,7 +261,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                             {
                                 // Local-only projectiles show no damage on other clients by
                                 // themselves. Those clients rebuild them in Remote from the synced
-                                // IsShooting and lastMousePos.
+                                // IsShooting and lastHitPoint.
                                 if (!CurWeapon.InstantiateOverNetwork)
                                 {
                                     IsShooting = true;
@@ -270,7 +270,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                                     {
                                         GameObject proj = Instantiate(CurWeapon.Projectile,
                                             CurWeapon.ShootPos[i].position,
-                                            Quaternion.LookRotation(lastMousePos - CurWeapon.ShootPos[i].position));
+                                            Quaternion.LookRotation(lastHitPoint - CurWeapon.ShootPos[i].position));
 
                                         try
                                         {
@@ -302,7 +302,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                                     {
 
                                         GameObject proj = PhotonNetwork.Instantiate(CurWeapon.Projectile.name,
-                                            CurWeapon.ShootPos[i].position, Quaternion.LookRotation(lastMousePos - CurWeapon.ShootPos[i].position),0);
+                                            CurWeapon.ShootPos[i].position, Quaternion.LookRotation(lastHitPoint - CurWeapon.ShootPos[i].position),0);
 
                                         // The helicopter's own colliders ignore the projectile so
                                         // it cannot hit the aircraft that fired it. Unlike the
@@ -328,7 +328,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                                 {
                                     GameObject proj = Instantiate(CurWeapon.Projectile,
                                         CurWeapon.ShootPos[i].position,
-                                        Quaternion.LookRotation(lastMousePos - CurWeapon.ShootPos[i].position));
+                                        Quaternion.LookRotation(lastHitPoint - CurWeapon.ShootPos[i].position));
 
 
                                     if(proj.GetComponent<Bullet>())
@@ -524,7 +524,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                         {
                             GameObject proj = Instantiate(CurWeapon.Projectile,
                                 CurWeapon.ShootPos[i].position,
-                                Quaternion.LookRotation(lastMousePos - CurWeapon.ShootPos[i].position));
+                                Quaternion.LookRotation(lastHitPoint - CurWeapon.ShootPos[i].position));
 
                             if (CurWeapon.Name.ToLower() == "rpg")
                             {
@@ -594,10 +594,10 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
     [PunRPC]
     public void StopAudios()
     {
-        AudioSource[] ass = GetComponentsInChildren<AudioSource>();
-        foreach (AudioSource a in ass)
+        AudioSource[] sources = GetComponentsInChildren<AudioSource>();
+        foreach (AudioSource s in sources)
         {
-            a.Stop();
+            s.Stop();
         }
     }
 
@@ -762,7 +762,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
             stream.SendNext(transform.rotation);
             stream.SendNext(IsShooting);
             stream.SendNext(CurrentWeapon);
-            stream.SendNext(lastMousePos);
+            stream.SendNext(lastHitPoint);
             stream.SendNext(controller.MainRotorController.RotarSpeed);
             stream.SendNext(controller.SubRotorController.RotarSpeed);
             stream.SendNext(teamName);
@@ -780,7 +780,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
             // every frame.
             if (receivedWeapon >= 0 && receivedWeapon < Weapons.Count)
                 CurrentWeapon = receivedWeapon;
-            lastMousePos = (Vector3)stream.ReceiveNext();
+            lastHitPoint = (Vector3)stream.ReceiveNext();
             controller.MainRotorController.RotarSpeed = (float) stream.ReceiveNext();
             controller.SubRotorController.RotarSpeed = (float) stream.ReceiveNext();
             teamName = (string) stream.ReceiveNext();
