@@ -19,7 +19,7 @@ public class IdleProximityScanner : MonoBehaviour {
 	/// <summary>
 	/// Starts true so that if no target is near on the first scan, StartIdle runs.
 	/// </summary>
-	private bool idle = true;
+	private bool awake = true;
 
     public bool Active = true;
 
@@ -83,19 +83,19 @@ public class IdleProximityScanner : MonoBehaviour {
 		// state, not every frame.
 		if (SeekForTarget (distance))
         {
-            if (this.idle)
+            if (this.awake)
                 return;
 			
-            this.idle = true;
+            this.awake = true;
 			
             this.RemoveFromIdle ();
         } 
 		else 
 		{
-            if (!this.idle)
+            if (!this.awake)
                 return;
 			
-            this.idle = false;
+            this.awake = false;
 			
             this.StartIdle ();
         }

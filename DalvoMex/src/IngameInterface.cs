@@ -598,7 +598,7 @@ public class IngameInterface : MonoBehaviour
                         else if ((string)PhotonNetwork.room.customProperties["GameMode"] == "Zombies")
                         {
                             // In Zombies rooms team one is the humans and team two the zombies, so
-                            // "zombies" counts team one's players: team one wins if anyone of it is
+                            // "humans" counts team one's players: team one wins if anyone of it is
                             // left. Only that count decides the result; team two's is never used.
                             int zombies = 0;
                             int humans = 0;
@@ -606,15 +606,15 @@ public class IngameInterface : MonoBehaviour
                             {
                                 if ((string)p.customProperties["TeamName"] == RoomMultiplayerMenu.instance.team_1.teamName)
                                 {
-                                    zombies++;
+                                    humans++;
                                 }
                                 else if ((string)p.customProperties["TeamName"] == RoomMultiplayerMenu.instance.team_2.teamName)
                                 {
-                                    humans++;
+                                    zombies++;
                                 }
                             }
 
-                            if (zombies != 0)
+                            if (humans != 0)
                             {
                                 if (PhotonNetwork.player.customProperties["TeamName"].ToString() == RoomMultiplayerMenu.instance.team_1.teamName)
                                 {

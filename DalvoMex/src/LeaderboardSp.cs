@@ -38,7 +38,7 @@ public class LeaderboardSp : MonoBehaviour
 
 		for (int i = 0; i < accounts.Length; i++)
 		{
-			GameObject slot = Instantiate(RankingSlot, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject slot = Instantiate(RankingSlot, Vector3.zero, Quaternion.identity);
 			slot.transform.SetParent(content);
 			slot.transform.SetAsLastSibling();
 			slot.GetComponent<SpRankingSlot>().account = accounts[i];

@@ -141,7 +141,7 @@ public class LobbyInterface : MonoBehaviour {
 
         for(int i=0;i<accounts.Length;i++)
         {
-            GameObject slot = Instantiate(this.RankingSlot, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject slot = Instantiate(this.RankingSlot, Vector3.zero, Quaternion.identity);
             slot.transform.SetParent(RankingScrollRectContent.transform);
             slot.transform.SetAsLastSibling();
             slot.GetComponent<RankingPlayerSpot>().account = accounts[i];
@@ -182,7 +182,7 @@ public class LobbyInterface : MonoBehaviour {
 
             for (int i = 0; i < ConnectMenu.instance.allRooms.Length; i++)
             {
-                GameObject matchSpot = Instantiate(MatchSlot, Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject matchSpot = Instantiate(MatchSlot, Vector3.zero, Quaternion.identity);
                 matchSpot.transform.SetParent(FindMatchScrollRectContent.transform);
                 matchSpot.transform.SetAsLastSibling();
                 matchSpot.GetComponent<MatchSpot>().Feed(ConnectMenu.instance.allRooms[i]);

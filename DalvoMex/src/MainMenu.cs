@@ -20,10 +20,9 @@ public partial class MainMenu : MonoBehaviour
 
         public virtual void AndroidFacebook()
         {
-            bool b = true;
             // isQuit is declared outside this file; when true, every handler quits instead of
             // opening its page.
-            if (isQuit == b)
+            if (isQuit)
                 Application.Quit();
             else
                 Application.OpenURL("https://www.facebook.com/SampleStudioPage/");
@@ -31,8 +30,7 @@ public partial class MainMenu : MonoBehaviour
 
         public virtual void AndroidPlayStore()
         {
-            bool b = true;
-            if (isQuit == b)
+            if (isQuit)
                 Application.Quit();
             else
                 Application.OpenURL("https://play.google.com/store/apps/dev?id=0000000000000000000");
@@ -40,8 +38,7 @@ public partial class MainMenu : MonoBehaviour
 
         public virtual void AndroidYoutube()
         {
-            bool b = true;
-            if (isQuit == b)
+            if (isQuit)
                 Application.Quit();
             else
                 Application.OpenURL("https://www.youtube.com/channel/SAMPLE_CHANNEL_ID");
@@ -49,8 +46,7 @@ public partial class MainMenu : MonoBehaviour
 
         public virtual void AndroidMultiplayer()
         {
-            bool b = true;
-            if (isQuit == b)
+            if (isQuit)
                 Application.Quit();
             else
                 Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.sampleapp");

@@ -646,22 +646,22 @@ public class MenuButton : MonoBehaviour, IPointerClickHandler
 			}
 			else
 			{
-				HelicopterBehaviour v = AmmoDisplay.instance.CurrentVehicle.GetComponent<HelicopterBehaviour>();
-				VehicleBehaviour w = AmmoDisplay.instance.CurrentVehicle.GetComponent<VehicleBehaviour>();
-				if (v)
+				HelicopterBehaviour helicopter = AmmoDisplay.instance.CurrentVehicle.GetComponent<HelicopterBehaviour>();
+				VehicleBehaviour vehicle = AmmoDisplay.instance.CurrentVehicle.GetComponent<VehicleBehaviour>();
+				if (helicopter)
 				{
 					for (int j=0; j<transform.parent.childCount; j++){
 						if (transform.parent.GetChild(j).gameObject == gameObject){
-							v.TouchSwitchWeapon(j);
+							helicopter.TouchSwitchWeapon(j);
 							break;
 						}
 					}	
 				}
-				else if (w)
+				else if (vehicle)
 				{
 					for (int j=0; j<transform.parent.childCount; j++){
 						if (transform.parent.GetChild(j).gameObject == gameObject){
-							w.TouchSwitchWeapon(j);
+							vehicle.TouchSwitchWeapon(j);
 							break;
 						}
 					}
