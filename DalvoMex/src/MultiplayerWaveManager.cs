@@ -34,9 +34,9 @@ public class MultiplayerWaveManager : MonoBehaviour
     public void Awake()
     {
         instance = this;
-        StartCoroutine(Awake2());
+        StartCoroutine(InitWhenTimeReady());
     }
-    IEnumerator Awake2()
+    IEnumerator InitWhenTimeReady()
     {
         // Polls once a second until the network clock reads nonzero, so the start time sent below
         // is a real timestamp.
@@ -87,12 +87,12 @@ public class MultiplayerWaveManager : MonoBehaviour
     {
         GetComponent<AudioSource>().Stop();
         RoomMultiplayerMenu.instance.gameOver = true;
-        var o = WaveZombieSpectatorManager.instance.HUD;
+        var hud = WaveZombieSpectatorManager.instance.HUD;
         Destroy(WaveZombieSpectatorManager.instance);
-        Destroy(o);
-        o = WaveHumanSpectatorManager.instance.HUD;
+        Destroy(hud);
+        hud = WaveHumanSpectatorManager.instance.HUD;
         Destroy(WaveHumanSpectatorManager.instance);
-        Destroy(o);
+        Destroy(hud);
         Audio.instance.PlaySound(RoomMultiplayerMenu.instance.waveMultiplayerWinSound, 1, transform.position);
         RoomMultiplayerMenu.instance.StartCoroutine(RoomMultiplayerMenu.instance.Restart(10));
         RoomMultiplayerMenu.instance.ShowGameOverUIWave(true);
@@ -197,15 +197,15 @@ public class MultiplayerWaveManager : MonoBehaviour
                     // The remaining count is the enemies not yet spawned plus those alive. For
                     // example, entries of 5 and 3 with 2 alive give 10. The RPC is sent only when
                     // this value changes.
-                    int i = 0;
+                    int toSpawn = 0;
                     foreach (WaveAi w in zombieWaves[0].Ai)
                     {
-                        i += w.numberToSpawn;
+                        toSpawn += w.numberToSpawn;
                     }
-                    if (i + aiAlive.Count != aiRemaining)
+                    if (toSpawn + aiAlive.Count != aiRemaining)
                     {
-                        aiRemainingText.text = "Ai remaining: " + (i + aiAlive.Count);
-                        gameObject.GetPhotonView().RPC("SetAiRemaining", PhotonTargets.AllBuffered, i + aiAlive.Count);
+                        aiRemainingText.text = "Ai remaining: " + (toSpawn + aiAlive.Count);
+                        gameObject.GetPhotonView().RPC("SetAiRemaining", PhotonTargets.AllBuffered, toSpawn + aiAlive.Count);
                     }
                     // A wave ends only when every spawn entry is used up and aiAlive is empty.
                     if (zombieWaves[0].Ai.Count + aiAlive.Count == 0)
@@ -228,16 +228,16 @@ public class MultiplayerWaveManager : MonoBehaviour
                     {
                         // While under the cap, one enemy spawns per frame.
                         int spawnPoint = UnityEngine.Random.Range(0, zombieWaves[0].spawnPoints.Count);
-                        int prefab = new System.Random(System.DateTime.Now.Millisecond).Next(0, zombieWaves[0].Ai.Count);
-                        var g = PhotonNetwork.Instantiate(zombieWaves[0].Ai[prefab].prefab.name, zombieWaves[0].spawnPoints[spawnPoint].position, Quaternion.identity, 0);
+                        int entry = new System.Random(System.DateTime.Now.Millisecond).Next(0, zombieWaves[0].Ai.Count);
+                        var g = PhotonNetwork.Instantiate(zombieWaves[0].Ai[entry].prefab.name, zombieWaves[0].spawnPoints[spawnPoint].position, Quaternion.identity, 0);
                         aiAlive.Add(g);
                         aiSpawned++;
                         // An entry is removed when its count reaches 0, so Ai.Count is 0 exactly
                         // when the wave has nothing left to spawn.
-                        zombieWaves[0].Ai[prefab].numberToSpawn--;
-                        if (zombieWaves[0].Ai[prefab].numberToSpawn == 0)
+                        zombieWaves[0].Ai[entry].numberToSpawn--;
+                        if (zombieWaves[0].Ai[entry].numberToSpawn == 0)
                         {
-                            zombieWaves[0].Ai.RemoveAt(prefab);
+                            zombieWaves[0].Ai.RemoveAt(entry);
                         }
                         gameObject.GetPhotonView().RPC("AiSpawned", PhotonTargets.AllBuffered, g.GetPhotonView().viewID);
                     }

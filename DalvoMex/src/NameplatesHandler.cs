@@ -28,7 +28,7 @@ public class NameplatesHandler : MonoBehaviour {
                     Nameplate newNameplate = new Nameplate();
                     newNameplate.player = owner;
                     newNameplate.controller = GameResources.instance.PlayerActors[x];
-                    GameObject plateUi = Instantiate(NameplatePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject plateUi = Instantiate(NameplatePrefab, Vector3.zero, Quaternion.identity);
                     newNameplate.plateUI = plateUi.GetComponent<NameplateBehaviour>();
                     newNameplate.plateUI.transform.SetParent(transform);
                     newNameplate.plateUI.transform.SetAsLastSibling();

@@ -10,7 +10,7 @@ public class ScoreBoard : MonoBehaviour {
 
     public void AddPlayerSlot(PlayerData pd)
     {
-        GameObject slot = GameObject.Instantiate(ScorePlayerSlot, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject slot = GameObject.Instantiate(ScorePlayerSlot, Vector3.zero, Quaternion.identity);
         ScorePlayerSlot spS = slot.GetComponent<ScorePlayerSlot>();
         if (pd.teamName == RoomMultiplayerMenu.instance.team_1.teamName)
         {

@@ -7,7 +7,7 @@ public class ScoreboardDM : MonoBehaviour {
 
     public void AddPlayerSlot(PlayerData pd)
     {
-        GameObject slot = GameObject.Instantiate(ScorePlayerSlot, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject slot = GameObject.Instantiate(ScorePlayerSlot, Vector3.zero, Quaternion.identity);
         ScorePlayerSlot spS = slot.GetComponent<ScorePlayerSlot>();
         slot.transform.SetParent(ScrollContent);
         slot.transform.SetAsLastSibling();
