@@ -492,7 +492,7 @@ public class SinglePlayerGameManager : Singleton<SinglePlayerGameManager>
                 }
             }
             while (isSameSpawnPoint);
-            GameObject collectibleObject = Instantiate(collectibleObjects[Random.Range(0, collectibleObjects.Length)], spawnPoint.position, Quaternion.identity) as GameObject;
+            GameObject collectibleObject = Instantiate(collectibleObjects[Random.Range(0, collectibleObjects.Length)], spawnPoint.position, Quaternion.identity);
 
             activeCollectibleObjects.Add(collectibleObject);
         }

@@ -68,15 +68,15 @@ public class SingleplayerCreateMenu : Singleton<SingleplayerCreateMenu>
         // Cleared so a second call does not duplicate entries; unlockedEnemys is not cleared and
         // can collect duplicates.
         unlockedGameModes = new List<string>(0);
-        foreach (SingleplayerGameMode e in singlePlayerEnemys)
+        foreach (SingleplayerGameMode enemy in singlePlayerEnemys)
         {
             foreach (SingleplayerGameMode mode in singleplayerGameModes)
             {
                 // Every enemy and mode pair gets its own map list, for example the key
                 // "ZombiesSpWaveUnlockedMaps".
-                if (!PlayerPrefs.HasKey(e.name + mode.name + "UnlockedMaps"))
+                if (!PlayerPrefs.HasKey(enemy.name + mode.name + "UnlockedMaps"))
                 {
-                    PlayerPrefs.SetString(e.name + mode.name + "UnlockedMaps", defaultUnlockedMap);
+                    PlayerPrefs.SetString(enemy.name + mode.name + "UnlockedMaps", defaultUnlockedMap);
                 }
             }
         }
@@ -200,23 +200,23 @@ public class SingleplayerCreateMenu : Singleton<SingleplayerCreateMenu>
             }
         }
 
-        foreach (SingleplayerGameMode mode in singlePlayerEnemys)
+        foreach (SingleplayerGameMode enemy in singlePlayerEnemys)
         {
-            if (unlockedEnemys.Contains(mode.name))
+            if (unlockedEnemys.Contains(enemy.name))
             {
-                if (mode.button.GetComponent<MenuButton>().SetSelectedOnStart)
+                if (enemy.button.GetComponent<MenuButton>().SetSelectedOnStart)
                 {
-                    mode.check.SetActive(true);
+                    enemy.check.SetActive(true);
                 }
 
-                mode.padlock.SetActive(false);
-                mode.button.GetComponent<MenuButton>().enabled = true;
+                enemy.padlock.SetActive(false);
+                enemy.button.GetComponent<MenuButton>().enabled = true;
             }
             else
             {
 
-                mode.check.SetActive(false);
-                mode.padlock.SetActive(true);
+                enemy.check.SetActive(false);
+                enemy.padlock.SetActive(true);
             }
         }
 
@@ -334,15 +334,15 @@ public class SingleplayerCreateMenu : Singleton<SingleplayerCreateMenu>
     public void SetEnemy(string enemy)
     {
         ConnectMenu.instance.enemyType = enemy;
-        foreach (var ee in singlePlayerEnemys)
+        foreach (var enemyEntry in singlePlayerEnemys)
         {
-            if (enemy == ee.name)
+            if (enemy == enemyEntry.name)
             {
-                ee.check.SetActive(true);
+                enemyEntry.check.SetActive(true);
             }
             else
             {
-                ee.check.SetActive(false);
+                enemyEntry.check.SetActive(false);
             }
         }
     }

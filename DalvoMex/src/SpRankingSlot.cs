@@ -22,14 +22,11 @@ public class SpRankingSlot : MonoBehaviour
         // PositionInRanking is shown as stored, without an offset.
         Rank.text = "# " + account.PositionInRanking;
 
-        int level = 0;
-
         // Raises account.level until baseExp * level exceeds experience; e.g. baseExp 100, level
         // 1, experience 250 ends at level 3. The account object itself is changed.
         while (GameResources.instance.baseExp * account.level <= account.experience)
         {
             account.level++;
-            level++;
         }
         // Level is capped at 50 only after the loop has run.
         if (account.level > 50)
