@@ -48,7 +48,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
     public float MaxAudioVolume = 0.5f;
 
     bool IsShooting;
-    int CurrentWeapon;
+    int CurrentWeaponIndex;
     #endregion
 
     #region For Look (TPS chased camera)
@@ -253,10 +253,10 @@ public class VehicleBehaviour : Photon.MonoBehaviour
         for (int i = 0; i < Weapons.Count; i++)
         {
             // Number keys 1–9 map to list indices 0–8.
-            if (Input.GetKeyDown((i + 1).ToString()) && CurrentWeapon != i && Weapons[i] != null)
+            if (Input.GetKeyDown((i + 1).ToString()) && CurrentWeaponIndex != i && Weapons[i] != null)
             {
                 CurWeapon = Weapons[i];
-                CurrentWeapon = i;
+                CurrentWeaponIndex = i;
                 AmmoDisplay.instance.SetGunColor(i);
             }
         }
@@ -268,36 +268,36 @@ public class VehicleBehaviour : Photon.MonoBehaviour
             // weapons quickly.
             if (CFInput.GetAxis("Mouse ScrollWheel") > 0f || CFInput.GetKey(KeyCode.M))
             {
-                int i = CurrentWeapon + 1;
+                int i = CurrentWeaponIndex + 1;
                 if (Weapons[i] != null)
                 {
                     if (Weapons[i] != null)
                     {
                         CurWeapon = Weapons[i];
                     }
-                    CurrentWeapon = i;
+                    CurrentWeaponIndex = i;
                     AmmoDisplay.instance.SetGunColor(i);
                 }
                 else
                 {
-                    i = CurrentWeapon;
+                    i = CurrentWeaponIndex;
                 }
             }
             if (CFInput.GetAxis("Mouse ScrollWheel") < 0f || CFInput.GetKey(KeyCode.N))
             {
-                int i = CurrentWeapon - 1;
+                int i = CurrentWeaponIndex - 1;
                 if (Weapons[i] != null)
                 {
                     if (Weapons[i] != null)
                     {
                         CurWeapon = Weapons[i];
                     }
-                    CurrentWeapon = i;
+                    CurrentWeaponIndex = i;
                     AmmoDisplay.instance.SetGunColor(i);
                 }
                 else
                 {
-                    i = CurrentWeapon;
+                    i = CurrentWeaponIndex;
                 }
             }
         }
@@ -453,7 +453,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
             // Position and rotation are frozen on remote copies so physics does not fight the lerp
             // toward the owner's synced transform.
             r.constraints = RigidbodyConstraints.FreezePosition | RigidbodyConstraints.FreezeRotation;
-            CurWeapon = Weapons[CurrentWeapon];
+            CurWeapon = Weapons[CurrentWeaponIndex];
             // A fixed factor of 0.1 per frame closes 10% of the remaining gap each frame, so the
             // catch-up speed depends on frame rate. At 60 fps about 99.8% of a jump is covered in
             // one second.
@@ -553,12 +553,12 @@ public class VehicleBehaviour : Photon.MonoBehaviour
         if (controller != null)
             controller.KillEngine();
     }
-    void SetLayerReprocically(Transform origin, int layer)
+    void SetLayerRecursively(Transform origin, int layer)
     {
         origin.gameObject.layer = layer;
         foreach (Transform current in origin)
         {
-            SetLayerReprocically(current, layer);
+            SetLayerRecursively(current, layer);
         }
     }
     [PunRPC]
@@ -599,7 +599,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
                 AmmoDisplay.instance.mode = AmmoDisplayMode.Player;
                 Settings.instance.Sensitivity = Settings.instance.OriginalSensitivity;
                 Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
-                SetLayerReprocically(transform, 0);
+                SetLayerRecursively(transform, 0);
                 if (controller != null)
                 {
                     controller.KillEngine();
@@ -620,7 +620,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
             {
                 // Non-owners only restore the layer. The occupant fields are cleared by the
                 // NotifyExitVehicle RPC.
-                SetLayerReprocically(transform, 0);
+                SetLayerRecursively(transform, 0);
             }
         }
         else
@@ -638,7 +638,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
             AmmoDisplay.instance.mode = AmmoDisplayMode.Player;
             Settings.instance.Sensitivity = Settings.instance.OriginalSensitivity;
             Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
-            SetLayerReprocically(transform, 0);
+            SetLayerRecursively(transform, 0);
             if (controller != null)
             {
                 controller.KillEngine();
@@ -699,7 +699,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
             }
 
             stream.SendNext(IsShooting);
-            stream.SendNext(CurrentWeapon);
+            stream.SendNext(CurrentWeaponIndex);
             stream.SendNext(teamName);
 
             // The tank track values go last so a vehicle without RTCTankController can stop here;
@@ -731,7 +731,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
             }
 
             IsShooting = (bool)stream.ReceiveNext();
-            CurrentWeapon = (int)stream.ReceiveNext();
+            CurrentWeaponIndex = (int)stream.ReceiveNext();
             teamName = (string)stream.ReceiveNext();
             if (tankController == null) { return; }
 
@@ -794,11 +794,11 @@ public class VehicleBehaviour : Photon.MonoBehaviour
                 CurWeapon = Weapons[i];
             }
             AmmoDisplay.instance.SetGunColor(i);
-            CurrentWeapon = i;
+            CurrentWeaponIndex = i;
         }
         else
         {
-            i = CurrentWeapon;
+            i = CurrentWeaponIndex;
         }
     }
 }

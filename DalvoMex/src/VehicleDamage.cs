@@ -6,7 +6,7 @@ public class VehicleDamage : Photon.MonoBehaviour {
 
     public GUISkin guiSKin;
     public Texture2D bloodyScreen,hitMarkTexture;
-    float fadeValue, fadeValueB;
+    float hitMarkFade, bloodyScreenFade;
 
     public float Health = 100f;
     bool InsidePerimeter = true;
@@ -34,10 +34,10 @@ public class VehicleDamage : Photon.MonoBehaviour {
         Health -= damage;
 
         if (vBehaviour != null && vBehaviour.photonView.isMine && vBehaviour.IsBeingDriven)
-            fadeValueB = 2;
+            bloodyScreenFade = 2;
 
         if (heliBehaviour != null && heliBehaviour.photonView.isMine && heliBehaviour.IsBeingDriven)
-            fadeValueB = 2;
+            bloodyScreenFade = 2;
 
         if (Health <= 0)
         {
@@ -92,10 +92,10 @@ public class VehicleDamage : Photon.MonoBehaviour {
         if (PhotonNetwork.player.ID == damager.ID)
         {
             if (vBehaviour != null && vBehaviour.IsBeingDriven)
-                fadeValue = 2;
+                hitMarkFade = 2;
 
             if (heliBehaviour != null && heliBehaviour.IsBeingDriven)
-                fadeValue = 2;
+                hitMarkFade = 2;
         }
 
         if(vBehaviour!=null && vBehaviour.PlayerInside==null)
@@ -111,10 +111,10 @@ public class VehicleDamage : Photon.MonoBehaviour {
         Health -= damage;
 
         if (vBehaviour != null && vBehaviour.photonView.isMine && vBehaviour.IsBeingDriven)
-            fadeValueB = 2;
+            bloodyScreenFade = 2;
 
         if (heliBehaviour != null && heliBehaviour.photonView.isMine && heliBehaviour.IsBeingDriven)
-            fadeValueB = 2;
+            bloodyScreenFade = 2;
 
         if (Health <= 0)
         {
@@ -159,8 +159,8 @@ public class VehicleDamage : Photon.MonoBehaviour {
 
     void Update()
     {
-        fadeValue = Mathf.Lerp(fadeValue, 0, Time.deltaTime * 2);
-        fadeValueB = Mathf.Lerp(fadeValueB, 0, Time.deltaTime * 2);
+        hitMarkFade = Mathf.Lerp(hitMarkFade, 0, Time.deltaTime * 2);
+        bloodyScreenFade = Mathf.Lerp(bloodyScreenFade, 0, Time.deltaTime * 2);
 
         if (!InsidePerimeter && photonView.isMine)
         {
@@ -225,13 +225,13 @@ public class VehicleDamage : Photon.MonoBehaviour {
             GUI.color = new Color(1, 1, 1, .9f);
             GUI.depth = 10;
 
-            GUI.color = new Color(1, 1, 1, fadeValueB);
+            GUI.color = new Color(1, 1, 1, bloodyScreenFade);
             if (bloodyScreen != null)
                 GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), bloodyScreen, ScaleMode.StretchToFill);
 
             GUI.color = new Color(1, 1, 1, .9f);
         } else {
-            GUI.color = new Color(1, 1, 1, fadeValue);
+            GUI.color = new Color(1, 1, 1, hitMarkFade);
             if (hitMarkTexture != null)
                 GUI.DrawTexture(new Rect(Screen.width / 2 - 13, Screen.height / 2 - 13, 26, 26), hitMarkTexture, ScaleMode.StretchToFill);
         }

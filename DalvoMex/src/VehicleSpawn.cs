@@ -14,9 +14,9 @@ public class VehicleSpawn : MonoBehaviour {
         LastSavedTeam = team;
         Destroyed = false;
 
-        GameObject _veh = PhotonNetwork.InstantiateSceneObject(VehicleToSpawn.name, transform.position, transform.rotation, 0,null);
-        VehicleBehaviour vBehaviour = _veh.GetComponent<VehicleBehaviour>();
-        HelicopterBehaviour heliBehaviour = _veh.GetComponent<HelicopterBehaviour>();
+        GameObject vehicle = PhotonNetwork.InstantiateSceneObject(VehicleToSpawn.name, transform.position, transform.rotation, 0,null);
+        VehicleBehaviour vBehaviour = vehicle.GetComponent<VehicleBehaviour>();
+        HelicopterBehaviour heliBehaviour = vehicle.GetComponent<HelicopterBehaviour>();
 
         if (vBehaviour != null)
         {
@@ -50,12 +50,12 @@ public class VehicleSpawn : MonoBehaviour {
         if (!PhotonNetwork.isMasterClient)
             return;
 
-        bool f = true;
+        bool noVehicleNearby = true;
         for(int i=0; i<VehicleHandler.instance.Vehicles.Count; i++)
         {
             if(Vector3.Distance(VehicleHandler.instance.Vehicles[i].transform.position,transform.position) <= 10)
             {
-                f = false;
+                noVehicleNearby = false;
                 break;
             }
         }
@@ -64,7 +64,7 @@ public class VehicleSpawn : MonoBehaviour {
 
         if (timer >= TimeToRespawnAfterDestroy)
         {
-            if (f && Destroyed)
+            if (noVehicleNearby && Destroyed)
                 Spawn(LastSavedTeam);
 
             timer = 0;

@@ -29,17 +29,17 @@ public class Wave
         //data processing of the ai
         foreach (string s in ai)
         {
-            bool shouldAdd = false;
+            bool merged = false;
             foreach (WaveAi a in temp)
             {
                 if (a.prefab == Resources.Load<GameObject>(JsonUtility.FromJson<XmlWaveAi>(s).prefab))
                 {
                     a.numberToSpawn += JsonUtility.FromJson<XmlWaveAi>(s).numberToSpawn;
-                    shouldAdd = true;
+                    merged = true;
                     break;
                 }
             }
-            if (!shouldAdd)
+            if (!merged)
             {
                 temp.Add(new WaveAi(Resources.Load<GameObject>(JsonUtility.FromJson<XmlWaveAi>(s).prefab), JsonUtility.FromJson<XmlWaveAi>(s).numberToSpawn));
             }

@@ -68,13 +68,13 @@ public class WeaponManager : MonoBehaviour
 		List<WeaponScript> list = new List<WeaponScript>();
 		list.Add(all.Find(w => w.GunType == WeaponScript.gunType.KNIFE));
 		list.Add(all.Find(w => w.GunType == WeaponScript.gunType.GRENADE_LAUNCHER));
-		List<Weapon> game = GameResources.instance ? GameResources.instance.GameWeapons : new List<Weapon>();
+		List<Weapon> gameWeapons = GameResources.instance ? GameResources.instance.GameWeapons : new List<Weapon>();
 		List<Weapon> loadout = ConnectMenu.instance ? ConnectMenu.instance.Loadout : new List<Weapon>();
 		foreach (WeaponScript w in all)
 		{
 			if (list.Contains(w))
 				continue;
-			Weapon entry = game.Find(g => g.Name == w.weaponName);
+			Weapon entry = gameWeapons.Find(g => g.Name == w.weaponName);
 			if (entry == null || entry.AddOnStart || loadout.Exists(l => l.Name == w.weaponName))
 				list.Add(w);
 		}

@@ -264,17 +264,17 @@ public class WeaponSlot: MonoBehaviour, IPointerClickHandler
                     
                     // Counts selected slots across the scene. The last selected weapon cannot be
                     // deselected, so this path never empties the loadout.
-                    int NotNone = 0;
+                    int selectedCount = 0;
                     var allSlots = WeaponSlot.FindObjectsOfType<WeaponSlot>();
                     foreach (var w in allSlots)
                     {
                         
                         if (w.IsSelected == true)
                         {
-                            NotNone += 1;
+                            selectedCount += 1;
                         }
                     }
-                    if (NotNone == 1)
+                    if (selectedCount == 1)
                         return;
                     IsSelected = false;
                     // -1 marks the saved slot as empty.

@@ -33,17 +33,17 @@ public class WelcomeWindowBehaviour : MonoBehaviour
         this.experience.value = experience;
 
         Level.text = level.ToString();
-        float baseExp = 0;
+        float totalExp = 0;
 
         // Total experience is baseExp*i summed over completed levels plus current progress. With
         // saved Level 3 and baseExp 100, that is 100+200=300 plus current experience.
         for(int i = 1; i < PlayerPrefs.GetInt("Level"); i++)
 		{
-			baseExp += GameResources.instance.baseExp * i;
+			totalExp += GameResources.instance.baseExp * i;
 		}
 
-		baseExp += Authentication.instance.MyAccount.experience;
-		exp.text = "Experiance: " + baseExp;
+		totalExp += Authentication.instance.MyAccount.experience;
+		exp.text = "Experiance: " + totalExp;
         // Left empty until the ranking request finishes.
         Statistics.text = string.Empty;
 

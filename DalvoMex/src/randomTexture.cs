@@ -36,12 +36,12 @@ public class randomTexture : MonoBehaviour
     }
 
     /// <summary>
-    /// tex must be a valid index into possibleTextures; material makes a copy for this renderer.
+    /// textureIndex must be a valid index into possibleTextures; material makes a copy for this renderer.
     /// </summary>
     [PunRPC]
-    public void applyNewTexture(int tex)
+    public void applyNewTexture(int textureIndex)
     {
-        activeTexture = tex;
+        activeTexture = textureIndex;
         bodyMesh.material.SetTexture("_MainTex", possibleTextures[activeTexture]);
     }
 }

@@ -10,7 +10,7 @@ public class tabmenusp : Singleton<tabmenusp>
     {
         // Reads Instance so the object is cached before it is deactivated, as the search cannot
         // find inactive objects.
-        var obj = tabmenusp.Instance;
+        _ = tabmenusp.Instance;
         gameObject.SetActive(false);
     }
 
