@@ -58,11 +58,11 @@ namespace AccountServer
 			return f.TryGetValue(key, out string v) ? v.Trim() : "";
 		}
 
-		Record Find(string email)
+		Record Find(string emailOrUsername)
 		{
-			if (string.IsNullOrEmpty(email)) return null;
-			if (accounts.TryGetValue(email, out Record r)) return r;
-			return accounts.Values.FirstOrDefault(a => string.Equals(a.Username, email, StringComparison.OrdinalIgnoreCase));
+			if (string.IsNullOrEmpty(emailOrUsername)) return null;
+			if (accounts.TryGetValue(emailOrUsername, out Record r)) return r;
+			return accounts.Values.FirstOrDefault(a => string.Equals(a.Username, emailOrUsername, StringComparison.OrdinalIgnoreCase));
 		}
 
 		// A name goes into ';', ' ' and '|' separated replies, so none of those may be in it.

@@ -102,7 +102,7 @@ public static class PhotonNetwork
 		{
 			double ms = clock.Elapsed.TotalMilliseconds;
 			if (wire == null || !connected) return Math.Floor(ms) / 1000.0;
-			return (double)(uint)(long)(ms + timeOffsetMs) / 1000.0;
+			return (uint)(long)(ms + timeOffsetMs) / 1000.0;
 		}
 	}
 
@@ -325,7 +325,7 @@ public static class PhotonNetwork
 		try
 		{
 			PhotonView.networkInstantiating = true;
-			go = (GameObject)Object.Instantiate(prefab, position, rotation);
+			go = Object.Instantiate(prefab, position, rotation);
 		}
 		finally
 		{

@@ -44,7 +44,7 @@ public struct PhotonMessageInfo
 	}
 
 	/// <summary>Server time (seconds) when the message was sent.</summary>
-	public double timestamp { get { return (double)(uint)timeInt / 1000.0; } }
+	public double timestamp { get { return (uint)timeInt / 1000.0; } }
 
 	public override string ToString()
 	{

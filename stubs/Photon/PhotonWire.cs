@@ -153,13 +153,13 @@ internal static class PhotonCodec
 			switch (kv.Key)
 			{
 				case "i": return x.GetValue<int>();
-				case "f": return RF(x);
-				case "d": return RD(x);
+				case "f": return ReadFloat(x);
+				case "d": return ReadDouble(x);
 				case "b": return (byte)x.GetValue<int>();
 				case "l": return x.GetValue<long>();
-				case "v3": return new Vector3(RF(x[0]), RF(x[1]), RF(x[2]));
-				case "q": return new Quaternion(RF(x[0]), RF(x[1]), RF(x[2]), RF(x[3]));
-				case "v2": return new Vector2(RF(x[0]), RF(x[1]));
+				case "v3": return new Vector3(ReadFloat(x[0]), ReadFloat(x[1]), ReadFloat(x[2]));
+				case "q": return new Quaternion(ReadFloat(x[0]), ReadFloat(x[1]), ReadFloat(x[2]), ReadFloat(x[3]));
+				case "v2": return new Vector2(ReadFloat(x[0]), ReadFloat(x[1]));
 				case "p":
 					{
 						int id = x.GetValue<int>();
@@ -167,7 +167,7 @@ internal static class PhotonCodec
 						return p ?? new PhotonPlayer(false, id, "");
 					}
 				case "ia": return Ints(x);
-				case "fa": { JsonArray a = x.AsArray(); float[] r = new float[a.Count]; for (int i = 0; i < r.Length; i++) r[i] = RF(a[i]); return r; }
+				case "fa": { JsonArray a = x.AsArray(); float[] r = new float[a.Count]; for (int i = 0; i < r.Length; i++) r[i] = ReadFloat(a[i]); return r; }
 				case "sa": { JsonArray a = x.AsArray(); string[] r = new string[a.Count]; for (int i = 0; i < r.Length; i++) r[i] = a[i] == null ? null : a[i].GetValue<string>(); return r; }
 				case "oa": return DecArray(x);
 				case "h":
@@ -244,14 +244,14 @@ internal static class PhotonCodec
 		return double.IsFinite(d) ? JsonValue.Create(d) : JsonValue.Create(d.ToString("R", CultureInfo.InvariantCulture));
 	}
 
-	static float RF(JsonNode n)
+	static float ReadFloat(JsonNode n)
 	{
 		string s;
 		if (((JsonValue)n).TryGetValue(out s)) return float.Parse(s, CultureInfo.InvariantCulture);
 		return n.GetValue<float>();
 	}
 
-	static double RD(JsonNode n)
+	static double ReadDouble(JsonNode n)
 	{
 		string s;
 		if (((JsonValue)n).TryGetValue(out s)) return double.Parse(s, CultureInfo.InvariantCulture);

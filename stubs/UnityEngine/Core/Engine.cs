@@ -119,7 +119,7 @@ namespace UnityEngine
 			Time.unscaledDeltaTime = dt;
 			Time.realtimeSinceStartup += dt;
 			Time.time += Time.deltaTime;
-			int F = Time.frameCount * 10;
+			int frameStamp = Time.frameCount * 10;
 
 			phase = 1;
 			RunStarts();
@@ -136,7 +136,7 @@ namespace UnityEngine
 					CallAll("FixedUpdate");
 					try { Physics.Simulate(Time.fixedDeltaTime); } catch (Exception e) { Debug.LogException(e); }
 					fixedSteps++;
-					RunCoroutines(3, F);
+					RunCoroutines(3, frameStamp);
 				}
 				Time.deltaTime = frameDt;
 			}
@@ -144,12 +144,12 @@ namespace UnityEngine
 			RunStarts();
 			CallAll("Update");
 			phase = 3;
-			RunCoroutines(0, F);
+			RunCoroutines(0, frameStamp);
 			phase = 4;
 			CallAll("LateUpdate");
 			CallAll("OnGUI");
 			phase = 5;
-			RunCoroutines(2, F);
+			RunCoroutines(2, frameStamp);
 			phase = 6;
 			RunDestroys();
 			if (pendingScene != null)
@@ -386,7 +386,7 @@ namespace UnityEngine
 			if (w != null && !w.done && w.kind == 4 && w.wait == co) Advance(w);
 		}
 		// which: 0 = after Update (null, seconds, custom, async), 2 = end of frame, 3 = after a fixed step
-		static void RunCoroutines(int which, int F)
+		static void RunCoroutines(int which, int frameStamp)
 		{
 			foreach (Coroutine co in coroutines.ToArray())
 			{
@@ -397,14 +397,14 @@ namespace UnityEngine
 				{
 					if (which == 0)
 					{
-						bool old = co.stamp < F + 2;
+						bool old = co.stamp < frameStamp + 2;
 						ready = co.kind == 0 ? old
 							: co.kind == 1 ? old && Time.time >= co.until
 							: co.kind == 5 ? old && !((CustomYieldInstruction)co.wait).keepWaiting
 							: co.kind == 6 ? ((AsyncOperation)co.wait).isDone
 							: false;
 					}
-					else if (which == 2) ready = co.kind == 2 && co.stamp < F + 5;
+					else if (which == 2) ready = co.kind == 2 && co.stamp < frameStamp + 5;
 					else ready = co.kind == 3 && co.fixedStamp < fixedSteps;
 				}
 				catch (Exception e) { Debug.LogException(e); co.done = true; continue; }

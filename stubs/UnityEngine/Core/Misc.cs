@@ -14,7 +14,7 @@ namespace UnityEngine
 		static string path;
 
 		public static void UseFile(string file) { path = file; data = null; }
-		static Dictionary<string, (char type, string value)> D
+		static Dictionary<string, (char type, string value)> Entries
 		{
 			get
 			{
@@ -54,18 +54,18 @@ namespace UnityEngine
 			}
 			catch (Exception e) { Debug.LogWarning("PlayerPrefs: could not write " + path + ": " + e.Message); }
 		}
-		static void Set(string key, char type, string value) { D[key] = (type, value); Save(); }
+		static void Set(string key, char type, string value) { Entries[key] = (type, value); Save(); }
 		public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
 		public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
 		public static void SetString(string key, string value) => Set(key, 's', value ?? "");
 		public static int GetInt(string key, int defaultValue = 0)
-			=> D.TryGetValue(key, out var v) && v.type == 'i' && int.TryParse(v.value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
+			=> Entries.TryGetValue(key, out var v) && v.type == 'i' && int.TryParse(v.value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
 		public static float GetFloat(string key, float defaultValue = 0f)
-			=> D.TryGetValue(key, out var v) && v.type == 'f' && float.TryParse(v.value, NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
+			=> Entries.TryGetValue(key, out var v) && v.type == 'f' && float.TryParse(v.value, NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
 		public static string GetString(string key, string defaultValue = "")
-			=> D.TryGetValue(key, out var v) && v.type == 's' ? v.value : defaultValue;
-		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteAll() { D.Clear(); Save(); }
+			=> Entries.TryGetValue(key, out var v) && v.type == 's' ? v.value : defaultValue;
+		public static bool HasKey(string key) => Entries.ContainsKey(key);
+		public static void DeleteAll() { Entries.Clear(); Save(); }
 	}
 
 	// ---- Debug: to stdout ----
