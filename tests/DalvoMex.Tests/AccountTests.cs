@@ -1,4 +1,4 @@
-// Issue 4, accounts: register, login, recover, guest progress, the progress push and the single-player stats,
+// Accounts: register, login, recover, guest progress, the progress push and the single-player stats,
 // played through Play's LOGIN scene against the web backend stand-in; then the replies' parsing rules.
 using System;
 using System.Linq;
@@ -11,7 +11,7 @@ namespace DalvoMex.Tests
 {
 	public class AccountTests
 	{
-		const string B = "http://www.ralvevik.com/database/allgames/";
+		const string BackendUrl = "http://www.ralvevik.com/database/allgames/";
 		const string Login = "Canvas/LoginInterface/";
 		const string Welcome = "Canvas/UserInfoAndRegionSelect/";
 
@@ -42,7 +42,7 @@ namespace DalvoMex.Tests
 			WWWForm form = new WWWForm();
 			for (int i = 0; i < fields.Length; i += 2)
 				form.AddField(fields[i], fields[i + 1]);
-			WWW www = new WWW(B + file, form);
+			WWW www = new WWW(BackendUrl + file, form);
 			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
 			while (!www.isDone)
 			{

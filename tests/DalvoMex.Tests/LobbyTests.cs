@@ -1,4 +1,4 @@
-// Issue 5, the lobby: regions, creating and finding rooms (other players are Play processes), loadout,
+// The lobby: regions, creating and finding rooms (other players are Play processes), loadout,
 // characters, settings, the leaderboards and the lobby's other buttons, through Play's "Main" scene; then
 // the rules they rest on (full, password and version checks, max players as index or count, listed properties).
 using System;
@@ -123,8 +123,8 @@ namespace DalvoMex.Tests
 		{
 			string locked = Unique("Locked"), solo = Unique("Solo");
 			TestHost.PhotonRelay();
-			Process a = Creator("click Modes/DM\ntype MatchName " + locked + "\ntype MatchPassword pw");
-			Process b = Creator("click Modes/WaveZombies\nclick WaveMaxPlayers/Previous\nclick WaveMaxPlayers/Previous\nclick WaveMaxPlayers/Previous\ntype MatchName " + solo);
+			Process lockedCreator = Creator("click Modes/DM\ntype MatchName " + locked + "\ntype MatchPassword pw");
+			Process soloCreator = Creator("click Modes/WaveZombies\nclick WaveMaxPlayers/Previous\nclick WaveMaxPlayers/Previous\nclick WaveMaxPlayers/Previous\ntype MatchName " + solo);
 			Lobby();
 			Run("click Menu/Find");
 			TestHost.WaitUntil(() => Listed(locked) != null && Listed(solo) != null, "the other players' rooms", 30);
@@ -165,8 +165,8 @@ namespace DalvoMex.Tests
 			Assert.Equal("DM", Menu.gameMode);
 
 			PhotonNetwork.Disconnect();
-			a.Kill(true);
-			b.Kill(true);
+			lockedCreator.Kill(true);
+			soloCreator.Kill(true);
 		}
 
 		[Fact]
@@ -337,7 +337,7 @@ namespace DalvoMex.Tests
 		{
 			string room = Unique("Newer");
 			TestHost.PhotonRelay();
-			Process a = Creator("type MatchName " + room);
+			Process creator = Creator("type MatchName " + room);
 			Lobby();
 			Run("click LoadoutPanel/Pistol");
 			Run("click Menu/Find");
@@ -354,7 +354,7 @@ namespace DalvoMex.Tests
 			Assert.False(PhotonNetwork.inRoom);
 			Run("click VersionPopup/Ok");
 			Assert.True(Active("Canvas/Lobby"));
-			a.Kill(true);
+			creator.Kill(true);
 		}
 
 		[Fact]

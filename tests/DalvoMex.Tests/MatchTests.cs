@@ -1,4 +1,4 @@
-// Issue 6, the multiplayer match: teams, spawning, kills and scores, round end and win screens, in-game menus,
+// The multiplayer match: teams, spawning, kills and scores, round end and win screens, in-game menus,
 // played through Play's map scene (a second Play process is the other player); then the rules they rest on.
 using System;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-// Issue 9, single player: the menu, the four modes, the AI, shops, tab menu, winning and unlocks, ImZombie,
+// Single player: the menu, the four modes, the AI, shops, tab menu, winning and unlocks, ImZombie,
 // played through Play's scenes; then the rules they rest on.
 using System;
 using System.Linq;

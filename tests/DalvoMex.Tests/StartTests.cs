@@ -1,4 +1,4 @@
-// Issue 3, the start: the privacy screen, the LOGIN scene's first menu, playing as a guest, the links.
+// The start: the privacy screen, the LOGIN scene's first menu, playing as a guest, the links.
 using System.Diagnostics;
 using System.IO;
 using Play;

@@ -167,8 +167,8 @@ namespace DalvoMex.Tests
 		{
 			string file = Path.Combine(Temp, Guid.NewGuid().ToString("N") + ".play");
 			File.WriteAllText(file, script);
-			StringWriter sw = output = new StringWriter();
-			Process p = Start(Dll("DalvoMex/Play", "Play"), "--script " + file, NewPrefs(), sw);
+			output = new StringWriter();
+			Process p = Start(Dll("DalvoMex/Play", "Play"), "--script " + file, NewPrefs(), output);
 			secondGames.Add(p);
 			return p;
 		}

@@ -1,4 +1,4 @@
-// Issue 8, vehicles and helicopters: spawning, entering, driving and flying, vehicle weapons, damage and
+// Vehicles and helicopters: spawning, entering, driving and flying, vehicle weapons, damage and
 // respawn, the perimeter, single player's car; played through Play's map scenes (a second Play process is
 // the other player); then the rules they rest on.
 using System;

@@ -1,4 +1,4 @@
-// Issue 10, WaveZombies: waves over the network, the networked zombie, buying, spectating, game over and
+// WaveZombies: waves over the network, the networked zombie, buying, spectating, game over and
 // restart, played through Play's map scene (a second Play process is the other survivor); then the wave
 // bookkeeping they rest on.
 using System;
@@ -62,9 +62,9 @@ namespace DalvoMex.Tests
 			// A room another test's player still holds would be a second row in the list.
 			if (last != null && !last.HasExited)
 				last.Kill(true);
-			Process p = last = TestHost.OtherPlayer("Asia", commands, out output);
+			last = TestHost.OtherPlayer("Asia", commands, out output);
 			TestHost.WaitUntil(() => PhotonNetwork.room.playerCount == 2, "the other player", 30);
-			return p;
+			return last;
 		}
 
 		/// <summary>The master's waves from now on: one a size.</summary>

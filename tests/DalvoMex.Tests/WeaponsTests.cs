@@ -1,4 +1,4 @@
-// Issue 7, the player and his weapons: moving and looking, firing and reloading, switching and hits,
+// The player and his weapons: moving and looking, firing and reloading, switching and hits,
 // played in a single-player map through Play.
 using System;
 using System.Linq;
@@ -42,7 +42,7 @@ namespace DalvoMex.Tests
 		// An enemy from the map's AI prefab, standing still in front of the player (lower: the eye's ray meets the head).
 		static AI Enemy(float z = 5, float y = 0)
 		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Ai/Zombie"), new Vector3(0, y, z), Quaternion.Euler(0, 180, 0));
+			GameObject go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Ai/Zombie"), new Vector3(0, y, z), Quaternion.Euler(0, 180, 0));
 			AiSpawner.Instance.aiAlive.Add(go);
 			go.GetComponent<UnityEngine.AI.NavMeshAgent>().speed = 0;
 			return go.GetComponent<AI>();
@@ -169,7 +169,7 @@ namespace DalvoMex.Tests
 		}
 	}
 
-	// Issue 7 in a match: a second game (the shooter) and this one (his target).
+	// The weapons in a match: a second game (the shooter) and this one (his target).
 	public class WeaponsMatchTests
 	{
 		[Fact]
