@@ -66,7 +66,7 @@ public class CharacterAnimation : MonoBehaviour
         configureAnimations();
         if (weaponManager)
         {
-            ThirdPersonWeaponControl1();
+            ThirdPersonWeaponControl();
         }
         // Both timers start just past their limits so the first reload or fire is not held back;
         // with reloadTime 3 the reload timer starts at 3.1.
@@ -156,7 +156,7 @@ public class CharacterAnimation : MonoBehaviour
                     action = Action.Prone;
                 }
                 // With both crouch and prone set, crouch wins. action stays a field, so
-                // ThirdPersonWeaponControl1 sees the last stance.
+                // ThirdPersonWeaponControl sees the last stance.
                 if (fpsController.crouch && fpsController.prone)
                 {
                     action = Action.Crouch;
@@ -294,7 +294,7 @@ public class CharacterAnimation : MonoBehaviour
     /// Called once from Start, while action still holds its default Stand, so only the weapon lists
     /// decide; a two-handed weapon sets the hands to gunIdle.
     /// </summary>
-    public void ThirdPersonWeaponControl1()
+    public void ThirdPersonWeaponControl()
     {
         if (action != Action.Prone)
         {

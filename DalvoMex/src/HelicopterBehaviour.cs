@@ -142,7 +142,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
     public bool PlayerEnteredAtLeastOneTime = false;
     bool IsShooting = false;
 
-    int CurrentWeapon = 0;
+    int CurrentWeaponIndex = 0;
     Vector3 lastHitPoint;
     public Renderer ModelRenderer;
     /// <summary>
@@ -179,10 +179,10 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
             {
                 // Number keys pick weapons by position: key "1" selects Weapons[0], key "2"
                 // selects Weapons[1], and so on.
-                if (Input.GetKeyDown((i + 1).ToString()) && CurrentWeapon != i && Weapons[i] != null)
+                if (Input.GetKeyDown((i + 1).ToString()) && CurrentWeaponIndex != i && Weapons[i] != null)
                 {
                     CurWeapon = Weapons[i];
-                    CurrentWeapon = i;
+                    CurrentWeaponIndex = i;
                     AmmoDisplay.instance.SetGunColor(i);
                 }
             }
@@ -194,7 +194,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
             {
                 if (CFInput.GetAxis("Mouse ScrollWheel") > 0f || CFInput.GetKey(KeyCode.M))
                 {
-                    int i = CurrentWeapon + 1;
+                    int i = CurrentWeaponIndex + 1;
                     if (Weapons[i] != null)
                     {
                         if (Weapons[i] != null)
@@ -202,16 +202,16 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                             CurWeapon = Weapons[i];
                         }
                         AmmoDisplay.instance.SetGunColor(i);
-                        CurrentWeapon = i;
+                        CurrentWeaponIndex = i;
                     }
                     else
                     {
-                        i = CurrentWeapon;
+                        i = CurrentWeaponIndex;
                     }
                 }
             if (CFInput.GetAxis("Mouse ScrollWheel") < 0f || CFInput.GetKey(KeyCode.N))
                 {
-                    int i = CurrentWeapon - 1;
+                    int i = CurrentWeaponIndex - 1;
                     if (Weapons[i] != null)
                     {
                         if (Weapons[i] != null)
@@ -219,11 +219,11 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                             CurWeapon = Weapons[i];
                         }
                         AmmoDisplay.instance.SetGunColor(i);
-                        CurrentWeapon = i;
+                        CurrentWeaponIndex = i;
                     }
                     else
                     {
-                        i = CurrentWeapon;
+                        i = CurrentWeaponIndex;
                     }
                 }
             }
@@ -421,11 +421,11 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
                 CurWeapon = Weapons[i];
             }
             AmmoDisplay.instance.SetGunColor(i);
-            CurrentWeapon = i;
+            CurrentWeaponIndex = i;
         }
         else
         {
-            i = CurrentWeapon;
+            i = CurrentWeaponIndex;
         }
     }
 
@@ -489,7 +489,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
         {
             r.constraints = RigidbodyConstraints.FreezeAll;
 
-            CurWeapon = Weapons[CurrentWeapon];
+            CurWeapon = Weapons[CurrentWeaponIndex];
 
             if (IsBeingDriven)
             {
@@ -761,7 +761,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
             stream.SendNext(r.velocity);
             stream.SendNext(transform.rotation);
             stream.SendNext(IsShooting);
-            stream.SendNext(CurrentWeapon);
+            stream.SendNext(CurrentWeaponIndex);
             stream.SendNext(lastHitPoint);
             stream.SendNext(controller.MainRotorController.RotarSpeed);
             stream.SendNext(controller.SubRotorController.RotarSpeed);
@@ -776,10 +776,10 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
             remoteRot = (Quaternion)stream.ReceiveNext();
             IsShooting = (bool)stream.ReceiveNext();
             int receivedWeapon = (int)stream.ReceiveNext();
-            // An out-of-range index is ignored, because Remote indexes Weapons with CurrentWeapon
+            // An out-of-range index is ignored, because Remote indexes Weapons with CurrentWeaponIndex
             // every frame.
             if (receivedWeapon >= 0 && receivedWeapon < Weapons.Count)
-                CurrentWeapon = receivedWeapon;
+                CurrentWeaponIndex = receivedWeapon;
             lastHitPoint = (Vector3)stream.ReceiveNext();
             controller.MainRotorController.RotarSpeed = (float) stream.ReceiveNext();
             controller.SubRotorController.RotarSpeed = (float) stream.ReceiveNext();

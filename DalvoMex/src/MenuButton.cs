@@ -639,7 +639,7 @@ public class MenuButton : MonoBehaviour, IPointerClickHandler
 				for (int j=0; j<transform.parent.childCount; j++){
 					if (transform.parent.GetChild(j).gameObject == gameObject){
 						j+=2;
-						WeaponManager.i.TouchSwitchWeapon(j);
+						WeaponManager.instance.TouchSwitchWeapon(j);
 						break;
 					}
 				}	

@@ -54,8 +54,8 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 		GameObject local = RoomMultiplayerMenu.instance ? RoomMultiplayerMenu.instance.Player : null;
 		if (VehicleDetector.instance && VehicleDetector.instance.transform.root == transform)
 			VehicleDetector.instance = local ? local.GetComponentInChildren<VehicleDetector>(true) : null;
-		if (WeaponManager.i && WeaponManager.i.transform.root == transform)
-			WeaponManager.i = local ? local.GetComponentInChildren<WeaponManager>(true) : null;
+		if (WeaponManager.instance && WeaponManager.instance.transform.root == transform)
+			WeaponManager.instance = local ? local.GetComponentInChildren<WeaponManager>(true) : null;
 		if (AmmoDisplay.instance && AmmoDisplay.instance.transform.root == transform)
 			AmmoDisplay.instance = local ? local.GetComponent<AmmoDisplay>() : null;
 	}
@@ -320,7 +320,7 @@ public class PlayerNetworkController : Photon.MonoBehaviour
 	{
 		seat = null;
 		transform.position = newPos;
-		PlayerSync.RemoveToList(photonView.viewID);
+		PlayerSync.RemoveFromList(photonView.viewID);
 		vehicleTransitionTimer = 0;
 		ShowBody(true);
 		if (photonView.isMine)

@@ -26,7 +26,7 @@ public class PlayerSync : Photon.MonoBehaviour
         playersInVehicle.Add(playerViewId, vehicleViewId);
     }
 
-    public static void RemoveToList(int playerViewId)
+    public static void RemoveFromList(int playerViewId)
     {
         if (playersInVehicle.ContainsKey(playerViewId))
         {

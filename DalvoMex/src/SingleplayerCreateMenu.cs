@@ -56,14 +56,14 @@ public class SingleplayerCreateMenu : Singleton<SingleplayerCreateMenu>
             }
         }
 
-        t();
+        RefreshUnlocks();
     }
 
     /// <summary>
     /// Seeds missing unlock keys in PlayerPrefs, then sets which mode and enemy buttons start
     /// selected and which show a padlock.
     /// </summary>
-    public void t()
+    public void RefreshUnlocks()
     {
         // Cleared so a second call does not duplicate entries; unlockedEnemys is not cleared and
         // can collect duplicates.

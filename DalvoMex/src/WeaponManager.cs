@@ -11,7 +11,7 @@ using DalvoMex.Utilities.Unity.Singleton;
 /// </summary>
 public class WeaponManager : MonoBehaviour
 {
-	public static WeaponManager i;
+	public static WeaponManager instance;
 
 	public List<WeaponScript> allWeapons = new List<WeaponScript>();
 	public int index;
@@ -26,7 +26,7 @@ public class WeaponManager : MonoBehaviour
 	{
 		view = GetComponentInParent<PhotonView>();
 		if (IsLocal())
-			i = this;
+			instance = this;
 
 		// Out of a room the local player's team decides the HUD and the hands' animations.
 		if (PhotonNetwork.room == null)

@@ -335,10 +335,10 @@ namespace DalvoMex.Tests
 			Assert.Equal(5000 - slot.weaponPrice, SinglePlayerGameManager.Instance.upgradePoints);
 			Assert.StartsWith("You brought a ", Popup());
 			// the bought gun is taken up; while the shop is open no gun switches in or fires
-			string bought = WeaponManager.i.SelectedWeapon.weaponName, ammo = Text("HUD/AmmoText");
+			string bought = WeaponManager.instance.SelectedWeapon.weaponName, ammo = Text("HUD/AmmoText");
 			Run("key 1");
 			Run("key fire");
-			Assert.Equal(bought, WeaponManager.i.SelectedWeapon.weaponName);
+			Assert.Equal(bought, WeaponManager.instance.SelectedWeapon.weaponName);
 			Assert.Equal(ammo, Text("HUD/AmmoText"));
 			SinglePlayerGameManager.Instance.upgradePoints = 0;
 			WeaponSlot other = Host.Find("BuyGunMenu/Slots").GetComponentsInChildren<WeaponSlot>().First(s => !s.IsSelected);

@@ -198,7 +198,7 @@ namespace DalvoMex.Tests
 			Assert.Equal(AmmoDisplayMode.Player, AmmoDisplay.instance.mode);
 			Assert.True(Vector3.Distance(Match.Player.transform.position, car.transform.position - car.transform.right * 5 + Vector3.up * 2) < 0.5f);
 			Assert.True(Match.Player.GetComponent<CharacterController>().enabled);
-			Assert.True(WeaponManager.i.gameObject.activeInHierarchy);
+			Assert.True(WeaponManager.instance.gameObject.activeInHierarchy);
 			Assert.False(PlayerSync.GetPlayersInVehicle().ContainsKey(Match.Player.GetPhotonView().viewID));
 			Assert.DoesNotContain("Car(Clone)/HUD", TestHost.Show());
 			Host.Frames(1f);

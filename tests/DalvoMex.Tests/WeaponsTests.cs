@@ -25,7 +25,7 @@ namespace DalvoMex.Tests
 		static string Ammo => Host.Find("HUD/AmmoText").GetComponent<Text>().text;
 		static string Grenades => Host.Find("HUD/NadeButton/Count").GetComponent<Text>().text;
 		static GameObject Player => GameObject.FindGameObjectWithTag("Player").transform.root.gameObject;
-		static WeaponManager Weapons => WeaponManager.i;
+		static WeaponManager Weapons => WeaponManager.instance;
 		static WeaponScript Gun(string name) => Weapons.allWeapons.Find(w => w.weaponName == name);
 
 		// A gun of the game's list carried from now on, selected.

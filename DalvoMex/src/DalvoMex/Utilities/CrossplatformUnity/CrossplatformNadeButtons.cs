@@ -21,8 +21,8 @@ namespace DalvoMex.Utilities.CrossplatformUnity
 
 		public void OnPointerClick(PointerEventData data)
 		{
-			if (WeaponManager.i)
-				WeaponManager.i.QuickUse(1);
+			if (WeaponManager.instance)
+				WeaponManager.instance.QuickUse(1);
 		}
 	}
 }
