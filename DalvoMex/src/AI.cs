@@ -70,7 +70,7 @@ public class AI : MonoBehaviour {
 	GameObject player;
 	SinglePlayerDamage spd;
 
-	float orignStopDist;
+	float originalStopDist;
 
 	void Awake(){
 		// In a Photon room this component removes itself, so it only drives enemies offline.
@@ -87,7 +87,7 @@ public class AI : MonoBehaviour {
 		aggroSound = aggroSounds[Random.Range(0, aggroSounds.Length)];
 		attackSound = attackSounds[Random.Range(0, attackSounds.Length)];
 		// Saved so the on-foot stopping distance can be put back after a vehicle chase changed it.
-		orignStopDist = navMeshAgent.stoppingDistance;
+		originalStopDist = navMeshAgent.stoppingDistance;
 	}
 	
 	void Start(){
@@ -179,7 +179,7 @@ public class AI : MonoBehaviour {
 						state = States.Attack;
 						objectToAttack = player;
 						OnStartAttack();
-						navMeshAgent.stoppingDistance = orignStopDist;
+						navMeshAgent.stoppingDistance = originalStopDist;
 					}
 				}
 			}else{

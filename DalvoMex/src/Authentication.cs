@@ -748,7 +748,7 @@ public class Authentication : MonoBehaviour
 		var deathDif = AccountUtility.ReadInt(data, 6) - MyAccount.deaths;
 		var winDif = AccountUtility.ReadInt(data, 3) - MyAccount.gamesWon;
 		var gamesDif = AccountUtility.ReadInt(data, 1) - MyAccount.gamesPlayed;
-		var kdDif = AccountUtility.ReadInt(data, 2) - MyAccount.kills;
+		var killDif = AccountUtility.ReadInt(data, 2) - MyAccount.kills;
 
 		WWWForm statsForm = new WWWForm();
 		

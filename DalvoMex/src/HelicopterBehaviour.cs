@@ -34,7 +34,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
 
     public GameObject PlayerInside;
 
-    float CreationTime = 0f;
+    float timeSinceCreation = 0f;
 
     private void Awake()
     {
@@ -98,7 +98,7 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        CreationTime += Time.deltaTime;
+        timeSinceCreation += Time.deltaTime;
 
         // The driver disappeared without a normal exit, for example through NotifyExitVehicle or a
         // destroyed player. The helicopter is then destroyed by a damage amount far above any

@@ -76,9 +76,9 @@ public class MultiplayerWaveManager : MonoBehaviour
         }
     }
     [PunRPC]
-    void SetCurrentWave(int i, double time)
+    void SetCurrentWave(int waveNumber, double time)
     {
-        currentWave = i;
+        currentWave = waveNumber;
         lastTimeWaveEnded = time;
         GetComponent<AudioSource>().Stop();
     }
@@ -99,9 +99,9 @@ public class MultiplayerWaveManager : MonoBehaviour
         enabled = false;
     }
     [PunRPC]
-    void SetAiRemaining(int i)
+    void SetAiRemaining(int remaining)
     {
-        aiRemaining = i;
+        aiRemaining = remaining;
     }
     [PunRPC]
     void AiSpawned(int id)
@@ -115,7 +115,7 @@ public class MultiplayerWaveManager : MonoBehaviour
         catch { }
     }
     [PunRPC]
-    void WaveStarted(int i)
+    void WaveStarted(int waveNumber)
     {
         // On the master, finished waves have been removed, so the current wave is at index 0.
         int wave = PhotonNetwork.isMasterClient ? 0 : currentWave - 1;

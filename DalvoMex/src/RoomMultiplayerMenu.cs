@@ -425,9 +425,9 @@ public class RoomMultiplayerMenu : MonoBehaviour
 			return false;
 
 		string mine = (string)PhotonNetwork.player.customProperties["TeamName"];
-		int a = team1Count - (mine == team_1.teamName ? 1 : 0);
-		int b = team2Count - (mine == team_2.teamName ? 1 : 0);
-		bool bigger = team == team_1.teamName ? a > b : b > a;
+		int team1Others = team1Count - (mine == team_1.teamName ? 1 : 0);
+		int team2Others = team2Count - (mine == team_2.teamName ? 1 : 0);
+		bool bigger = team == team_1.teamName ? team1Others > team2Others : team2Others > team1Others;
 
 		if (bigger && Feedback.instance)
 			Feedback.ShowPopup("Team " + team + " has more players, join the other team!", 1.5f);

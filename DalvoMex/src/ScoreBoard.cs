@@ -11,7 +11,7 @@ public class ScoreBoard : MonoBehaviour {
     public void AddPlayerSlot(PlayerData pd)
     {
         GameObject slot = GameObject.Instantiate(ScorePlayerSlot, Vector3.zero, Quaternion.identity);
-        ScorePlayerSlot spS = slot.GetComponent<ScorePlayerSlot>();
+        ScorePlayerSlot playerSlot = slot.GetComponent<ScorePlayerSlot>();
         if (pd.teamName == RoomMultiplayerMenu.instance.team_1.teamName)
         {
             slot.transform.SetParent(TeamAContent);
@@ -21,12 +21,12 @@ public class ScoreBoard : MonoBehaviour {
         }
 
         slot.transform.SetAsLastSibling();
-        spS.Playername.text = pd.name;
-        spS.Kills.text = pd.kills.ToString();
-        spS.Deaths.text = pd.deaths.ToString();
-        spS.Ping.text = pd.ping.ToString() + "ms";
-        spS.RankSprite.sprite = GameResources.instance.GetRankSpriteByLevel(pd.level);
+        playerSlot.Playername.text = pd.name;
+        playerSlot.Kills.text = pd.kills.ToString();
+        playerSlot.Deaths.text = pd.deaths.ToString();
+        playerSlot.Ping.text = pd.ping.ToString() + "ms";
+        playerSlot.RankSprite.sprite = GameResources.instance.GetRankSpriteByLevel(pd.level);
 
-        pd.scorePlayerSlot = spS;
+        pd.scorePlayerSlot = playerSlot;
     }
 }

@@ -8,15 +8,15 @@ public class ScoreboardDM : MonoBehaviour {
     public void AddPlayerSlot(PlayerData pd)
     {
         GameObject slot = GameObject.Instantiate(ScorePlayerSlot, Vector3.zero, Quaternion.identity);
-        ScorePlayerSlot spS = slot.GetComponent<ScorePlayerSlot>();
+        ScorePlayerSlot playerSlot = slot.GetComponent<ScorePlayerSlot>();
         slot.transform.SetParent(ScrollContent);
         slot.transform.SetAsLastSibling();
-        spS.Playername.text = pd.name;
-        spS.Kills.text = pd.kills.ToString();
-        spS.Deaths.text = pd.deaths.ToString();
-        spS.Ping.text = pd.ping.ToString() + "ms";
-        spS.RankSprite.sprite = GameResources.instance.GetRankSpriteByLevel(pd.level);
+        playerSlot.Playername.text = pd.name;
+        playerSlot.Kills.text = pd.kills.ToString();
+        playerSlot.Deaths.text = pd.deaths.ToString();
+        playerSlot.Ping.text = pd.ping.ToString() + "ms";
+        playerSlot.RankSprite.sprite = GameResources.instance.GetRankSpriteByLevel(pd.level);
 
-        pd.scorePlayerSlot = spS;
+        pd.scorePlayerSlot = playerSlot;
     }
 }

@@ -380,10 +380,10 @@ public class VehicleDetector : MonoBehaviour {
             ObjectsToDisableWhenUsingVehicle[i].SetActive(true);
         }
 
-        StartCoroutine(wait());
+        StartCoroutine(SetGunsAtEndOfFrame());
     }
 
-    IEnumerator wait()
+    IEnumerator SetGunsAtEndOfFrame()
     {
         yield return new WaitForEndOfFrame();
         AmmoDisplay.instance.SetGuns();

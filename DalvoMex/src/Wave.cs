@@ -24,13 +24,13 @@ public class Wave
         this.msg = msg;
 
         //instance the ai list variable
-        List<WaveAi> temp = new List<WaveAi>();
+        List<WaveAi> waveAis = new List<WaveAi>();
 
         //data processing of the ai
         foreach (string s in ai)
         {
             bool merged = false;
-            foreach (WaveAi a in temp)
+            foreach (WaveAi a in waveAis)
             {
                 if (a.prefab == Resources.Load<GameObject>(JsonUtility.FromJson<XmlWaveAi>(s).prefab))
                 {
@@ -41,12 +41,12 @@ public class Wave
             }
             if (!merged)
             {
-                temp.Add(new WaveAi(Resources.Load<GameObject>(JsonUtility.FromJson<XmlWaveAi>(s).prefab), JsonUtility.FromJson<XmlWaveAi>(s).numberToSpawn));
+                waveAis.Add(new WaveAi(Resources.Load<GameObject>(JsonUtility.FromJson<XmlWaveAi>(s).prefab), JsonUtility.FromJson<XmlWaveAi>(s).numberToSpawn));
             }
         }
 
         //assignment of the ai
-        Ai = temp;
+        Ai = waveAis;
     }
 }
 [System.Serializable]
