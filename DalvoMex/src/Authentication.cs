@@ -345,9 +345,7 @@ public class Authentication : MonoBehaviour
 				yield break;
 			}
 
-			string result = www.text;
-
-			if (result.Contains("Success"))
+			if (www.text.Contains("Success"))
 			{				
 				LoginInterface.instance.Feedback.color = Color.cyan;
 				LoginInterface.instance.Feedback.text = "Account created!\nLogging in automatically...";
@@ -408,9 +406,7 @@ public class Authentication : MonoBehaviour
 			yield break;
 		}
 		
-		string text = www.text;
-		
-		if (text.Contains("Username is valid;Password is valid;"))
+		if (www.text.Contains("Username is valid;Password is valid;"))
 		{
 			if (PlayerPrefs.HasKey("username"))
 			{

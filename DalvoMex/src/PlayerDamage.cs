@@ -109,10 +109,9 @@ public class PlayerDamage : Photon.MonoBehaviour
 		{
 			AddToOwnProperty("Deaths");
 			Authentication.instance.MyAccount.deaths++;
-			GameObject body = gameObject;
-			if (rmm.Player == body)
+			if (rmm.Player == gameObject)
 				rmm.LocalPlayerDied();
-			PhotonNetwork.Destroy(body);
+			PhotonNetwork.Destroy(gameObject);
 
 			if (rmm.gameMode == "WaveZombies" && WaveHumanSpectatorManager.instance)
 				WaveHumanSpectatorManager.instance.enabled = true;

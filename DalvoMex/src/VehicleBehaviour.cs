@@ -175,8 +175,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
         {
             // Every child of allAudioSources is expected to have an AudioSource. The volume is
             // clamped each physics step because the car controller may raise it again.
-            var audioSources = controller.allAudioSources.transform;
-            foreach (Transform child in audioSources)
+            foreach (Transform child in controller.allAudioSources.transform)
             {
                 child.GetComponent<AudioSource>().volume = Mathf.Clamp(child.GetComponent<AudioSource>().volume, 0, MaxAudioVolume);
             }
@@ -340,7 +339,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
 
                                     }
 
-                                    if (go.GetComponent<Bullet>() != null) { ; go.GetComponent<Bullet>().doDamage = true; }
+                                    if (go.GetComponent<Bullet>() != null) { go.GetComponent<Bullet>().doDamage = true; }
                                     CurWeapon.CurAmmoSpent++;
                                 }
                             }
@@ -355,7 +354,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
                                 for (int i = 0; i < CurWeapon.ShootPos.Length; i++)
                                 {
                                     GameObject go = PhotonNetwork.Instantiate(CurWeapon.Projectile.name, CurWeapon.ShootPos[i].position, Quaternion.LookRotation(lastHitPoint - CurWeapon.ShootPos[i].position), 0);
-                                    if (go.GetComponent<Bullet>() != null) { ; go.GetComponent<Bullet>().doDamage = true; }
+                                    if (go.GetComponent<Bullet>() != null) { go.GetComponent<Bullet>().doDamage = true; }
 
                                     CurWeapon.CurAmmoSpent++;
                                 }
@@ -382,7 +381,7 @@ public class VehicleBehaviour : Photon.MonoBehaviour
 
                                 }
 
-                                if (go.GetComponent<Bullet>() != null) { ; go.GetComponent<Bullet>().doDamage = true; }
+                                if (go.GetComponent<Bullet>() != null) { go.GetComponent<Bullet>().doDamage = true; }
                                 CurWeapon.CurAmmoSpent++;
 
                             }

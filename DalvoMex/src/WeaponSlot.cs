@@ -82,9 +82,7 @@ public class WeaponSlot: MonoBehaviour, IPointerClickHandler
 
             // Weapons are matched by name, so the slot starts selected when the current loadout
             // already holds its weapon.
-            Weapon wep = ConnectMenu.instance.Loadout.Find(w => w.Name == weapon.Name);
-
-            if (wep != null)
+            if (ConnectMenu.instance.Loadout.Find(w => w.Name == weapon.Name) != null)
                 IsSelected = true;
         }
         else
