@@ -91,7 +91,7 @@ public class Authentication : MonoBehaviour
 		}
 	}
 	
-	// type can be KDR or WLR
+	// type can be KDR, WLR, Sp, Sp1 or Sp2
 	public void GetLeaderboard( string type )
 	{
 		StartCoroutine(_GetLeaderboard(type));

@@ -431,9 +431,9 @@ public class HelicopterBehaviour : Photon.MonoBehaviour
 
     public AudioClip ReloadClip;
     /// <summary>
-    /// Plays the reload sound, loud for the local driver and quiet otherwise. It shows the
-    /// reloading sprite for the cooldown time, then resets the spent count of the weapon that
-    /// started the reload.
+    /// Plays the reload sound, loud for the local driver in multiplayer and quiet otherwise. It
+    /// shows the reloading sprite for the cooldown time, then resets the spent count of the weapon
+    /// that started the reload.
     /// </summary>
     IEnumerator ReloadTransition(float time)
     {

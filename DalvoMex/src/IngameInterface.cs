@@ -528,7 +528,7 @@ public class IngameInterface : MonoBehaviour
                     WinScreen.Hide();
                     break;
                 }
-            // End-of-round result. Cursor lock and pause are not reset here. This case has no
+            // End-of-round result. The cursor is unlocked; pause is not reset here. This case has no
             // WaveZombies branch, so that mode only gets the bare win screen.
             case 4:
                 {

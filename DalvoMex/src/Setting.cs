@@ -5,8 +5,7 @@ using UnityEngine.SceneManagement;
 using DalvoMex.Utilities.Unity.Singleton;
 
 /// <summary>
-/// Singleton holding its own slider and quality label, separate from the static Settings instance
-/// in the UI assembly.
+/// Singleton holding its own slider and quality label, separate from the static Settings instance.
 /// </summary>
 public class Setting : Singleton<Setting>
 {

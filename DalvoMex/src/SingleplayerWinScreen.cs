@@ -2,8 +2,8 @@ using UnityEngine;
 using DalvoMex.Utilities.Unity.Singleton;
 
 /// <summary>
-/// Adds kills and a death to the profile and stores them in PlayerPrefs each time the screen is
-/// enabled.
+/// Adds kills, and a death when the game is lost, to the profile and stores them in PlayerPrefs
+/// each time the screen is enabled.
 /// </summary>
 public class SingleplayerWinScreen : Singleton<SingleplayerWinScreen>
 {
