@@ -111,17 +111,17 @@ internal static class PhotonCodec
 		if (o is bool) return JsonValue.Create((bool)o);
 		if (o is string) return JsonValue.Create((string)o);
 		if (o is int) return Tag("i", JsonValue.Create((int)o));
-		if (o is float) return Tag("f", F((float)o));
-		if (o is double) return Tag("d", D((double)o));
+		if (o is float) return Tag("f", WriteFloat((float)o));
+		if (o is double) return Tag("d", WriteDouble((double)o));
 		if (o is byte) return Tag("b", JsonValue.Create((int)(byte)o));
 		if (o is short) return Tag("i", JsonValue.Create((int)(short)o));
 		if (o is long) return Tag("l", JsonValue.Create((long)o));
-		if (o is Vector3) { Vector3 v = (Vector3)o; return Tag("v3", new JsonArray(F(v.x), F(v.y), F(v.z))); }
-		if (o is Quaternion) { Quaternion q = (Quaternion)o; return Tag("q", new JsonArray(F(q.x), F(q.y), F(q.z), F(q.w))); }
-		if (o is Vector2) { Vector2 v = (Vector2)o; return Tag("v2", new JsonArray(F(v.x), F(v.y))); }
+		if (o is Vector3) { Vector3 v = (Vector3)o; return Tag("v3", new JsonArray(WriteFloat(v.x), WriteFloat(v.y), WriteFloat(v.z))); }
+		if (o is Quaternion) { Quaternion q = (Quaternion)o; return Tag("q", new JsonArray(WriteFloat(q.x), WriteFloat(q.y), WriteFloat(q.z), WriteFloat(q.w))); }
+		if (o is Vector2) { Vector2 v = (Vector2)o; return Tag("v2", new JsonArray(WriteFloat(v.x), WriteFloat(v.y))); }
 		if (o is PhotonPlayer) return Tag("p", JsonValue.Create(((PhotonPlayer)o).ID));
 		if (o is int[]) return Tag("ia", Ints((int[])o));
-		if (o is float[]) { JsonArray a = new JsonArray(); foreach (float x in (float[])o) a.Add(F(x)); return Tag("fa", a); }
+		if (o is float[]) { JsonArray a = new JsonArray(); foreach (float x in (float[])o) a.Add(WriteFloat(x)); return Tag("fa", a); }
 		if (o is string[]) { JsonArray a = new JsonArray(); foreach (string x in (string[])o) a.Add(x == null ? null : JsonValue.Create(x)); return Tag("sa", a); }
 		if (o is object[]) return Tag("oa", EncArray((object[])o));
 		if (o is Hashtable)
@@ -234,12 +234,12 @@ internal static class PhotonCodec
 		return o;
 	}
 
-	static JsonNode F(float f)
+	static JsonNode WriteFloat(float f)
 	{
 		return float.IsFinite(f) ? JsonValue.Create(f) : JsonValue.Create(f.ToString("R", CultureInfo.InvariantCulture));
 	}
 
-	static JsonNode D(double d)
+	static JsonNode WriteDouble(double d)
 	{
 		return double.IsFinite(d) ? JsonValue.Create(d) : JsonValue.Create(d.ToString("R", CultureInfo.InvariantCulture));
 	}
