@@ -49,7 +49,7 @@ namespace DalvoMex.Tests
 			TestHost.AtLogin();
 			UIHandler.instance.UserInfoAndRegionSelect.SetActive(true);
 			Run("click Regions/USA");
-			Assert.Equal("Connecting to region", Popup);
+			Assert.Equal("Connecting to region", Feedback.instance.FeedbackText.text); // the local relay may join the lobby, which closes it, within the click's frame
 			Assert.True(Authentication.instance.MyAccount.IsGuest);
 			TestHost.WaitForLobby();
 
